@@ -1,0 +1,292 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using System.Diagnostics;
+using System.IO;
+
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Geometry;
+using Rhino.Geometry;
+using Rhino.Geometry.Collections;
+
+using AmebaMesh;
+using NorraDex;
+using NorraDex.Attribute;
+using Grasshopper.Kernel.Grouping;
+using System.Security.Cryptography.X509Certificates;
+
+namespace AmebaMesh
+{
+    public class QuadMesh : Ameba_Component
+    {
+        /// <summary>
+        /// Set by the Run menu item and cleared only after a successful result, so an ordinary
+        /// upstream change does not start the remesher again.
+        /// </summary>
+        private bool Solve = false;
+        /// <summary>
+        /// Set by Abort; the background task checks it after the process exits and skips reading
+        /// the output file, then clears it for the next run.
+        /// </summary>
+        private bool Stop = false;
+        public override Bitmap Icon_64x64 => Properties.Resources.QuadMesh_64;
+
+        protected override Bitmap Icon => Properties.Resources.QuadMesh_24;
+
+        public override Guid ComponentGuid => new Guid("{11358e13-7a74-4153-8146-11148238ba6a}");
+
+        protected override void RegisterInputParams(GH_InputParamManager pManager)
+        {
+            pManager.AddMeshParameter("Mesh", "Mesh", "The mesh of the model. All the meshes from input are joined and calculated as one. Use Weld component to optimise the mesh", GH_ParamAccess.item);
+            pManager.AddIntegerParameter("Face Count", "FCount", "The target face count of the generated mesh", GH_ParamAccess.item, 1000);
+            pManager.AddNumberParameter("Crease Angle", "CAngle", "The crease angle for the optimisation. Between 0-90. 0 means, the features will be lost. 90 means the features will be maintained as much as possible", GH_ParamAccess.item, 90.0);
+            pManager.AddBooleanParameter("Boundaries", "boundaries", "The boundaries of the input mesh will be kept so the boundaries of the mesh will not shrink. This option is only used for scalar fields", GH_ParamAccess.item, true);
+            pManager.AddBooleanParameter("Pull Back", "Pull", "The output mesh will be attracted back to the surface again. Default false", GH_ParamAccess.item, false);
+            pManager.AddBooleanParameter("Algorithm", "Algorithm", "QEM Extended surface: True, Octopoly: False", GH_ParamAccess.item, true);
+        }
+
+        public override GH_Exposure Exposure => GH_Exposure.secondary;
+
+        protected override void RegisterOutputParams(GH_OutputParamManager pManager)
+        {
+            pManager.AddMeshParameter("Mesh", "Mesh", "The mesh with the optimised components", GH_ParamAccess.item);
+        }
+        public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
+        {
+            Menu_AppendSeparator(menu);
+            Menu_AppendItem(menu, "Run", new EventHandler(BackGround));
+            Menu_AppendItem(menu, "Abort", new EventHandler(Killprocess));
+            base.AppendAdditionalMenuItems(menu);
+        }
+        private void BackGround(Object o, EventArgs ac)
+        {
+            Solve = true;
+            ExpireSolution(true);
+        }
+
+        private void Killprocess(Object o, EventArgs ac)
+        {
+            Stop = true;
+            KillProcess();
+            Message = "Abort";
+        }
+        /// <summary>
+        /// Kills every process named QuadMesh on the machine, not only the one this component
+        /// started, and warns with the count killed.
+        /// </summary>
+        public void KillProcess()
+        {
+            int i = 0;
+            foreach (Process p in Process.GetProcessesByName("QuadMesh"))
+            {
+                p.Kill();
+                i++;
+            }
+            if (i > 0)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, $"Aborted {i} calculation process!");
+            }
+        }
+
+        protected override void SolveInstance(IGH_DataAccess DA)
+        {
+
+            // Nothing is computed or output unless verification passes.
+            if (!Grasshopper.Kernel.AmebaAssembly.Verify(this)) return;
+
+            string location = NorraDex.GlobalVariable.MeshAssembly.Assembly;
+            Mesh inputMesh = new Mesh();
+            int faceCount = 0;
+            double creaseAngle = 0;
+            bool isboundaries = false;
+            bool pullBack = false;
+            bool algorithm = true;
+
+
+            DA.GetData<Mesh>(0, ref inputMesh);
+            DA.GetData<int>(1, ref faceCount);
+            DA.GetData<double>(2, ref creaseAngle);
+            DA.GetData<bool>(3, ref isboundaries);
+            DA.GetData<bool>(4, ref pullBack);
+            DA.GetData<bool>(5, ref algorithm);
+
+            // Only warns; the mesh is still sent to the remesher as one piece.
+            if (inputMesh.DisjointMeshCount > 1)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Multiple meshes are detected. Meshes will be joined together while processing.");
+            }
+
+            // Runs only after the Run menu item set Solve; otherwise, and whenever the target
+            // exceeds 100,000 faces, control falls to the message below and no output is set.
+            if (Solve && faceCount <= 100000)
+            {
+
+                //get method info
+                Type ty = System.Reflection.Assembly.Load(location).GetType("AmebaMesh.QuadMesh");
+                System.Reflection.MethodInfo method1 = ty.GetMethod("readMesh");
+                System.Reflection.MethodInfo method2 = ty.GetMethod("WriteMesh");
+
+                // Welds with a 0.01 tolerance before export, so vertices closer than that are
+                // merged in the mesh that is remeshed and later used for pull back.
+                inputMesh = AmebaMesh_F.FreeFunction.WeldClass.Weld(inputMesh, 0.01);
+
+                Mesh mm = new Mesh();
+
+                // Runs on a worker thread so the canvas stays responsive while the external
+                // program works; results reach the output through DA from this thread.
+                void f1()
+                {
+                    try
+                    {
+                        // Needed because Message and runtime messages are changed from the worker
+                        // thread.
+                        Control.CheckForIllegalCrossThreadCalls = false;
+                        this.Message = "Calculating";
+                        int parameterR = 4;
+                        int parameterP = 4;
+                        // Fixed file names in the temp folder, so two components running at the
+                        // same time overwrite each other's input and output.
+                        string path_Input = Path.Combine(Path.GetTempPath(), "input.stl");
+                        string path_Output = Path.Combine(Path.GetTempPath(), "output_mesh.stl");
+                        string bList = null;
+                        if (isboundaries) bList = "-b";
+                        string programPath = Path.Combine(Grasshopper.Folders.DefaultAssemblyFolder, "QuadMesh_F", "QuadMesh.exe");
+                        string libraryPath = Path.Combine(Grasshopper.Folders.DefaultAssemblyFolder, "QuadMesh_F", "QuadMesh_Lib.dll");
+                        //get the arguments
+                        string ar = (string)method1.Invoke(null, new object[] { inputMesh, faceCount, bList, creaseAngle, parameterR, parameterP, algorithm, programPath, libraryPath, path_Input, path_Output });
+
+                        if (File.Exists(programPath) && File.Exists(libraryPath))
+                        {
+                            //run the analysis
+
+                            using (Process p = new Process())
+                            {
+                                p.StartInfo.FileName = "cmd.exe";
+
+                                p.StartInfo.UseShellExecute = false;
+
+                                p.StartInfo.RedirectStandardInput = true;
+                                p.StartInfo.RedirectStandardOutput = true;
+                                p.StartInfo.RedirectStandardError = true;
+                                p.StartInfo.CreateNoWindow = true;
+
+                                p.Start();
+
+                                // The " -exit" suffix makes cmd close after the remesher finishes,
+                                // otherwise WaitForExit would never return.
+                                p.StandardInput.WriteLine(ar + @" -exit");
+
+                                p.StandardInput.AutoFlush = true;
+
+                                // Draining standard output before waiting keeps the child from
+                                // blocking on a full pipe buffer.
+                                p.StandardOutput.ReadToEnd();
+
+                                p.WaitForExit();
+                            }
+                        }
+                        else
+                        {
+                            AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Cannot find remeshing program, reinstall Ameba Plugin, check the QuadMesh_F folder for the program!");
+                            return;
+                        }
+
+                        // After Abort the output file may be missing or partial, so it is not read
+                        // and the run ends without setting output.
+                        if (!Stop)
+                        {
+                            mm = (Mesh)method2.Invoke(null, new object[] { path_Output });
+                        }
+                        else
+                        {
+                            Stop = false; return;
+                        }
+                        File.Delete(path_Input);
+                        File.Delete(path_Output);
+
+                        // Normals are unified before the manifold and boundary checks and before
+                        // output.
+                        mm.UnifyNormals();
+                        if (AmebaMesh_F.MeshClass.isNonManifold(mm) != 0)
+                        {
+                            this.AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "The mesh is Non-Manifold! Consider using another algorithm.\n" +
+                                                        "How to make non-manifold geometry okay in Rhino workflow:\n" +
+                                            "1. If your input mesh is joined (i.e., one .obj file), you may want to consider using the boundaries option, which will preserve the seams of the input mesh.\n" +
+                                            "2. If your input mesh contains multiple parts (i.e., different mesh at different location, which will not be joined together), the resulting mesh will inherently be nonmanifold\n" +
+                                            "3. For quad-mesh: You want to check 'Quads' after Welding\n" +
+                                            "4. For Triangular mesh: You want to use 'Weld' after Welding\n" +
+                                            "Reference: https://wiki.mcneel.com/airscript/mesh-joinandweld , https://wiki.mcneel.com/rhino/creatingassemblies.");
+                        }
+                        if (AmebaMesh_F.MeshClass.hasBoundary(mm))
+                        {
+                            this.AddRuntimeMessage(GH_RuntimeMessageLevel.Blank, "The mesh has boundary, try adjust parameters to make a closed mesh, or " +
+                                                    "you may want to consider using Extrusion to make a solid \"Extrude Mesh\" component and use \"Solid Mesh\" component at " +
+                                                    "Ameba Mesh toolbar!");
+
+
+                        }
+
+                        //resetting the parameters and message
+                        Solve = false;
+                        this.Message = "Done";
+                        OnDisplayExpired(true);
+                        //Clear output
+                        Params.Output[0].ClearData();
+
+                        // Keeps the remeshed topology but moves each vertex to its closest point
+                        // on the welded input, so faces keep their vertex indices; for example,
+                        // vertex 5 of the result becomes the closest point to it, still at index
+                        // 5.
+                        if (pullBack)
+                        {
+                            Mesh finalMesh = new Mesh();
+                            for (int i = 0; i < mm.Vertices.Count; i++)
+                            {
+                                finalMesh.Vertices.Add(inputMesh.ClosestPoint(mm.Vertices[i]));
+                            }
+                            foreach (MeshFace face in mm.Faces)
+                            {
+                                finalMesh.Faces.AddFace(face);
+                            }
+                            DA.SetData(0, finalMesh);
+                        }
+                        else
+                        {
+                            //Output the final QuadMesh
+                            DA.SetData(0, mm);
+                        }
+
+                    }
+                    catch (Exception e)
+                    {
+                        // Any failure, including a missing output file, is reported as a warning
+                        // and leaves the output empty.
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, e.Message);
+                        return;
+                    }
+                    //Redraw
+                    List<IGH_Param> objList = Params.Output[0].Recipients.ToList();
+
+                    foreach (IGH_Param r in objList)
+                    {
+                        r.ExpireSolution(true);
+                    }
+                    Rhino.RhinoDoc.ActiveDoc.Views.Redraw();
+                }
+                // Fire and forget: SolveInstance returns at once with the Calculating message and
+                // no output yet.
+                Task.Run(f1);
+                return;
+            }
+            // Reached both when Run was not requested and when the face count is too high, so the
+            // same text appears in either case.
+            Message = "Cant compute more than 100,000 faces, abort!";
+        }
+        protected override string HelpPath_zh => "https://docs.example/quadmesh/zh";
+
+        protected override string HelpPath_en => "https://help.example/gh_components/QuadMesh.md";
+    }
+}
