@@ -9,6 +9,8 @@ namespace Ameba
     /// </summary>
     public class NondesignDomain2D : NorraDex.NondesignDomain2D
     {
+        public NondesignDomain2D() : base("NondesignDomain2D", "Ameba") { }
+
         public override Guid ComponentGuid
         {
             [MethodImpl (MethodImplOptions.NoInlining)]
@@ -21,6 +23,8 @@ namespace Ameba
     /// </summary>
     public class NondesignDomain3D : NorraDex.NondesignDomain3D
     {
+        public NondesignDomain3D() : base("NondesignDomain3D", "Ameba") { }
+
         public override Guid ComponentGuid
         {
             [MethodImpl (MethodImplOptions.NoInlining)]

@@ -16,6 +16,13 @@ namespace NorraDex
     /// </summary>
     public abstract class AmebaMaterial : Ameba_Component
     {
+        protected AmebaMaterial(string name, string category)
+            : base(name, "Material", "Outputs the chosen material's E and v", category, "00 Tool")
+        {
+            helpZH = "NorraDex.AmebaMaterial.html";
+            helpEN = "NorraDex.AmebaMaterial.html";
+        }
+
         Materials _Material;
         private readonly string helpZH;
         private readonly string helpEN;

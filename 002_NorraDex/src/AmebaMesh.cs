@@ -1,5 +1,3 @@
-using Rhino.UI;
-using NorraDex.GlobalWindow;
 using System.Windows.Forms;
 using GH_IO.Serialization;
 using System;
@@ -16,7 +14,6 @@ using Grasshopper.Kernel.Types;
 using System.IO;
 using System.Drawing;
 using System.Xml;
-using NorraDex.HttpManagement;
 using System.Diagnostics;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -30,6 +27,9 @@ namespace NorraDex
     /// </summary>
     public abstract class AmebaMesh : Attribute.Ameba_Component
     {
+        protected AmebaMesh(string name, string category)
+            : base(name, "Mesh", "Meshes the design domain with the external mesher", category, "01 Mesh") { }
+
         private string ActionMode = "";
         private bool updateFlag = false;
         /// <summary>
@@ -509,7 +509,7 @@ namespace NorraDex
         {
             // The name passes only when the concatenated matches reproduce it exactly, meaning
             // every character falls inside the pattern's class.
-            MatchCollection mc = Regex.Matches(name, @"[-w\u4e00-\u9fff]+");
+            MatchCollection mc = Regex.Matches(name, @"[-\w\u4e00-\u9fff]+");
             string resultString = null;
             foreach (var item in mc)
             {

@@ -23,6 +23,9 @@ namespace NorraDex
     /// </summary>
     public abstract class AmebaSolver : Ameba_Component
     {
+        protected AmebaSolver(string name, string category)
+            : base(name, "Solver", "Hands the model to the solver", category, "05 Solver") { }
+
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {
             pManager.AddGenericParameter("Data", "Data", "Please connect a MeshFile bag", GH_ParamAccess.item);

@@ -12,7 +12,6 @@ using Grasshopper.Kernel;
 using Grasshopper.Kernel.Special;
 
 using System.Drawing;
-using NorraDex.Components;
 using NorraDex.Attribute;
 using SolverIcons;
 namespace NorraDex
@@ -29,7 +28,7 @@ namespace NorraDex
             Slider.Minimum = 0;
             Slider.Maximum = 200;
             // Polling runs on its own thread so the one-second sleep doesn't block the canvas.
-            Thread readingThread = new Thread(Reading_from_ameba);
+            Thread readingThread = new Thread(Reading_from_ameba) { IsBackground = true };
             readingThread.Start();
         }
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)

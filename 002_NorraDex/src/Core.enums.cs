@@ -19,4 +19,10 @@ namespace NorraDex
         triangle=0,   // 三角形(2D)
         tetrahedron, // 四面体(3D)
     }
+
+    // 维度
+    internal static class Dimension
+    {
+        public const int Three = 3;
+    }
 }

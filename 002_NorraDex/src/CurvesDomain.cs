@@ -23,6 +23,13 @@ namespace NorraDex
     /// </summary>
     public abstract class CurvesDomain : Ameba_Component
     {
+        protected CurvesDomain(string name, string category)
+            : base(name, "Curves", "Curves picked in Rhino", category, "02 Domain")
+        {
+            helpPath_zh = "NorraDex.CurvesDomain.html";
+            helpPath_en = "NorraDex.CurvesDomain.html";
+        }
+
         private GH_Structure<GH_Curve> curvesData = new GH_Structure<GH_Curve>();
 
         private readonly string helpPath_zh;

@@ -19,6 +19,9 @@ namespace NorraDex
     /// </summary>
     public class DisplacementParameter : GH_PersistentParam<DisplacementType>
     {
+        public DisplacementParameter()
+            : base("Displacement", "Displacement", "Displacement objects", "Ameba", "Params") { }
+
         /// <summary>
         /// Saved definitions find this parameter by this id, so it must stay unchanged.
         /// </summary>

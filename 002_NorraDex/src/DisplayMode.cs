@@ -19,7 +19,9 @@ namespace NorraDex
 {
     public abstract class DisplayMode : Attribute.Ameba_Component
     {
-        public DisplayMode() { }
+        protected DisplayMode(string name, string category)
+            : base(name, "Display", "Shows the results on the mesh", category, "Display Option") { }
+
         /// <summary>
         /// Holds the last Result value solved. DrawViewportMeshes reads it to title the legend.
         /// </summary>

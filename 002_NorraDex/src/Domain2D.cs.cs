@@ -18,6 +18,9 @@ namespace NorraDex
 {
     public abstract class Domain2D : Ameba_Component
     {
+        protected Domain2D(string name, string category)
+            : base(name, "Domain2D", "Elements of the 2D design domain", category, "02 Domain") { }
+
         private readonly string _helpPath_zh;
         private readonly string _helpPath_en;
         private List<Brep> breps = new List<Brep>();

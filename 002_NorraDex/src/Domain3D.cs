@@ -16,6 +16,13 @@ namespace NorraDex
 {
     public abstract class Domain3D : Ameba_Component
     {
+        protected Domain3D(string name, string category)
+            : base(name, "Domain3D", "Elements of the 3D design domain", category, "02 Domain")
+        {
+            helpPathZh = "NorraDex.Domain3D.html";
+            helpPathEn = "NorraDex.Domain3D.html";
+        }
+
         #region Members
         /// <summary>
         /// Whether the found points are drawn in the viewport preview.
@@ -40,14 +47,14 @@ namespace NorraDex
         [MethodImpl(MethodImplOptions.NoInlining)]protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {
             pManager.AddBrepParameter("Model", "m", "Model to search for solid", GH_ParamAccess.list);
-            pManager.AddNumberParameter(Message.RoofFactor, Message.RoofFactor, "FactorNote", GH_ParamAccess.item);
+            pManager.AddNumberParameter(NorraDex.Message.RoofFactor, NorraDex.Message.RoofFactor, "FactorNote", GH_ParamAccess.item);
             // Optional so that the global value applies when nothing is connected.
             Params.Input[1].Optional = true;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]protected override void RegisterOutputParams(GH_Component.GH_OutputParamManager pManager)
         {
-            pManager.AddTextParameter(Message.Log, Message.Log, "LogsNote", GH_ParamAccess.item);
+            pManager.AddTextParameter(NorraDex.Message.Log, NorraDex.Message.Log, "LogsNote", GH_ParamAccess.item);
         }
 
         /// <summary>
@@ -57,7 +64,7 @@ namespace NorraDex
         [MethodImpl(MethodImplOptions.NoInlining)]public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
             Menu_AppendSeparator(menu);
-            Menu_AppendItem(menu, active ? Message.BM032 : Message.BM031, eActive, active ? IconResources.GetBitmap7584() : IconResources.GetBitmap7682());
+            Menu_AppendItem(menu, active ? NorraDex.Message.BM032 : NorraDex.Message.BM031, eActive, active ? IconResources.GetBitmap7584() : IconResources.GetBitmap7682());
             base.AppendAdditionalMenuItems(menu);
         }
 
@@ -70,7 +77,7 @@ namespace NorraDex
             active = !active;
 
             // Undo is recorded before the re-solve so the toggle can be undone.
-            RecordUndoEvent(Message.BM031);
+            RecordUndoEvent(NorraDex.Message.BM031);
             ExpireSolution(true);
         }
 
@@ -92,12 +99,12 @@ namespace NorraDex
             // value than 3 is an error.
             if (GlobalVariable.Dim == 0)
             {
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, Message.ElementCenterPtarehasnotbeencreated);
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, NorraDex.Message.ElementCenterPtarehasnotbeencreated);
                 return;
             }
             else if (GlobalVariable.Dim != 3)
             {
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, Message.ElementCenterPtArrayIsnot3D);
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, NorraDex.Message.ElementCenterPtArrayIsnot3D);
                 return;
             }
             // Keys are element centre points and values are the element numbers reported in the
@@ -140,7 +147,7 @@ namespace NorraDex
                     // found so far for the preview.
                     if (found.Length == 0)
                     {
-                        AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, Message.EUF008);
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, NorraDex.Message.EUF008);
                         return;
                     }
 
@@ -162,7 +169,7 @@ namespace NorraDex
 
                     if (found.Length == 0)
                     {
-                        AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, Message.EUF008);
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, NorraDex.Message.EUF008);
                         return;
                     }
 

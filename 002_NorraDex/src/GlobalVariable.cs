@@ -57,6 +57,11 @@ namespace NorraDex
             set { nondesignIndex = value; }
         }
 
+        /// <summary>
+        /// The sign-in server's base address, ending in "/": a setting that points at this machine.
+        /// </summary>
+        public static string baseAdddress { get; set; } = "http://localhost:5000/";
+
         public static MeshAssembly MeshAssembly
         {
             get { return meshAssembly; }

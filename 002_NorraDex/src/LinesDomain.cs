@@ -23,6 +23,13 @@ namespace NorraDex
     /// </summary>
     public abstract class LinesDomain : Ameba_Component
     {
+        protected LinesDomain(string name, string category)
+            : base(name, "Lines", "Lines picked in Rhino", category, "02 Domain")
+        {
+            helpPath_zh = "NorraDex.LinesDomain.html";
+            helpPath_en = "NorraDex.LinesDomain.html";
+        }
+
         public GH_Structure<GH_Curve> linesData = new GH_Structure<GH_Curve>();
 
         static readonly List<Line> listLine = new List<Line>();

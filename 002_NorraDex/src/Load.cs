@@ -20,6 +20,9 @@ namespace NorraDex
     /// </summary>
     public class LoadParameter : GH_PersistentParam<LoadType>
     {
+        public LoadParameter()
+            : base("Load", "Load", "Load objects", "Ameba", "Params") { }
+
         /// <summary>
         /// Saved definitions find this parameter by this id, so it must stay unchanged.
         /// </summary>
@@ -74,6 +77,8 @@ namespace NorraDex
         }
 
         public LoadType(string loadValue) : base(loadValue) { }
+
+        public LoadType(LoadType other) : base(other.Value) { }
 
         /// <summary>
         /// A null value is saved as the noData flag alone. Read uses that flag to decide whether

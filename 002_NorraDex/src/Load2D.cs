@@ -11,14 +11,15 @@ using NorraDex.Attribute ;
 using Newtonsoft.Json ;
 using System.Linq;
 using System.Text;
-using Grasshopper.Kernel.Extensions;
-using Rhino.Render.ChangeQueue;
 using System.Windows.Forms ;
 
 namespace NorraDex
 {
     public abstract class Load2D:Ameba_Component
     {
+        protected Load2D(string name, string category)
+            : base(name, "Load2D", "Loads on the nodes of a 2D mesh", category, "03 Load") { }
+
         List<LoadEntry> loadEntries = new List<LoadEntry>() ;
         List<Point3d> matchedPoints = new List<Point3d>() ;
         double epsilon ;

@@ -4,7 +4,6 @@ using Rhino;
 using Rhino.Display;
 using Rhino.Geometry;
 using Rhino.Geometry.Collections;
-using Rhino.Render.ChangeQueue;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,6 +23,13 @@ namespace NorraDex
     /// </summary>
     public abstract class Load3D : Ameba_Component
     {
+        protected Load3D(string name, string category)
+            : base(name, "Load3D", "Loads on the nodes of a 3D mesh", category, "03 Load")
+        {
+            myBitmap = "NorraDex.Load3D.html";
+            myBitmap1 = "NorraDex.Load3D.html";
+        }
+
         private bool showPoints = false;
         private List<LoadItem> showMeshes = new List<LoadItem>();
         private List<Point3d> getGuidPoints = new List<Point3d>();

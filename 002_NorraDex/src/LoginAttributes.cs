@@ -27,7 +27,7 @@ class LoginAttributes : NorraDex.Attribute.Ameba_ComponentAttributes
         if (this.Bounds.Contains(e.CanvasLocation) && e.Button == System.Windows.Forms.MouseButtons.Left)
         {
             //If the accessor is null, then we create the instance.
-            LoginForm mydlg = (this.Owner as NorraDex.Versions).OHXJXISHKd;
+            LoginForm mydlg = (this.Owner as NorraDex.Versions).LoginDialog;
             // A new form is created only when the owner holds none, and it gets the shared port
             // before it is shown.
             if (mydlg == null)

@@ -10,8 +10,14 @@ namespace NorraDex
     /// <summary>
     /// Lanrorio Component MultipleLoadCase
     /// </summary>
-    public abstract class MultipleLoadCase : Lanrorio_Component, IGH_VariableParameterComponent
+    public abstract class MultipleLoadCase : Ameba_Component, IGH_VariableParameterComponent
     {
+        protected MultipleLoadCase(string name, string category)
+            : base(name, "LoadCase", "Gathers load groups into load cases", category, "03 Load")
+        {
+            Params.ParameterChanged += Component_ParameterChanged;
+        }
+
         public override GH_Exposure Exposure => GH_Exposure.tertiary;
         private void Component_ParameterChanged(object sender, GH_ParamServerEventArgs e)
         {

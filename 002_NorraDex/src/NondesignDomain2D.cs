@@ -17,6 +17,9 @@ namespace NorraDex {
     /// 对二维非设计域进行定义. 
     /// </summary>
     public abstract class NondesignDomain2D : Attribute.Ameba_Component {
+        protected NondesignDomain2D(string name, string category)
+            : base(name, "NonDesign2D", "Non-design elements of a 2D mesh", category, "02 Domain") { }
+
         //存储参考用户手册的文件的在线链接
         private readonly string helpPathZh = k6LGVL1Uk6(265);
         /// <summary>

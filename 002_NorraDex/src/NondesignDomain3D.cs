@@ -19,6 +19,9 @@ namespace NorraDex {
     /// 通过曲面或实体生成非设计域. 
     /// </summary>
     public abstract class NondesignDomain3D : Attribute.Ameba_Component {
+        protected NondesignDomain3D(string name, string category)
+            : base(name, "NonDesign3D", "Non-design elements of a 3D mesh", category, "02 Domain") { }
+
         private bool showPoints;
         /// <summary>
         /// The chosen points are kept between solves because the viewport preview reads them.

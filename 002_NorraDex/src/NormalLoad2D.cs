@@ -14,6 +14,15 @@ namespace NorraDex
 {
     public abstract class NormalLoad2D : Ameba_Component
     {
+        protected NormalLoad2D(string name, string category)
+            : base(name, "NormalLoad2D", "Loads normal to lines and circles of a 2D mesh", category, "03 Load")
+        {
+            _draw = new List<LoadItem>();
+            _points = new List<Point3d>();
+            HelpPathZh = "NorraDex.NormalLoad2D.html";
+            HelpPathEn = "NorraDex.NormalLoad2D.html";
+        }
+
         private class LoadItem
         {
             public DisplayGeoType Display { get; set; }

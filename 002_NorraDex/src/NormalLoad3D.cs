@@ -18,6 +18,9 @@ namespace NorraDex
     /// </summary>
     public abstract class NormalLoad3D : Ameba_Component
     {
+        protected NormalLoad3D(string name, string category)
+            : base(name, "NormalLoad3D", "Loads normal to surfaces of a 3D mesh", category, "03 Load") { }
+
         private List<LoadSample> loadCases = new List<LoadSample>();
         private List<Point3d> showPoints = new List<Point3d>();
         private double radius;

@@ -11,6 +11,13 @@ namespace NorraDex
     /// </summary>
     public abstract class OptParameters : Ameba_Component
     {
+        protected OptParameters(string name, string category)
+            : base(name, "OptParameters", "Parameters of the optimisation", category, "00 Tool")
+        {
+            helpZH = "NorraDex.OptParameters.html";
+            helpEN = "NorraDex.OptParameters.html";
+        }
+
         private readonly string helpZH;
         private readonly string helpEN;
 

@@ -23,6 +23,13 @@ namespace NorraDex
     /// </summary>
     public abstract class PointsDomain : Ameba_Component
     {
+        protected PointsDomain(string name, string category)
+            : base(name, "Points", "Points picked in Rhino", category, "02 Domain")
+        {
+            helpPath_zh = "NorraDex.PointsDomain.html";
+            helpPath_en = "NorraDex.PointsDomain.html";
+        }
+
         public GH_Structure<GH_Point> pointsData = new GH_Structure<GH_Point>();
 
         static bool pointCreated = false;

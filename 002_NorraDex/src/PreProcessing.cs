@@ -15,6 +15,9 @@ namespace NorraDex
     /// </summary>
     public abstract class PreProcessing : NorraDex.Attribute.Ameba_Component
     {
+        protected PreProcessing(string name, string category)
+            : base(name, "PreProcessing", "Writes the model file for the solver", category, "05 Solver") { }
+
         /// <summary>
         /// Input order is fixed. SolveInstance reads Params.Input[2] as Loads and Params.Input[8]
         /// as Element Type by index, so inserting or moving an input here points those checks at
@@ -138,6 +141,7 @@ namespace NorraDex
 
             #region
             //向TXT文档写入边界条件信息
+            Directory.CreateDirectory(dir + "\\DATA");
             StreamWriter sw = new StreamWriter(dir + "\\DATA\\" + odb + ".ameba");
 
             sw.WriteLine("#Version: " + AmebaVer + "		Created by Ameba Plug-in for Grasshopper");//写入版本信息

@@ -1,4 +1,3 @@
-using Ameba_Lib;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Types;
@@ -13,6 +12,13 @@ namespace NorraDex
     /// </summary>
     public abstract class RenderDisplay : Attribute.Ameba_Component
     {
+        protected RenderDisplay(string name, string category)
+            : base(name, "Render", "Previews meshes and breps shaded", category, "Display Option")
+        {
+            rhmesh = new List<Rhino.Geometry.Mesh>();
+            rhbrep = new List<Rhino.Geometry.Brep>();
+        }
+
         List<Rhino.Geometry.Mesh> rhmesh;
         List<Rhino.Geometry.Brep> rhbrep;
         bool switchWire = false;

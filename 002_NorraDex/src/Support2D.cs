@@ -11,14 +11,21 @@ using Grasshopper.Kernel.Types;
 using Rhino;
 using Rhino.Display;
 using Rhino.Geometry;
-using Rhino.Runtime;
-using Rhino.UI;
 using MessageBox = System.Windows.MessageBox;
 
 namespace NorraDex
 {
     public abstract class Support2D : NorraDex.Attribute.Ameba_Component
     {
+        protected Support2D(string name, string category)
+            : base(name, "Support2D", "Supported nodes of a 2D mesh", category, "04 Support")
+        {
+            exposure = GH_Exposure.primary;
+            icon = SolverIcons.IconResources.Supports_param;
+            helpPathZh = "NorraDex.Support2D.html";
+            helpPathEn = "NorraDex.Support2D.html";
+        }
+
         //显示用：点、交线、面；
         private List<SupportGeometry> StructDisplay_lst = new List<SupportGeometry>();
         //全部Node点

@@ -11,10 +11,8 @@ using System.Windows.Forms;
 using Rhino.Display;
 using Rhino.Geometry;
 using Rhino;
-using NorraDex.CommonFunction;
-using NorraDex.Ameba.WPF;
-using NorraDex.Ameba.WPF3D;
 using NorraDex;
+using NorraDex.Properties;
 using SolverIcons;
 
 namespace NorraDex
@@ -25,6 +23,9 @@ namespace NorraDex
     /// </summary>
     public abstract class Support3D : Attribute.Ameba_Component
     {
+        protected Support3D(string name, string category)
+            : base(name, "Support3D", "Supported nodes of a 3D mesh", category, "04 Support") { }
+
         /// <summary>是否在材料域显示绘制支撑</summary>
         private bool DrawInOriginal = false;
         /// <summary>用于绘制支撑位置的点列表</summary>

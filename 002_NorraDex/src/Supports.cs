@@ -20,6 +20,9 @@ namespace NorraDex
     /// </summary>
     public class SupportsParameter : GH_PersistentParam<SupportsType>
     {
+        public SupportsParameter()
+            : base("Supports", "Supports", "Supports objects", "Ameba", "Params") { }
+
         /// <summary>
         /// Saved definitions find this parameter by this id, so it must stay unchanged.
         /// </summary>

@@ -17,6 +17,14 @@ namespace NorraDex
   /// </summary>
   public abstract class SurfacesDomain : Attribute.Ameba_Component
   {
+    protected SurfacesDomain(string name, string category)
+      : base(name, "Surfaces", "Surfaces picked in Rhino", category, "02 Domain")
+    {
+      surfaces = new GH_Structure<GH_Surface>();
+      helpPathZh = "NorraDex.SurfacesDomain.html";
+      helpPathEn = "NorraDex.SurfacesDomain.html";
+    }
+
     #region Members
     /// <summary>
     /// Gets the hierarchical data structure as list of Surfaces.

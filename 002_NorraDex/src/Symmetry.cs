@@ -12,6 +12,9 @@ namespace NorraDex
     /// </summary>
     public abstract class Symmetry : NorraDex.Attribute.Ameba_Component
     {
+        protected Symmetry(string name, string category)
+            : base(name, "Symmetry", "Symmetry of the optimisation", category, "00 Tool") { }
+
         /// <summary>
         /// Both languages point to the same help page.
         /// </summary>

@@ -1,6 +1,5 @@
 using Grasshopper.Kernel;
 using Grasshopper.GUI;
-using Grasshopper.GUI.Gradient;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,6 +18,15 @@ namespace NorraDex
     /// </summary>
     public abstract class TangentLoad2D : Ameba_Component
     {
+        protected TangentLoad2D(string name, string category)
+            : base(name, "TangentLoad2D", "Loads tangent to curves of a 2D mesh", category, "03 Load")
+        {
+            previewEntries = new List<LoadEntry>();
+            loadedPoints = new List<Point3d>();
+            m_help_zh = "NorraDex.TangentLoad2D.html";
+            m_help_en = "NorraDex.TangentLoad2D.html";
+        }
+
         private bool showPoints;
         private List<LoadEntry> previewEntries;
         private List<Point3d> loadedPoints;

@@ -17,6 +17,13 @@ namespace NorraDex
     /// </summary>
     public abstract class Versions : Attribute.Ameba_Component
     {
+        protected Versions(string name, string category)
+            : base(name, "Login", "Logs in and reports the login's time left", category, "Login")
+        {
+            helpPath_zh = "NorraDex.Versions.html";
+            helpPath_en = "NorraDex.Versions.html";
+        }
+
         /// <summary>
         /// processが呼び出されたときのフラグファイルのPATH
         /// </summary>

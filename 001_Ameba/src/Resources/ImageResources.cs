@@ -369,6 +369,8 @@ namespace Ameba
 	/// </summary>
 	public class Load2D : NorraDex.Load2D
 	{
+		public Load2D() : base("Load2D", "Ameba") { }
+
 		public override System.Guid ComponentGuid
 		{
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -379,6 +381,8 @@ namespace Ameba
 
 	public class Domain2D : NorraDex.Domain2D
 	{
+		public Domain2D() : base("Domain2D", "Ameba") { }
+
 		public override System.Guid ComponentGuid
 		{
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -389,6 +393,8 @@ namespace Ameba
 
 	public class NormalLoad2D : NorraDex.NormalLoad2D
 	{
+		public NormalLoad2D() : base("NormalLoad2D", "Ameba") { }
+
 		public override System.Guid ComponentGuid
 		{
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -399,6 +405,8 @@ namespace Ameba
 
 	public class Support2D : NorraDex.Support2D
 	{
+		public Support2D() : base("Support2D", "Ameba") { }
+
 		public override System.Guid ComponentGuid
 		{
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -409,6 +417,8 @@ namespace Ameba
 
 	public class TangentLoad2D : NorraDex.TangentLoad2D
 	{
+		public TangentLoad2D() : base("TangentLoad2D", "Ameba") { }
+
 		public override System.Guid ComponentGuid
 		{
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -419,6 +429,8 @@ namespace Ameba
 
 	public class Load3D : NorraDex.Load3D
 	{
+		public Load3D() : base("Load3D", "Ameba") { }
+
 		public override System.Guid ComponentGuid
 		{
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -429,6 +441,8 @@ namespace Ameba
 
 	public class Domain3D : NorraDex.Domain3D
 	{
+		public Domain3D() : base("Domain3D", "Ameba") { }
+
 		public override System.Guid ComponentGuid
 		{
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -439,6 +453,8 @@ namespace Ameba
 
 	public class NormalLoad3D : NorraDex.NormalLoad3D
 	{
+		public NormalLoad3D() : base("NormalLoad3D", "Ameba") { }
+
 		public override System.Guid ComponentGuid
 		{
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -449,6 +465,8 @@ namespace Ameba
 
 	public class Support3D : NorraDex.Support3D
 	{
+		public Support3D() : base("Support3D", "Ameba") { }
+
 		public override System.Guid ComponentGuid
 		{
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -459,6 +477,8 @@ namespace Ameba
 
 	public class AmebaSolver : NorraDex.AmebaSolver
 	{
+		public AmebaSolver() : base("AmebaSolver", "Ameba") { }
+
 		public override System.Guid ComponentGuid
 		{
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -473,6 +493,8 @@ namespace Ameba
 	/// </summary>
 	public class Login : NorraDex.Versions
 	{
+		public Login() : base("Login", "Ameba") { }
+
 		public override System.Guid ComponentGuid
 		{
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -483,6 +505,8 @@ namespace Ameba
 
 	public class CurvesDomain : NorraDex.CurvesDomain
 	{
+		public CurvesDomain() : base("CurvesDomain", "Ameba") { }
+
 		public override System.Guid ComponentGuid
 		{
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -493,6 +517,8 @@ namespace Ameba
 
 	public class LinesDomain : NorraDex.LinesDomain
 	{
+		public LinesDomain() : base("LinesDomain", "Ameba") { }
+
 		public override System.Guid ComponentGuid
 		{
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -503,6 +529,8 @@ namespace Ameba
 
 	public class PointsDomain : NorraDex.PointsDomain
 	{
+		public PointsDomain() : base("PointsDomain", "Ameba") { }
+
 		public override System.Guid ComponentGuid
 		{
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -513,6 +541,8 @@ namespace Ameba
 
 	public class SurfacesDomain : NorraDex.SurfacesDomain
 	{
+		public SurfacesDomain() : base("SurfacesDomain", "Ameba") { }
+
 		public override System.Guid ComponentGuid
 		{
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -523,6 +553,8 @@ namespace Ameba
 
 	public class AmebaMesh : NorraDex.AmebaMesh
 	{
+		public AmebaMesh() : base("AmebaMesh", "Ameba") { }
+
 		public override System.Guid ComponentGuid
 		{
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -533,6 +565,8 @@ namespace Ameba
 
 	public class AmebaStep : NorraDex.AmebaStep
 	{
+		public AmebaStep() : base("AmebaStep", "Ameba") { }
+
 		public override System.Guid ComponentGuid
 		{
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -543,6 +577,8 @@ namespace Ameba
 
 	public class DisplayMode : NorraDex.DisplayMode
 	{
+		public DisplayMode() : base("DisplayMode", "Ameba") { }
+
 		public override System.Guid ComponentGuid
 		{
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -553,6 +589,8 @@ namespace Ameba
 
 	public class DisplayType : NorraDex.DisplayType
 	{
+		public DisplayType() : base("DisplayType", "Ameba") { }
+
 		public override System.Guid ComponentGuid
 		{
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -563,6 +601,8 @@ namespace Ameba
 
 	public class RenderDisplay : NorraDex.RenderDisplay
 	{
+		public RenderDisplay() : base("RenderDisplay", "Ameba") { }
+
 		public override System.Guid ComponentGuid
 		{
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -573,6 +613,8 @@ namespace Ameba
 
 	public class AmebaMaterial : NorraDex.AmebaMaterial
 	{
+		public AmebaMaterial() : base("AmebaMaterial", "Ameba") { }
+
 		public override System.Guid ComponentGuid
 		{
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -583,6 +625,8 @@ namespace Ameba
 
 	public class OptParameters : NorraDex.OptParameters
 	{
+		public OptParameters() : base("OptParameters", "Ameba") { }
+
 		public override System.Guid ComponentGuid
 		{
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -593,6 +637,8 @@ namespace Ameba
 
 	public class MultipleLoadCase : NorraDex.MultipleLoadCase
 	{
+		public MultipleLoadCase() : base("MultipleLoadCase", "Ameba") { }
+
 		public override System.Guid ComponentGuid
 		{
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -603,6 +649,8 @@ namespace Ameba
 
 	public class PreProcessing : NorraDex.PreProcessing
 	{
+		public PreProcessing() : base("PreProcessing", "Ameba") { }
+
 		public override System.Guid ComponentGuid
 		{
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -613,6 +661,8 @@ namespace Ameba
 
 	public class Sensitivity : NorraDex.Sensitivity
 	{
+		public Sensitivity() : base("Sensitivity", "Ameba") { }
+
 		public override System.Guid ComponentGuid
 		{
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -623,6 +673,8 @@ namespace Ameba
 
 	public class Symmetry : NorraDex.Symmetry
 	{
+		public Symmetry() : base("Symmetry", "Ameba") { }
+
 		public override System.Guid ComponentGuid
 		{
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
