@@ -139,6 +139,9 @@ namespace Grasshopper.Kernel
         public override bool Read(GH_IReader reader)
         {
             Hidden = reader.GetBoolean("Hidden");
+            if (this is IGH_VariableParameterComponent v)
+                while (reader.FindChunk("param_input_" + Params.Input.Count) != null)
+                    Params.RegisterInputParam(v.CreateParameter(GH_ParameterSide.Input, Params.Input.Count));
             for (int i = 0; i < Params.Input.Count; i++)
             {
                 var chunk = reader.FindChunk("param_input_" + i);
@@ -208,10 +211,6 @@ namespace Grasshopper.Kernel
             public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Number(), name, nickname, description, access);
             public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Integer(), name, nickname, description, access);
             public int AddTextParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_String(), name, nickname, description, access);
-            public int AddBooleanParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Boolean(), name, nickname, description, access);
-            public int AddPointParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Point(), name, nickname, description, access);
-            public int AddVectorParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Vector(), name, nickname, description, access);
-            public int AddPlaneParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Plane(), name, nickname, description, access);
             public int AddCurveParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Curve(), name, nickname, description, access);
             public int AddSurfaceParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Surface(), name, nickname, description, access);
             public int AddBrepParameter(string name, string nickname, string description, GH_ParamAccess access) => AddParameter(new Param_Brep(), name, nickname, description, access);

@@ -1,4 +1,6 @@
 // Stand-in for Grasshopper's geometric goo: points, vectors, planes, lines, curves, surfaces, breps and meshes.
+using System;
+using Rhino.DocObjects;
 using Rhino.Geometry;
 
 namespace Grasshopper.Kernel.Types
@@ -63,6 +65,9 @@ namespace Grasshopper.Kernel.Types
     {
         public GH_Curve() { }
         public GH_Curve(Curve value) : base(value) { }
+
+        // A curve referenced from the Rhino document by its object id.
+        public GH_Curve(Guid id) : base(new ObjRef(id).Object()?.Geometry as Curve) { }
 
         public override bool IsValid => m_value != null;
         public override string TypeName => "Curve";
