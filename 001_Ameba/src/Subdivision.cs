@@ -9,6 +9,7 @@ using Plankton;
 using PlanktonGh;
 using Rhino.Geometry;
 using Rhino.Collections;
+using AmebaMesh_F;
 
 namespace Ameba
 {
@@ -473,25 +474,6 @@ namespace Ameba
             {
                 return "Curve&Surface/Subdivision.md";
             }
-        }
-    }
-
-    public class VertexData
-    {
-        // Fields
-        public bool IsAnchor;
-        public bool IsBoundary;
-        public List<int> CreaseIndices;
-        public List<int> NeighbourIndices;
-
-        // Methods
-        [MethodImpl (MethodImplOptions.NoInlining)]
-        public VertexData (bool SetAnchor, bool SetBoundary)
-        {
-            CreaseIndices = new List<int> ();
-            NeighbourIndices = new List<int> ();
-            IsAnchor = SetAnchor;
-            IsBoundary = SetBoundary;
         }
     }
 }

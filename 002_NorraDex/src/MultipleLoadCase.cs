@@ -49,9 +49,9 @@ namespace NorraDex
 
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {
-            LoadParameter loadParameter = new LoadParameter { DataMapping = GH_DataMapping.Flatten };
+            LoadParameter loadParameter = new LoadParameter { DataMapping = GH_DataMapping.Flatten, Optional = true };
             pManager.AddParameter(loadParameter, "LoadGroup 1", "LoadGroup 1", "(Optional) Load group parameter 1", GH_ParamAccess.list);
-            LoadParameter loadParameter1 = new LoadParameter { DataMapping = GH_DataMapping.Flatten };
+            LoadParameter loadParameter1 = new LoadParameter { DataMapping = GH_DataMapping.Flatten, Optional = true };
             pManager.AddParameter(loadParameter1, "LoadGroup 2", "LoadGroup 2", "(Optional) Load group parameter 1", GH_ParamAccess.list);
         }
 

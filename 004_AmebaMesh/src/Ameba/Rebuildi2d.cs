@@ -10,6 +10,8 @@ namespace Ameba
 {
     public class Rebuildi2d : NorraDex.Attribute.Ameba_Component
     {
+        public Rebuildi2d() : base("Rebuildi2d", "R2d", "Planar surfaces from the smoothed closed borders of a mesh", "Ameba", "Mesh") { }
+
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {
             pManager.AddMeshParameter("Mesh", "Mesh", "", GH_ParamAccess.item);

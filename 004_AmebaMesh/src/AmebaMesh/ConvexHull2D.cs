@@ -14,6 +14,8 @@ namespace AmebaMesh
     /// </summary>
     public class ConvexHull2D : Ameba_Component
     {
+        public ConvexHull2D() : base("ConvexHull2D", "Hull2D", "Closed polyline around points seen from above", "Ameba", "Mesh") { }
+
         //参数注册
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {

@@ -11,6 +11,8 @@ namespace AmebaMesh
     /// </summary>
     public class ConvexHull3D : NorraDex.Attribute.Ameba_Component
     {
+        public ConvexHull3D() : base("ConvexHull3D", "Hull3D", "Convex hull mesh of points", "Ameba", "Mesh") { }
+
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {
             pManager.AddPointParameter("Points", "Points", "Points", GH_ParamAccess.list);

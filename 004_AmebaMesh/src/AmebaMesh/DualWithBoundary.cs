@@ -12,6 +12,8 @@ namespace AmebaMesh
 {
     public class DualWithBoundary : Ameba_Component
     {
+        public DualWithBoundary() : base("DualWithBoundary", "Dual", "Dual of a mesh, with its boundary", "Ameba", "Mesh") { }
+
         //参数注册
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {

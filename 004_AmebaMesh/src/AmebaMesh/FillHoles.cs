@@ -17,6 +17,8 @@ namespace AmebaMesh
     /// </summary>
     public class FillHoles : Ameba_Component
     {
+        public FillHoles() : base("FillHoles", "Fill", "Caps the holes of a mesh", "Ameba", "Mesh") { }
+
         /// <summary>
         /// Registers all the input parameters for this component.
         /// </summary>

@@ -14,6 +14,8 @@ namespace AmebaMesh
     /// </summary>
     public class MeshChecker : Ameba_Component
     {
+        public MeshChecker() : base("MeshChecker", "Check", "Welds a mesh and reports non-manifold edges and whether it is closed", "Ameba", "Mesh") { }
+
         //参数注册
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {

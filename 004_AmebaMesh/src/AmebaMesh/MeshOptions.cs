@@ -19,6 +19,8 @@ namespace AmebaMesh
     /// </summary>
     public class MeshOptions : Ameba_Component
     {
+        public MeshOptions() : base("MeshOptions", "MeshOpt", "Anchors and creases for the subdivision tools", "Ameba", "Mesh") { }
+
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
             pManager.AddPointParameter("AnchorPoints_", "Pt_", "锚定点", GH_ParamAccess.list);

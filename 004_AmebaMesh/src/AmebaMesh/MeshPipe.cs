@@ -16,6 +16,8 @@ namespace AmebaMesh
     /// </summary>
     public class MeshPipe : Ameba_Component
     {
+        public MeshPipe() : base("MeshPipe", "Pipe", "Pipe meshes around polylines", "Ameba", "Mesh") { }
+
         //参数注册
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {

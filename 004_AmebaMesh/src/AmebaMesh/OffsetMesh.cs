@@ -21,6 +21,8 @@ namespace AmebaMesh
     /// </summary>
     public class OffsetMesh: Ameba_Component
     {
+        public OffsetMesh() : base("OffsetMesh", "Offset", "Offsets a manifold mesh", "Ameba", "Mesh") { }
+
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
             pManager.AddMeshParameter("Mesh", "_mesh", "目标网格", GH_ParamAccess.item);

@@ -8,20 +8,20 @@ using System.Diagnostics;
 using System.IO;
 
 using Grasshopper.Kernel;
-using Grasshopper.Kernel.Geometry;
 using Rhino.Geometry;
 using Rhino.Geometry.Collections;
 
 using AmebaMesh;
 using NorraDex;
 using NorraDex.Attribute;
-using Grasshopper.Kernel.Grouping;
 using System.Security.Cryptography.X509Certificates;
 
 namespace AmebaMesh
 {
     public class QuadMesh : Ameba_Component
     {
+        public QuadMesh() : base("QuadMesh", "Quad", "Remeshes into quads", "Ameba", "Mesh") { }
+
         /// <summary>
         /// Set by the Run menu item and cleared only after a successful result, so an ordinary
         /// upstream change does not start the remesher again.

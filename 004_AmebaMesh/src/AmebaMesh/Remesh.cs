@@ -13,6 +13,8 @@ namespace AmebaMesh
     /// </summary>
     public class Remesh : NorraDex.Attribute.Ameba_Component
     {
+        public Remesh() : base("Remesh", "Remesh", "Remeshes geometry", "Ameba", "Mesh") { }
+
         protected override void RegisterInputParams(GH_Component.GH_InputParamManager pManager)
         {
             pManager.AddGeometryParameter("Geometry", "Geometry", "", GH_ParamAccess.list);

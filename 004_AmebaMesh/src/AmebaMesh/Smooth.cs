@@ -4,7 +4,6 @@ using Rhino.Geometry;
 using NorraDex;
 using NorraDex.Attribute;
 using PlanktonGh;
-using NorraDex.Ameba_Message;
 using System.Reflection;
 using Grasshopper;
 
@@ -16,6 +15,8 @@ namespace AmebaMesh
     /// </summary>
     public class Smooth : Ameba_Component
     {
+        public Smooth() : base("Smooth", "Smooth", "Smooths a mesh", "Ameba", "Mesh") { }
+
 
         readonly Guid componentGuid = new Guid("{0c0ab70c-4018-44ba-a653-4b9baba81dd4}");
 

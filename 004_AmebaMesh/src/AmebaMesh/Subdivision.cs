@@ -24,6 +24,8 @@ namespace AmebaMesh
     /// </summary>
     public class Subdivision : Ameba_Component
     {
+        public Subdivision() : base("Subdivision", "SubD", "Subdivides a mesh", "Ameba", "Mesh") { }
+
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
             pManager.AddMeshParameter("Mesh", "_mesh", "Mesh", GH_ParamAccess.item);

@@ -7,7 +7,7 @@ using Grasshopper.Kernel;
 using Rhino.Geometry;
 using Grasshopper.Kernel.Parameters;
 using AmebaMesh_F;
-using AmebaMesh_F.FreeFunction;
+using static AmebaMesh_F.FreeFunction;
 using NorraDex;
 using NorraDex.Attribute;
 using System.IO;
@@ -23,6 +23,8 @@ namespace AmebaMesh
     /// </summary>
     public class TriMesh : Ameba_Component
     {
+        public TriMesh() : base("TriMesh", "Tri", "Remeshes into triangles", "Ameba", "Mesh") { }
+
         public override Bitmap Icon_64x64 => Properties.Resources.TriMesh_02;
 
         protected override Bitmap Icon => Properties.Resources.TriMesh;

@@ -15,6 +15,8 @@ namespace AmebaMesh
     /// </summary>
     public class weldclass : Ameba_Component
     {
+        public weldclass() : base("weldclass", "Weld", "Welds mesh vertices within a tolerance", "Ameba", "Mesh") { }
+
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
             pManager.AddMeshParameter("Mesh", "_mesh", "Mesh", GH_ParamAccess.item);

@@ -5,11 +5,10 @@ using Grasshopper.GUI.Canvas;
 
 namespace Grasshopper.Kernel
 {
-    public enum GH_IconDisplayMode { application, name, icon }
+    public enum GH_IconDisplayMode { application, icon }
 
     public interface IGH_Attributes
     {
-        IGH_Attributes Parent { get; set; }
         RectangleF Bounds { get; set; }
         PointF Pivot { get; set; }
         bool Selected { get; set; }

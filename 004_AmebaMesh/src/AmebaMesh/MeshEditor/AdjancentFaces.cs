@@ -13,6 +13,8 @@ namespace AmebaMesh.MeshEditor
     /// </summary>
     public class AdjancentFaces : Ameba_Component
     {
+        public AdjancentFaces() : base("AdjancentFaces", "Adj", "Faces next to a face", "Ameba", "Mesh") { }
+
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
             pManager.AddMeshParameter("Mesh", "M", "让我加进您的Mesh", GH_ParamAccess.item);

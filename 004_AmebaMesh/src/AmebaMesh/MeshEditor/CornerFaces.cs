@@ -16,6 +16,8 @@ namespace AmebaMesh.MeshEditor
     /// </summary>
     public class CornerFaces : Ameba_Component
     {
+        public CornerFaces() : base("CornerFaces", "Corner", "Faces around the corners of a mesh", "Ameba", "Mesh") { }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
