@@ -23,7 +23,7 @@ namespace AmebaHost
         static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
 
         /// <summary>The plug-in assemblies the host loads.</summary>
-        public static readonly Assembly[] Plugins = { typeof(Ameba.AmebaInfo).Assembly };
+        public static readonly Assembly[] Plugins = { typeof(Ameba.AmebaInfo).Assembly, typeof(AmebaMesh_F.MeshClass).Assembly };
 
         public static GH_Document Document => Instances.ActiveCanvas.Document;
 
@@ -107,7 +107,7 @@ namespace AmebaHost
             {
                 var kind = text.Substring(0, open);
                 var args = text.Substring(open + 1, text.Length - open - 2).Split(';');
-                var pts = args.Select(Numbers).ToArray();
+                var pts = kind == "mesh" ? null : args.Select(Numbers).ToArray();
                 Point3d P(int i) => new Point3d(pts[i][0], pts[i][1], pts[i].Length > 2 ? pts[i][2] : 0);
                 switch (kind)
                 {

@@ -18,6 +18,8 @@ namespace Ameba
 {
     public class FillHoles : Ameba_Component
     {
+        public FillHoles() : base("FillHoles", "Fill", "Caps the holes of a manifold mesh", "Ameba", "Mesh") { }
+
         /// <summary>
         /// 此函数用于创建该电池在理电器上输入口的数量，类型和访问方式
         /// </summary>
@@ -42,9 +44,9 @@ namespace Ameba
             DA.GetData(0, ref mesh);
 
             //非流形或者有问题边直接输出
-            if (MeshChecker.checkManifold(mesh) != 0)
+            if (MeshChecker.checkManifold(mesh) > 1)
             {
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, Text: "This mesh has non-Manifold edges.");
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, text: "This mesh has non-Manifold edges.");
                 return;
             }
             DA.SetData(0, FillMeshHoles(mesh));
@@ -174,8 +176,6 @@ namespace Ameba
                         newFinalMesh.Append(tempMesh);
                     }
                 }
-                //re add the original mesh;
-                newFinalMesh.Append(m);
             }
 
             m.Append(newMesh);
@@ -202,6 +202,8 @@ namespace Ameba
 
     public partial class MeshChecker : Ameba_Component
     {
+        public MeshChecker() : base("MeshChecker", "Check", "Welds a mesh and reports its naked and non-manifold edges and flipped normals", "Ameba", "Mesh") { }
+
         /// <summary>
         /// 此函数用于创建该电池在理电器上输入口的数量，类型和访问方式
         /// </summary>
@@ -357,6 +359,8 @@ namespace Ameba
 
     public class DualWithBoundary : Ameba_Component
     {
+        public DualWithBoundary() : base("DualWithBoundary", "Dual", "Dual polylines of a mesh, optionally around its boundary", "Ameba", "Mesh") { }
+
         public override GH_Exposure Exposure => GH_Exposure.tertiary;
 
         /// <summary>
@@ -518,9 +522,9 @@ namespace Ameba
 
             // The dual needs a manifold input, as in FillHoles. Otherwise an error is reported and
             // nothing is output.
-            if (MeshChecker.checkManifold(mesh) != 0)
+            if (MeshChecker.checkManifold(mesh) > 1)
             {
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, Text: "This mesh has non-Manifold edges.");
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, text: "This mesh has non-Manifold edges.");
                 return;
             }
             DA.GetData(1, ref withBoundaryPts);

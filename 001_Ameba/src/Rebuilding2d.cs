@@ -12,6 +12,8 @@ namespace Ameba
 {
     public class Rebuilding2d : Ameba_Component
     {
+        public Rebuilding2d() : base("Rebuilding2d", "R2d", "Planar breps from the smoothed naked-edge loops of a mesh", "Ameba", "Mesh") { }
+
         [MethodImpl(MethodImplOptions.NoInlining)] 
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {

@@ -15,6 +15,8 @@ namespace Ameba
 {
     public class Remeshing3d : Ameba_Component
     {
+        public Remeshing3d() : base("Remeshing3d", "R3d", "Voxel shell of a mesh on a grid", "Ameba", "Mesh") { }
+
         bool _start = false;
         bool _auto = false;
         Box boxReal;
@@ -257,7 +259,7 @@ namespace Ameba
                                                        new Interval(unit * z, (z + 1) * unit), 
                                                        new Interval(unit * y, (y + 1) * unit)),
                                                  1, 1, 1);
-            Mesh[] inter_MeshMeshIntersectMesh = Intersection.MeshMeshFast(_m, inter_Mesh);
+            Line[] inter_MeshMeshIntersectMesh = Intersection.MeshMeshFast(_m, inter_Mesh);
             if (inter_MeshMeshIntersectMesh.Length != 0)
                 return inter_Mesh;
             else

@@ -11,6 +11,8 @@ namespace Ameba
 {
     public class Smooth_Free : Ameba_Component
     {
+        public Smooth_Free() : base("Smooth_Free", "Smooth", "Laplacian smoothing of a mesh", "Ameba", "Mesh") { }
+
         // Methods
         [MethodImpl (MethodImplOptions.NoInlining)]
         protected override void RegisterInputParams (GH_InputParamManager pManager)

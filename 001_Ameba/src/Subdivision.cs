@@ -15,6 +15,8 @@ namespace Ameba
 {
     public class Subdivision_Free : Ameba_Component
     {
+        public Subdivision_Free() : base("Subdivision_Free", "SubD", "Subdivides a mesh", "Ameba", "Mesh") { }
+
         // Methods
         [MethodImpl (MethodImplOptions.NoInlining)]
         protected override void RegisterInputParams (GH_InputParamManager pManager)

@@ -4,7 +4,8 @@ namespace NorraDex
     {
         Error = 0,  // 错误状态
         Repeat=101, // 重复状态
-        Succeed=200 // 成功状态
+        Succeed=200, // 成功状态
+        Unapplicable
     }
 
     // 显示几何类型枚举

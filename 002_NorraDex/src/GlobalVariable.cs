@@ -62,6 +62,8 @@ namespace NorraDex
         /// </summary>
         public static string baseAdddress { get; set; } = "http://localhost:5000/";
 
+        public static string AmebaVersion { get; set; }
+
         public static MeshAssembly MeshAssembly
         {
             get { return meshAssembly; }

@@ -19,5 +19,6 @@ namespace NorraDex
         }
         public byte[] Assembly { get; set; }
         public MeshState State { get; set; }
+        public string InnerClassName { get; set; }
     }
 }

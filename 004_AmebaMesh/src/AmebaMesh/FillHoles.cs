@@ -143,9 +143,6 @@ namespace AmebaMesh
                         inputOpenM.Append(m2);
                     }
                 }
-                // The input is also appended here and again below, so with open holes the original
-                // faces occur twice in the result.
-                inputOpenM.Append(input);
             }
 
             input.Append(inputCapM);

@@ -89,7 +89,7 @@ namespace AmebaMesh
 
             DA.SetData(0, MeshOpt);
         }
-        protected override System.Drawing.Bitmap Icon => Properties.Resources.MeshOptions_24x24();
+        protected override System.Drawing.Bitmap Icon => Properties.Resources.MeshOptions_24x24;
         public override Guid ComponentGuid => new Guid("9DC2A216-564F-42F3-8E5F-A7F88D99D6AA");
         protected override string HelpPath_zh => @"Subdivision_MeshOptions/MeshOptions_zh.xaml";
         protected override string HelpPath_en => @"Subdivision_MeshOptions/MeshOptions_en.xaml";

@@ -102,7 +102,7 @@ namespace AmebaMesh
             DA.SetData(0, _meshO);
         }
 
-        public override System.Drawing.Bitmap Icon_64x64 => Properties.Resources.OffsetMesh_64x64();
+        public override System.Drawing.Bitmap Icon_64x64 => Properties.Resources.OffsetMesh_64x64;
         protected override System.Drawing.Bitmap Icon => Properties.Resources.OffsetMesh;
 
         public override Guid ComponentGuid => new Guid("{24116b01-f453-4fcb-9bab-3c9fa1ee2488}");

@@ -97,7 +97,7 @@ namespace AmebaMesh
             // Nothing is computed or output unless verification passes.
             if (!Grasshopper.Kernel.AmebaAssembly.Verify(this)) return;
 
-            string location = NorraDex.GlobalVariable.MeshAssembly.Assembly;
+            byte[] location = NorraDex.GlobalVariable.MeshAssembly.Assembly;
             Mesh inputMesh = new Mesh();
             int faceCount = 0;
             double creaseAngle = 0;

@@ -285,7 +285,7 @@ namespace AmebaMesh
 
 
 
-        public override Bitmap Icon_64x64 => Properties.Resources.Subdivision_64x64();
+        public override Bitmap Icon_64x64 => Properties.Resources.Subdivision_64x64;
         protected override System.Drawing.Bitmap Icon => Properties.Resources.Subdivision;
         public override Guid ComponentGuid => new Guid("{766ABA09-3C70-4D9D-A2AE-C885BFDB588D}");
 

@@ -59,7 +59,7 @@ namespace Grasshopper.Kernel
             foreach (var p in inputs)
                 if (!p.Optional && p.VolatileDataCount == 0)
                 {
-                    AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Input parameter " + p.NickName + " failed to collect data");
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Input parameter " + p.NickName + " has no data");
                     return;
                 }
             BeforeSolveInstance();
@@ -73,7 +73,7 @@ namespace Grasshopper.Kernel
                 for (int k = 0; k < items; k++)
                 {
                     try { SolveInstance(new GH_DataAccess(this, branches, k, path, items > 1 ? path.AppendElement(k) : path)); }
-                    catch (Exception e) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Solution exception:" + e.Message); }
+                    catch (Exception e) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Solve failed: " + e.Message); }
                 }
             }
         }

@@ -256,5 +256,27 @@ namespace AmebaMesh.Properties {
                 return ((global::System.Drawing.Bitmap)(obj));
             }
         }
+        internal static global::System.Drawing.Bitmap Rebuildi2d => (global::System.Drawing.Bitmap)ResourceManager.GetObject("Rebuildi2d", resourceCulture);
+        internal static global::System.Drawing.Bitmap ConvexHull2D_24 => (global::System.Drawing.Bitmap)ResourceManager.GetObject("ConvexHull2D_24", resourceCulture);
+        internal static global::System.Drawing.Bitmap ConvexHull3D => (global::System.Drawing.Bitmap)ResourceManager.GetObject("ConvexHull3D", resourceCulture);
+        internal static global::System.Drawing.Bitmap DualWithBoundary_64 => (global::System.Drawing.Bitmap)ResourceManager.GetObject("DualWithBoundary_64", resourceCulture);
+        internal static global::System.Drawing.Bitmap DualWithBoundary => (global::System.Drawing.Bitmap)ResourceManager.GetObject("DualWithBoundary", resourceCulture);
+        internal static global::System.Drawing.Bitmap Mesh_Check_64 => (global::System.Drawing.Bitmap)ResourceManager.GetObject("Mesh_Check_64", resourceCulture);
+        internal static global::System.Drawing.Bitmap Mesh_Check => (global::System.Drawing.Bitmap)ResourceManager.GetObject("Mesh_Check", resourceCulture);
+        internal static global::System.Drawing.Bitmap CornerFaces => (global::System.Drawing.Bitmap)ResourceManager.GetObject("CornerFaces", resourceCulture);
+        internal static global::System.Drawing.Bitmap CornerFaces_64x64 => (global::System.Drawing.Bitmap)ResourceManager.GetObject("CornerFaces_64x64", resourceCulture);
+        internal static global::System.Drawing.Bitmap MeshOptions_24x24 => (global::System.Drawing.Bitmap)ResourceManager.GetObject("MeshOptions_24x24", resourceCulture);
+        internal static global::System.Drawing.Bitmap MeshPipe_64 => (global::System.Drawing.Bitmap)ResourceManager.GetObject("MeshPipe_64", resourceCulture);
+        internal static global::System.Drawing.Bitmap MeshPipe_24 => (global::System.Drawing.Bitmap)ResourceManager.GetObject("MeshPipe_24", resourceCulture);
+        internal static global::System.Drawing.Bitmap QuadMesh_64 => (global::System.Drawing.Bitmap)ResourceManager.GetObject("QuadMesh_64", resourceCulture);
+        internal static global::System.Drawing.Bitmap QuadMesh_24 => (global::System.Drawing.Bitmap)ResourceManager.GetObject("QuadMesh_24", resourceCulture);
+        internal static global::System.Drawing.Bitmap Remesh => (global::System.Drawing.Bitmap)ResourceManager.GetObject("Remesh", resourceCulture);
+        internal static global::System.Drawing.Bitmap Remesh_64x64 => (global::System.Drawing.Bitmap)ResourceManager.GetObject("Remesh_64x64", resourceCulture);
+        internal static global::System.Drawing.Bitmap TriMesh_02 => (global::System.Drawing.Bitmap)ResourceManager.GetObject("TriMesh_02", resourceCulture);
+        internal static global::System.Drawing.Bitmap TriMesh => (global::System.Drawing.Bitmap)ResourceManager.GetObject("TriMesh", resourceCulture);
+        internal static global::System.Drawing.Bitmap FillHoles => (global::System.Drawing.Bitmap)ResourceManager.GetObject("FillHoles", resourceCulture);
+        internal static global::System.Drawing.Bitmap FillHoles_24x24 => (global::System.Drawing.Bitmap)ResourceManager.GetObject("FillHoles_24x24", resourceCulture);
+        internal static global::System.Drawing.Bitmap OffsetMesh_64x64 => (global::System.Drawing.Bitmap)ResourceManager.GetObject("OffsetMesh_64x64", resourceCulture);
+        internal static global::System.Drawing.Bitmap Subdivision_64x64 => (global::System.Drawing.Bitmap)ResourceManager.GetObject("Subdivision_64x64", resourceCulture);
     }
 }

@@ -9,7 +9,7 @@ namespace Grasshopper.Kernel.Special
 {
     public class GH_NumberSlider : GH_Param<GH_Number>
     {
-        public GH_NumberSlider() : base("Number Slider", "Slider", "Numeric slider for single values", "Params", "Input", GH_ParamAccess.item) { }
+        public GH_NumberSlider() : base("Number Slider", "Slider", "A number slider", "Params", "Input", GH_ParamAccess.item) { }
 
         public override Guid ComponentGuid => new Guid("a5d3b2e1-7c4f-4b8e-9f10-3e6c2d1b8a47");
 

@@ -39,7 +39,7 @@ namespace Grasshopper.Kernel.Special
 
     public class GH_ValueList : GH_Param<IGH_Goo>
     {
-        public GH_ValueList() : base("Value List", "List", "Provides a list of preset values to choose from", "Params", "Input", GH_ParamAccess.item) { }
+        public GH_ValueList() : base("Value List", "List", "A list of values to pick from", "Params", "Input", GH_ParamAccess.item) { }
 
         public override Guid ComponentGuid => new Guid("6b1f0c4e-53c4-4d1e-9a41-2f7f3a9d5c10");
 
