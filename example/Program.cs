@@ -86,6 +86,7 @@ namespace AmebaHost
         /// <summary>Adds geometry to the Rhino document and queues it as the user's next pick.</summary>
         public static void Pick(object value)
         {
+            if (value is Line l) value = l.ToNurbsCurve();
             if (value is GeometryBase g) value = new ObjRef(RhinoDoc.ActiveDoc.Objects.Add(g));
             PickQueue.Items.Enqueue(value);
         }
@@ -148,6 +149,18 @@ namespace AmebaHost
             return mesh;
         }
 
+        /// <summary>Waits for work that components run on the thread pool (a mesher run) to end.</summary>
+        public static bool Settle()
+        {
+            System.Threading.ThreadPool.GetMaxThreads(out int max, out _);
+            for (bool waited = false; ; waited = true)
+            {
+                System.Threading.Thread.Sleep(100);
+                System.Threading.ThreadPool.GetAvailableThreads(out int free, out _);
+                if (free >= max) return waited;
+            }
+        }
+
         public static void Print(IGH_DocumentObject obj, TextWriter w)
         {
             w.WriteLine("== " + obj.GetType().Name + " (" + obj.NickName + ")");
@@ -198,6 +211,7 @@ namespace AmebaHost
             string png = null;
             var named = new List<IGH_DocumentObject>();
             var menus = new List<(IGH_DocumentObject, string)>();
+            var picks = new List<(IGH_DocumentObject, object)>();
             var later = new List<(IGH_DocumentObject, string, object[])>();
             IGH_DocumentObject current = null;
             for (int i = 0; i < args.Length; i++)
@@ -210,7 +224,7 @@ namespace AmebaHost
                 var key = arg.Substring(0, eq);
                 var value = arg.Substring(eq + 1);
                 if (key == "menu") menus.Add((current, value));
-                else if (key == "pick") Pick(Parse(value, named));
+                else if (key == "pick") picks.Add((current, Parse(value, named)));
                 else
                 {
                     var values = value.Split('|').Select(v => Parse(v, named)).ToArray();
@@ -223,15 +237,28 @@ namespace AmebaHost
             Document.NewSolution(false);
             foreach (var (obj, text) in menus)
             {
+                // Each component's picks answer its own menu item.
+                foreach (var (_, value) in picks.Where(p => p.Item1 == obj)) Pick(value);
+                picks.RemoveAll(p => p.Item1 == obj);
                 Click(obj, text);
                 Document.NewSolution(false);
+                // Once background work ends, recompute, as the user does when the mesher is done.
+                if (Settle()) Document.NewSolution(true);
             }
             foreach (var (obj, key, values) in later) Set(obj, key, values);
             if (later.Count > 0) Document.NewSolution(true);
             foreach (var obj in named) Print(obj, w);
             if (png != null)
             {
-                for (int i = 0; i < named.Count; i++) named[i].Attributes.Pivot = new System.Drawing.PointF(40 + 260 * i, 40);
+                float x = 0;
+                foreach (var a in named.Select(o => o.Attributes))
+                {
+                    a.PerformLayout();
+                    a.Pivot = new System.Drawing.PointF(x + a.Pivot.X - a.Bounds.Left, 40);
+                    a.ExpireLayout();
+                    a.PerformLayout();
+                    x = a.Bounds.Right + 40;
+                }
                 Instances.ActiveCanvas.Render().Save(png, ImageFormat.Png);
             }
             return 0;

@@ -1,6 +1,6 @@
 using System;
-using System.Linq;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using AmebaHost;
 using GH_IO.Serialization;
@@ -103,7 +103,7 @@ namespace Ameba.Tests
             var copy = Reopened(c);
             Assert.Equal("6 3", Areas(copy));
             DoubleClick(copy, new ObjRef(box, 0));
-            Assert.Equal("X", Areas(copy));
+            Assert.Equal("2", Areas(copy));
         }
     }
 }

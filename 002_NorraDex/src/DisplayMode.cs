@@ -314,9 +314,9 @@ namespace NorraDex
             {
                 while (xmlReader.Read())
                 {
-                    if (xmlReader.NodeType == XmlNodeType.Element && xmlReader.Name == "anbaqus")
+                    if (xmlReader.NodeType == XmlNodeType.Element && (xmlReader.Name == "anbaqus" || xmlReader.Name == "mesh"))
                     {
-                        Number = int.Parse(xmlReader.GetAttribute("NodeNumber"));
+                        Number = int.Parse(Attr(xmlReader, "NodeNumber", "Entity"));
                         break;
                     }
                 }
@@ -327,14 +327,14 @@ namespace NorraDex
                     while (xmlReader.Read())
                     {
                         //Vertices
-                        if (xmlReader.Name == "node")
+                        if (xmlReader.Name == "node" || xmlReader.Name == "Child")
                         {
                             // Name is tested without checking NodeType, so node and element
                             // entries must be empty elements. A closing tag with the same name
                             // would reach this point with no attributes. double.Parse uses the
                             // current culture, so coordinates must use its decimal separator.
-                            double x = double.Parse(xmlReader.GetAttribute("x"));
-                            double y = double.Parse(xmlReader.GetAttribute("y"));
+                            double x = double.Parse(Attr(xmlReader, "x", "X"));
+                            double y = double.Parse(Attr(xmlReader, "y", "Y"));
                             Point3d p = new Point3d(x, y, 0);
                             // Point3d keys compare exactly, so nodes that differ only in the last
                             // digit count as distinct.
@@ -346,11 +346,11 @@ namespace NorraDex
                             num2++;
                         }
                         //Faces
-                        else if (xmlReader.Name == "element")
+                        else if (xmlReader.Name == "element" || xmlReader.Name == "triangle")
                         {
-                            int A = int.Parse(xmlReader.GetAttribute("n1"));
-                            int B = int.Parse(xmlReader.GetAttribute("n2"));
-                            int C = int.Parse(xmlReader.GetAttribute("n3"));
+                            int A = int.Parse(Attr(xmlReader, "n1", "V0"));
+                            int B = int.Parse(Attr(xmlReader, "n2", "V1"));
+                            int C = int.Parse(Attr(xmlReader, "n3", "V2"));
 
                             // In 2D every element becomes a face, with no surface filtering.
                             Mesh.Faces.AddFace(A, B, C);
@@ -373,11 +373,11 @@ namespace NorraDex
                     while (xmlReader.Read())
                     {
                         //Vertices
-                        if (xmlReader.Name == "node")
+                        if (xmlReader.Name == "node" || xmlReader.Name == "Child")
                         {
-                            double x = double.Parse(xmlReader.GetAttribute("x"));
-                            double y = double.Parse(xmlReader.GetAttribute("y"));
-                            double z = double.Parse(xmlReader.GetAttribute("z"));
+                            double x = double.Parse(Attr(xmlReader, "x", "X"));
+                            double y = double.Parse(Attr(xmlReader, "y", "Y"));
+                            double z = double.Parse(Attr(xmlReader, "z", "Z"));
                             Point3d p = new Point3d(x, y, z);
                             if (Dict1.Keys.Contains(p) == false)
                             {
@@ -387,12 +387,12 @@ namespace NorraDex
                             num2++;
                         }
                         //Faces
-                        else if (xmlReader.Name == "element")
+                        else if (xmlReader.Name == "element" || xmlReader.Name == "tetrahedron")
                         {
-                            int A = int.Parse(xmlReader.GetAttribute("n1"));
-                            int B = int.Parse(xmlReader.GetAttribute("n2"));
-                            int C = int.Parse(xmlReader.GetAttribute("n3"));
-                            int D = int.Parse(xmlReader.GetAttribute("n4"));
+                            int A = int.Parse(Attr(xmlReader, "n1", "V0"));
+                            int B = int.Parse(Attr(xmlReader, "n2", "V1"));
+                            int C = int.Parse(Attr(xmlReader, "n3", "V2"));
+                            int D = int.Parse(Attr(xmlReader, "n4", "V3"));
 
                             Rhino.Geometry.Point3d pa = (Point3d)Mesh.Vertices[A];
                             Rhino.Geometry.Point3d pb = (Point3d)Mesh.Vertices[B];
@@ -441,6 +441,9 @@ namespace NorraDex
             }
             return Mesh;
         }
+
+        // mesh.xml, as Createxml writes it, names the same data mesh[Entity], Child[X,Y,Z] and triangle|tetrahedron[V0..V3].
+        static string Attr(XmlReader r, string name, string other) => r.GetAttribute(name) ?? r.GetAttribute(other);
 
         /// <summary>
         /// Maps val onto a four-band ramp between min and max: blue, cyan, green, yellow and red at
@@ -747,9 +750,9 @@ namespace NorraDex
                     //文字部分
                     int value_number = colorSwatches.Count + 1;
                     // value_number is one more than the swatch count, giving 22 labels on a 15 px
-                    // pitch from y = 77, with max first and min last. Example: max 10 and min 0
-                    // give a step of 10/22, so the second label reads 9.545.
-                    double value_apart = (max - min) / value_number;
+                    // pitch from y = 77, evenly from max to min. Example: max 10 and min 0
+                    // give a step of 10/21, so the second label reads 9.524.
+                    double value_apart = (max - min) / (value_number - 1);
                     scaleLabels.Add(new ScaleLabel(new Point2d(140, 77), max.ToString("f3")));
                     for (int i = 1; i < value_number; i++)
                     {
@@ -962,7 +965,7 @@ namespace NorraDex
 
                 //文字部分
                 int value_number = colorSwatches.Count + 1;
-                double value_apart = (max - min) / value_number;
+                double value_apart = (max - min) / (value_number - 1);
                 scaleLabels.Add(new ScaleLabel(new Point2d(140, 77), max.ToString("f3")));
                 for (int i = 1; i < value_number; i++)
                 {

@@ -133,7 +133,7 @@ namespace Rhino.Geometry
                 if (pts.All(p => pl.ClosestPoint(p).DistanceTo(p) <= Math.Max(tolerance, 1e-9)))
                     res.Add(new Brep(new[] { pts }));
             }
-            return res.ToArray();
+            return res.Where(b => b.Faces.Count > 0).ToArray();
         }
 
         internal static List<Point3d> Corners(Curve c) => c.TryGetPolyline(out var pl) ? pl.ToList() : c.Sample(64);

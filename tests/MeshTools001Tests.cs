@@ -1,0 +1,113 @@
+using System.IO;
+using System.Linq;
+using Ameba;
+using AmebaHost;
+using Grasshopper.Kernel;
+using Rhino.Geometry;
+using Xunit;
+
+namespace MeshTools001
+{
+    [Collection("host")]
+    public class MeshTools001Tests
+    {
+        const string Cube = "v 0 0 0\nv 1 0 0\nv 1 1 0\nv 0 1 0\nv 0 0 1\nv 1 0 1\nv 1 1 1\nv 0 1 1\nf 1 4 3 2\nf 5 6 7 8\nf 1 2 6 5\nf 2 3 7 6\nf 3 4 8 7\nf 4 1 5 8";
+        const string Fin = "v 0 0 0\nv 1 0 0\nv 1 1 0\nv 0 1 0\nv 1 0 1\nv 0 0 1\nv 1 -1 0\nv 0 -1 0\nf 1 2 3 4\nf 2 1 6 5\nf 1 2 7 8";
+
+        static Mesh Obj(string text)
+        {
+            var path = Path.GetTempFileName();
+            File.WriteAllText(path, text);
+            return Host.ReadObj(path);
+        }
+
+        // A 3 by 3 grid of unit quads.
+        static Mesh Grid() => Obj(string.Join("\n", Enumerable.Range(0, 16).Select(i => $"v {i % 4} {i / 4} 0")
+            .Concat(Enumerable.Range(0, 9).Select(i => { int k = i / 3 * 4 + i % 3 + 1; return $"f {k} {k + 1} {k + 5} {k + 4}"; }))));
+
+        static GH_Component Run(string name, params (string, object)[] inputs)
+        {
+            var c = (GH_Component)Host.Create("Ameba." + name);
+            foreach (var (k, v) in inputs) Host.Set(c, k, v);
+            Host.Document.NewSolution(false);
+            return c;
+        }
+
+        static T[] Vals<T>(GH_Component c, string output) => Host.Output(c, output).VolatileData.AllData(true).Select(g => (T)g.ScriptVariable()).ToArray();
+
+        static string Out(GH_Component c, string output) => string.Join(" | ", Host.Items(c, output));
+
+        [Fact]
+        public void FillHolesFansTheOuterLoopOfAGridIntoAClosedMesh()
+        {
+            var m = Vals<Mesh>(Run("FillHoles", ("M", Grid())), "Mesh")[0];
+            Assert.Equal(9 + 12, m.Faces.Count);
+            Assert.Equal(0, MeshChecker.checkManifold(m));
+            Assert.False(MeshChecker.hasFlippedNormals(m));
+        }
+
+        [Fact]
+        public void FillHolesRefusesANonManifoldMesh()
+        {
+            var c = Run("FillHoles", ("M", Obj(Fin)));
+            Assert.Equal("", Out(c, "Mesh"));
+            Assert.Contains("This mesh has non-Manifold edges.", c.RuntimeMessages(GH_RuntimeMessageLevel.Error));
+        }
+
+        [Fact]
+        public void MeshCheckerReportsNakedAndNonManifoldEdgesAndFlippedNormals()
+        {
+            var c = Run("MeshChecker", ("M", Obj(Fin)));
+            Assert.Equal("There're 9 naked edges detected. They have been outputted. | There's 1 noneManifold edge detected. They have been outputted. | "
+                + "There're 9 naked edges detected.Please use Ameba_UnifyNormals to reorient faces normal.", Out(c, "Check"));
+            Assert.Equal(9, Host.Items(c, "BadEdges").Count);
+            Assert.Single(Vals<int>(c, "Index"));
+        }
+
+        [Fact]
+        public void DualWithBoundaryMakesACellPerVertex()
+        {
+            Assert.Equal(4, Vals<Curve>(Run("DualWithBoundary", ("M", Grid())), "Dual Curves").Length);
+            var cells = Vals<Curve>(Run("DualWithBoundary", ("M", Grid()), ("Bc", true)), "Dual Curves");
+            Assert.Equal(16, cells.Length);
+            Assert.Equal(4 * 2 + 8 * 3 + 4 * 4, cells.Sum(x => x.GetLength()), 6);
+        }
+
+        [Fact]
+        public void Rebuilding2dSmoothsTheNakedLoopIntoAPlanarBrep()
+        {
+            var b = Vals<Brep>(Run("Rebuilding2d", ("M", Grid()), ("S", 1)), "Brep");
+            Assert.Equal(9 - 4 * 0.5, AreaMassProperties.Compute(b.Single()).Area, 6);
+        }
+
+        [Fact]
+        public void Remeshing3dShowsTheGridBoxThenTheVoxelShellAfterRun()
+        {
+            var c = Run("Remeshing3d", ("M", Obj(Cube)), ("C", 4));
+            Assert.Equal("auto", c.Message);
+            Assert.Equal(6, Vals<Mesh>(c, "Mesh")[0].Faces.Count);
+            Host.Click(c, "Run \n執行處理");
+            Host.Settle();
+            Assert.Equal(6 * 16, Vals<Mesh>(c, "Mesh")[0].Faces.Count);
+            Assert.Equal("cooked", c.Message);
+        }
+
+        [Fact]
+        public void SmoothFreeMovesTheCornerUnlessTheBoundaryIsHeld()
+        {
+            Assert.Equal(new Point3d(0.5, 0.5, 0), Vals<Mesh>(Run("Smooth_Free", ("M", Grid()), ("Iter", 1)), "Mesh")[0].Vertices[0]);
+            Assert.Equal(Point3d.Origin, Vals<Mesh>(Run("Smooth_Free", ("M", Grid()), ("Iter", 1), ("HFB", true)), "Mesh")[0].Vertices[0]);
+        }
+
+        [Fact]
+        public void SubdivisionFreeCatmullClarkAndLoop()
+        {
+            var cc = Vals<Mesh>(Run("Subdivision_Free", ("M", Obj(Cube)), ("Alg", 0), ("Iter", 1)), "Mesh")[0];
+            Assert.Equal(24, cc.Faces.Count);
+            Assert.Equal(2.0 / 9, cc.Vertices[0].X, 5);
+            var loop = Vals<Mesh>(Run("Subdivision_Free", ("M", Grid()), ("Alg", 1), ("Iter", 1), ("HFB", true)), "Mesh")[0];
+            Assert.Equal(18 * 4, loop.Faces.Count);
+            Assert.Equal(Point3d.Origin, loop.Vertices[0]);
+        }
+    }
+}
