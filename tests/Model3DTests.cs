@@ -17,7 +17,7 @@ namespace Ameba.Tests
 
         static string Out(IGH_DocumentObject c, string output) => string.Join(" | ", Host.Items(c, output));
         static IList<string> Msg(IGH_DocumentObject c, GH_RuntimeMessageLevel l) => ((GH_Component)c).RuntimeMessages(l);
-        static int[] Ids(string text) => text.Split(new[] { ',', ' ', '[', ']', '\r', '\n', ':' }).Select(s => int.TryParse(s, out int i) ? i : -1).Where(i => i >= 0).ToArray();
+        static int[] Ids(string text) => text.Split('F')[0].Split(new[] { ',', ' ', '[', ']', '\r', '\n', ':' }).Select(s => int.TryParse(s, out int i) ? i : -1).Where(i => i >= 0).ToArray();
 
         // Meshes the solid box 0..2 x 0..1 x 0..1 through the menu, as the user does, and waits for the mesher.
         static GH_Component MeshBox()
@@ -94,13 +94,13 @@ namespace Ameba.Tests
             var node = GlobalVariable.VerticesIndex.ToDictionary(e => e.Value, e => e.Key);
             Assert.Equal(new Point3d(2, 1, 1), node[Ids(loads[0]).Single()]);
             Assert.EndsWith(" Fz -2", loads[0]);
-            var onLine = Ids(loads[1].Split('F')[0]);
+            var onLine = Ids(loads[1]);
             Assert.All(onLine, i => Assert.True(node[i].X == 2 && node[i].Z == 1));
             Assert.EndsWith(" Fz " + (-2.0 * 1 / onLine.Length), loads[1]);
-            var onFace = Ids(loads[2].Split('F')[0]);
+            var onFace = Ids(loads[2]);
             Assert.Equal(node.Values.Count(p => p.Z == 0), onFace.Length);
             Assert.EndsWith(" Fz " + (-2.0 * 2 / onFace.Length), loads[2]);
-            Assert.Equal(node.Values.Count(p => p.X >= 1.5 - 0.001), Ids(loads[3].Split('F')[0]).Length);
+            Assert.Equal(node.Values.Count(p => p.X >= 1.5 - 0.001), Ids(loads[3]).Length);
             Assert.Equal("1 point(s), 1 curve(s), 1 surface(s), 1 solid(s)", l.Message);
             var n = Solve("NormalLoad3D", ("Srf", P("rect(0,0;2,1)")), ("Values", P("-5")), ("R", P("0.01")));
             var e = Out(n, "Loads").Split(' ');

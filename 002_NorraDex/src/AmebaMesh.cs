@@ -393,9 +393,8 @@ namespace NorraDex
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "仅支持单一输入");
                 return;
             }
-            // If Size is not supplied, size stays 0, and that 0 is still written to
-            // GlobalVariable.Value.
-            if (!DA.GetData(3, ref size)) { AddRuntimeMessage(GH_RuntimeMessageLevel.Remark,"采用上次设置的电压值"); }
+            // If Size is not supplied, the last one set (GlobalVariable.Value) is used.
+            if (!DA.GetData(3, ref size)) { size = GlobalVariable.Value; AddRuntimeMessage(GH_RuntimeMessageLevel.Remark,"采用上次设置的电压值"); }
             GlobalVariable.Value = size;
             GH_Surface gHSurface = null;
             Brep brep = null;
