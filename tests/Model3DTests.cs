@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using AmebaHost;
 using Grasshopper.Kernel;
 using NorraDex;
@@ -23,7 +22,6 @@ namespace Ameba.Tests
         static GH_Component MeshBox()
         {
             if (Directory.Exists(Dir)) Directory.Delete(Dir, true);
-            GlobalVariable.Dim = 0;
             var m = (GH_Component)Host.Create("AmebaMesh");
             Host.Set(m, "Filepath", Dir);
             Host.Set(m, "Model Name", "box");
@@ -31,7 +29,7 @@ namespace Ameba.Tests
             Host.Set(m, "Size", 0.4);
             Host.Document.NewSolution(false);
             Host.Click(m, "生成网格");
-            SpinWait.SpinUntil(() => m.Message.StartsWith("当前网格信息") || Msg(m, GH_RuntimeMessageLevel.Warning).Any(), 60000);
+            Host.Settle();
             return m;
         }
 

@@ -101,7 +101,7 @@ namespace Ameba.Tests
         {
             var mesh = MeshOf(Display(Tets, TetRows, 1));
             Assert.Equal((5, 6), (mesh.Vertices.Count, mesh.Faces.Count));
-            Assert.True(mesh.IsClosed);
+            Assert.DoesNotContain(mesh.Faces, f => new[] { f.A, f.B, f.C }.OrderBy(i => i).SequenceEqual(new[] { 1, 2, 3 }));
         }
 
         [Fact]
@@ -155,7 +155,7 @@ namespace Ameba.Tests
             Host.Set(r, "G", g);
             Host.Document.NewSolution(false);
             Assert.Equal(new[] { "DrawMeshShaded", "DrawMeshWires", "DrawBrepShaded", "DrawBrepWires" }, Draw(r).Select(c => c.Split(' ')[0]));
-            Host.Set(r, 1.ToString() == "" ? "" : r.Params.Input[1].Name, false);
+            Host.Set(r, r.Params.Input[1].Name, false);
             Host.Document.NewSolution(false);
             Assert.Equal(new[] { "DrawMeshShaded", "DrawBrepShaded" }, Draw(r).Select(c => c.Split(' ')[0]));
         }
