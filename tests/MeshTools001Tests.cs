@@ -5,37 +5,16 @@ using AmebaHost;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
 using Xunit;
+using static Ameba.Tests.MeshData;
 
 namespace MeshTools001
 {
     [Collection("host")]
     public class MeshTools001Tests
     {
-        const string Cube = "v 0 0 0\nv 1 0 0\nv 1 1 0\nv 0 1 0\nv 0 0 1\nv 1 0 1\nv 1 1 1\nv 0 1 1\nf 1 4 3 2\nf 5 6 7 8\nf 1 2 6 5\nf 2 3 7 6\nf 3 4 8 7\nf 4 1 5 8";
-        const string Fin = "v 0 0 0\nv 1 0 0\nv 1 1 0\nv 0 1 0\nv 1 0 1\nv 0 0 1\nv 1 -1 0\nv 0 -1 0\nf 1 2 3 4\nf 2 1 6 5\nf 1 2 7 8";
-
-        static Mesh Obj(string text)
-        {
-            var path = Path.GetTempFileName();
-            File.WriteAllText(path, text);
-            return Host.ReadObj(path);
-        }
-
-        // A 3 by 3 grid of unit quads.
-        static Mesh Grid() => Obj(string.Join("\n", Enumerable.Range(0, 16).Select(i => $"v {i % 4} {i / 4} 0")
-            .Concat(Enumerable.Range(0, 9).Select(i => { int k = i / 3 * 4 + i % 3 + 1; return $"f {k} {k + 1} {k + 5} {k + 4}"; }))));
-
-        static GH_Component Run(string name, params (string, object)[] inputs)
-        {
-            var c = (GH_Component)Host.Create("Ameba." + name);
-            foreach (var (k, v) in inputs) Host.Set(c, k, v);
-            Host.Document.NewSolution(false);
-            return c;
-        }
+        static GH_Component Run(string name, params (string, object)[] inputs) => Ameba.Tests.MeshData.Run("Ameba." + name, inputs);
 
         static T[] Vals<T>(GH_Component c, string output) => Host.Output(c, output).VolatileData.AllData(true).Select(g => (T)g.ScriptVariable()).ToArray();
-
-        static string Out(GH_Component c, string output) => string.Join(" | ", Host.Items(c, output));
 
         [Fact]
         public void FillHolesFansTheOuterLoopOfAGridIntoAClosedMesh()
