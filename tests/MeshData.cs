@@ -16,7 +16,7 @@ namespace Ameba.Tests
         {
             var path = Path.GetTempFileName();
             File.WriteAllText(path, text);
-            return Host.ReadObj(path);
+            try { return Host.ReadObj(path); } finally { File.Delete(path); }
         }
 
         // A 3 by 3 grid of unit quads; face 4 is the middle one.
