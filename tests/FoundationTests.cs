@@ -2,13 +2,13 @@ using System.Linq;
 using AmebaHost;
 using Grasshopper.Kernel;
 using Xunit;
+using static Ameba.Tests.TestData;
 
 namespace Ameba.Tests
 {
     [Collection("host")]
     public class FoundationTests
     {
-        static string Out(IGH_DocumentObject c, string output) => string.Join(" | ", Host.Items(c, output));
 
         [Fact]
         public void PluginStartsWithEveryComponent()

@@ -5,14 +5,14 @@ using AmebaHost;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
 using Xunit;
-using static Ameba.Tests.MeshData;
+using static Ameba.Tests.TestData;
 
 namespace MeshTools001
 {
     [Collection("host")]
     public class MeshTools001Tests
     {
-        static GH_Component Run(string name, params (string, object)[] inputs) => Ameba.Tests.MeshData.Run("Ameba." + name, inputs);
+        static GH_Component Run(string name, params (string, object)[] inputs) => Ameba.Tests.TestData.Run("Ameba." + name, inputs);
 
         static T[] Vals<T>(GH_Component c, string output) => Host.Output(c, output).VolatileData.AllData(true).Select(g => (T)g.ScriptVariable()).ToArray();
 

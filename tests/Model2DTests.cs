@@ -7,6 +7,7 @@ using Grasshopper.Kernel;
 using NorraDex;
 using Rhino.Geometry;
 using Xunit;
+using static Ameba.Tests.TestData;
 
 namespace Ameba.Tests
 {
@@ -16,17 +17,12 @@ namespace Ameba.Tests
         static readonly string Dir = Path.Combine(Path.GetTempPath(), "Model2DTests");
         static readonly string Xml = Path.Combine(Dir, "Quametro", "plate", "mesh.xml");
 
-        static string Out(IGH_DocumentObject c, string output) => string.Join(" | ", Host.Items(c, output));
         static string Msg(IGH_DocumentObject c, GH_RuntimeMessageLevel l) => string.Join("\n", ((GH_Component)c).RuntimeMessages(l));
         static int Node(double x, double y) => GlobalVariable.VerticesIndex[new Point3d(x, y, 0)];
 
-        static GH_Component Solve(string name, params (string, object)[] inputs)
-        {
-            var c = (GH_Component)Host.Create(name);
-            foreach (var (k, v) in inputs) Host.Set(c, k, v is string s ? s.Split('|').Select(x => Host.Parse(x)).ToArray() : new[] { v });
-            Host.Document.NewSolution(false);
-            return c;
-        }
+        // Text inputs are parsed as the example host parses them, items joined by '|'.
+        static GH_Component Solve(string name, params (string, object)[] inputs) =>
+            Run(name, inputs.Select(i => (i.Item1, i.Item2 is string s ? s.Split('|').Select(x => Host.Parse(x)).ToArray() : i.Item2)).ToArray());
 
         // The 10 x 5 plate meshed with size 1: through the menu the first time, then reloaded from mesh.xml.
         static GH_Component Plate(bool fresh = false)

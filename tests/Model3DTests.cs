@@ -6,6 +6,7 @@ using Grasshopper.Kernel;
 using NorraDex;
 using Rhino.Geometry;
 using Xunit;
+using static Ameba.Tests.TestData;
 
 namespace Ameba.Tests
 {
@@ -14,7 +15,6 @@ namespace Ameba.Tests
     {
         static readonly string Dir = Path.Combine(Path.GetTempPath(), "Model3DTests");
 
-        static string Out(IGH_DocumentObject c, string output) => string.Join(" | ", Host.Items(c, output));
         static IList<string> Msg(IGH_DocumentObject c, GH_RuntimeMessageLevel l) => ((GH_Component)c).RuntimeMessages(l);
         static int[] Ids(string text) => text.Split('F')[0].Split(new[] { ',', ' ', '[', ']', '\r', '\n', ':' }).Select(s => int.TryParse(s, out int i) ? i : -1).Where(i => i >= 0).ToArray();
 
@@ -31,14 +31,6 @@ namespace Ameba.Tests
             Host.Click(m, "生成网格");
             Host.Settle();
             return m;
-        }
-
-        static GH_Component Solve(string name, params (string, object[])[] inputs)
-        {
-            var c = (GH_Component)Host.Create(name);
-            foreach (var (k, v) in inputs) Host.Set(c, k, v);
-            Host.Document.NewSolution(false);
-            return c;
         }
 
         static object[] P(params string[] values) => values.Select(v => Host.Parse(v)).ToArray();
@@ -63,7 +55,7 @@ namespace Ameba.Tests
         public void DomainsAreCellsNearSurfacesOrInsideSolids()
         {
             MeshBox();
-            var d = Solve("Domain3D", ("Model", P("box(0,0,0;0.5,1,1)", "rect(0,0;2,1)")), ("RoofFactor", P("0.2")));
+            var d = Run("Domain3D", ("Model", P("box(0,0,0;0.5,1,1)", "rect(0,0;2,1)")), ("RoofFactor", P("0.2")));
             var logs = Host.Items(d, "Log");
             Assert.Equal(2, logs.Count);
             var centre = GlobalVariable.ElementArea.ToDictionary(e => e.Value, e => e.Key);
@@ -73,20 +65,20 @@ namespace Ameba.Tests
             var low = Ids(logs[1]).Select(i => centre[i]).ToList();
             Assert.Equal(GlobalVariable.ElementArea.Keys.Count(p => p.Z < 0.2), low.Count);
             Assert.All(low, p => Assert.True(p.Z < 0.2));
-            var none = Solve("Domain3D", ("Model", P("box(5,5,5;6,6,6)")), ("RoofFactor", P("0.2")));
+            var none = Run("Domain3D", ("Model", P("box(5,5,5;6,6,6)")), ("RoofFactor", P("0.2")));
             Assert.Equal("", Out(none, "Log"));
             Assert.Contains(NorraDex.Message.EUF008, Msg(none, GH_RuntimeMessageLevel.Warning));
-            var nd = Solve("NondesignDomain3D", ("UNREADABLE_4086", P("box(0,0,0;0.5,1,1)", "rect(0,0;2,1)")));
+            var nd = Run("NondesignDomain3D", ("UNREADABLE_4086", P("box(0,0,0;0.5,1,1)", "rect(0,0;2,1)")));
             Assert.Equal(2, Host.Items(nd, "UNREADABLE_1508").Count);
             GlobalVariable.Dim = 2;
-            Assert.Contains(NorraDex.Message.ElementCenterPtArrayIsnot3D, Msg(Solve("Domain3D", ("Model", P("box(0,0,0;1,1,1)"))), GH_RuntimeMessageLevel.Error));
+            Assert.Contains(NorraDex.Message.ElementCenterPtArrayIsnot3D, Msg(Run("Domain3D", ("Model", P("box(0,0,0;1,1,1)"))), GH_RuntimeMessageLevel.Error));
         }
 
         [Fact]
         public void LoadsAreSpreadOverTheNodesTheyFind()
         {
             MeshBox();
-            var l = Solve("Load3D", ("Geometry", P("pt(2,1,1)", "line(2,0,1;2,1,1)", "rect(0,0;2,1)", "box(1.5,0,0;2,1,1)")),
+            var l = Run("Load3D", ("Geometry", P("pt(2,1,1)", "line(2,0,1;2,1,1)", "rect(0,0;2,1)", "box(1.5,0,0;2,1,1)")),
                 ("Fz", P("-2")), ("Tol", P("0.01")));
             var loads = Host.Items(l, "Load");
             var node = GlobalVariable.VerticesIndex.ToDictionary(e => e.Value, e => e.Key);
@@ -100,25 +92,25 @@ namespace Ameba.Tests
             Assert.EndsWith(" Fz " + (-2.0 * 2 / onFace.Length), loads[2]);
             Assert.Equal(node.Values.Count(p => p.X >= 1.5 - 0.001), Ids(loads[3]).Length);
             Assert.Equal("1 point(s), 1 curve(s), 1 surface(s), 1 solid(s)", l.Message);
-            var n = Solve("NormalLoad3D", ("Srf", P("rect(0,0;2,1)")), ("Values", P("-5")), ("R", P("0.01")));
+            var n = Run("NormalLoad3D", ("Srf", P("rect(0,0;2,1)")), ("Values", P("-5")), ("R", P("0.01")));
             var e = Out(n, "Loads").Split(' ');
             Assert.Equal(onFace.Length, e.Length);
             Assert.All(e, s => Assert.EndsWith(",0,0,-5", s));
-            Assert.Contains("Invalid search tolerance", Msg(Solve("Load3D", ("Geometry", P("pt(0,0,0)")), ("Tol", P("0"))), GH_RuntimeMessageLevel.Warning));
+            Assert.Contains("Invalid search tolerance", Msg(Run("Load3D", ("Geometry", P("pt(0,0,0)")), ("Tol", P("0"))), GH_RuntimeMessageLevel.Warning));
         }
 
         [Fact]
         public void SupportsTakeTheNodesAndFlags()
         {
             MeshBox();
-            var s = Solve("Support3D", ("Geometry", P("pt(0.1,0,0)", "rect(0,0;2,1)")), ("Ux", P("1")), ("Dis", P("0.01")));
+            var s = Run("Support3D", ("Geometry", P("pt(0.1,0,0)", "rect(0,0;2,1)")), ("Ux", P("1")), ("Dis", P("0.01")));
             var sup = Host.Items(s, "Supports");
             Assert.Equal("[0,\r\n10]\r\n0\r\n", sup[0]);
             Assert.Equal(GlobalVariable.VerticesIndex.Keys.Count(p => p.Z == 0), sup[1].Split(new[] { ",\r\n" }, 0).Length - 1);
             Assert.Equal("Select 1 point support(s)\nSelect 1 surface support(s)", s.Message);
-            Assert.Contains("Please set min distacne is not 0", Msg(Solve("Support3D", ("Geometry", P("pt(0,0,0)")), ("Dis", P("0"))), GH_RuntimeMessageLevel.Warning));
+            Assert.Contains("Please set min distacne is not 0", Msg(Run("Support3D", ("Geometry", P("pt(0,0,0)")), ("Dis", P("0"))), GH_RuntimeMessageLevel.Warning));
             GlobalVariable.Dim = 0;
-            Assert.Contains("Please add your design domain at first", Msg(Solve("Support3D", ("Geometry", P("pt(0,0,0)"))), GH_RuntimeMessageLevel.Warning));
+            Assert.Contains("Please add your design domain at first", Msg(Run("Support3D", ("Geometry", P("pt(0,0,0)"))), GH_RuntimeMessageLevel.Warning));
         }
     }
 }

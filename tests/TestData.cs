@@ -6,8 +6,8 @@ using Rhino.Geometry;
 
 namespace Ameba.Tests
 {
-    /// <summary>Meshes and runs shared by the mesh tool tests of 001 and 004.</summary>
-    static class MeshData
+    /// <summary>Meshes, runs and outputs shared by the tests.</summary>
+    static class TestData
     {
         public const string Cube = "v 0 0 0\nv 1 0 0\nv 1 1 0\nv 0 1 0\nv 0 0 1\nv 1 0 1\nv 1 1 1\nv 0 1 1\nf 1 4 3 2\nf 5 6 7 8\nf 1 2 6 5\nf 2 3 7 6\nf 3 4 8 7\nf 4 1 5 8";
         public const string Fin = "v 0 0 0\nv 1 0 0\nv 1 1 0\nv 0 1 0\nv 1 0 1\nv 0 0 1\nv 1 -1 0\nv 0 -1 0\nf 1 2 3 4\nf 2 1 6 5\nf 1 2 7 8";
@@ -31,6 +31,6 @@ namespace Ameba.Tests
             return c;
         }
 
-        public static string Out(GH_Component c, string output) => string.Join(" | ", Host.Items(c, output));
+        public static string Out(IGH_DocumentObject c, string output) => string.Join(" | ", Host.Items(c, output));
     }
 }
