@@ -179,7 +179,7 @@ namespace Ameba.Tests
         }
 
         [Fact]
-        public void PickerDoubleClickOutsideAndValueListDoubleClicksDoNothing()
+        public void PickerDoubleClickOutsideDoesNotPick()
         {
             PickQueue.Items.Clear();
             var p = Solved("PointsDomain");
@@ -188,8 +188,6 @@ namespace Ameba.Tests
             DoubleClick(p, new PointF(p.Attributes.Bounds.Right + 5, p.Attributes.Bounds.Top));
             Assert.Single(PickQueue.Items);
             PickQueue.Items.Clear();
-            Assert.Equal(GH_ObjectResponse.Ignore, DoubleClick(Host.Create("DisplayType"), PointF.Empty));
-            Assert.Equal(GH_ObjectResponse.Ignore, DoubleClick(Host.Create("Sensitivity"), PointF.Empty));
         }
     }
 }

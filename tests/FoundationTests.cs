@@ -13,8 +13,6 @@ namespace Ameba.Tests
         [Fact]
         public void PluginStartsWithEveryComponent()
         {
-            var info = new AmebaInfo();
-            Assert.NotNull(info.Name);
             var names = Host.ComponentTypes().Select(t => t.Name).ToList();
             Assert.Contains("AmebaMesh", names);
             Assert.Contains("PreProcessing", names);

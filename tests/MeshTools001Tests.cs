@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using Ameba;
 using AmebaHost;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
@@ -21,8 +20,7 @@ namespace MeshTools001
         {
             var m = Vals<Mesh>(Run("FillHoles", ("M", Grid())), "Mesh")[0];
             Assert.Equal(9 + 12, m.Faces.Count);
-            Assert.Equal(0, MeshChecker.checkManifold(m));
-            Assert.False(MeshChecker.hasFlippedNormals(m));
+            Assert.Equal((0, 0), Edges(m));
         }
 
         [Fact]

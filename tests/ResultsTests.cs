@@ -5,6 +5,7 @@ using System.IO;
 using System.IO.MemoryMappedFiles;
 using System.Linq;
 using System.Threading;
+using System.Xml.Linq;
 using AmebaHost;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Parameters;
@@ -34,7 +35,7 @@ namespace Ameba.Tests
             Directory.CreateDirectory(dir + "analyze_data/M");
             Directory.CreateDirectory(dir + "Quametro/M");
             File.WriteAllText(dir + "analyze_data/M/output.msh", xml);
-            File.WriteAllText(dir + "Quametro/M/mesh.xml", xml);
+            File.WriteAllText(dir + "Quametro/M/mesh.xml", MeshXml(xml));
             File.WriteAllText(dir + "analyze_data/M/part1__OUT___S_MISES___S_MISES_.xmlM_1.txt", "header\nstatic\n" + rows);
             var m = Host.Create("AmebaMesh");
             Host.Set(m, "Filepath", dir);
@@ -46,6 +47,17 @@ namespace Ameba.Tests
             Host.Set(d, "Amplification", amp);
             Host.Document.NewSolution(false);
             return d;
+        }
+
+        // The same nodes and elements as Createxml writes them into mesh.xml.
+        static string MeshXml(string xml)
+        {
+            var solver = XElement.Parse(xml);
+            var cell = solver.Attribute("NodeNumber").Value == "3" ? "tetrahedron" : "triangle";
+            var nodes = solver.Elements("node").Select((n, i) => new XElement("Child", new XAttribute("Index", i), n.Attributes().Select(x => new XAttribute(x.Name.LocalName.ToUpper(), x.Value))));
+            var cells = solver.Elements("element").Select((e, i) => new XElement(cell, new XAttribute("Index", i), e.Attributes().Select((x, k) => new XAttribute("V" + k, x.Value))));
+            return new XElement("meshfile", new XElement("mesh", new XAttribute("Type", cell), new XAttribute("Entity", solver.Attribute("NodeNumber").Value),
+                new XElement("nodes", nodes), new XElement("elements", cells))).ToString();
         }
 
         static Mesh MeshOf(GH_Component d) => (Mesh)Host.Output(d, "DeformedMesh").VolatileData.AllData(true).FirstOrDefault()?.ScriptVariable();

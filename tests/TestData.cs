@@ -31,6 +31,13 @@ namespace Ameba.Tests
             return c;
         }
 
+        // Naked and non-manifold edges, counted from the mesh's topology.
+        public static (int, int) Edges(Mesh m)
+        {
+            var faces = Enumerable.Range(0, m.TopologyEdges.Count).Select(e => m.TopologyEdges.GetConnectedFaces(e).Length).ToList();
+            return (faces.Count(n => n == 1), faces.Count(n => n > 2));
+        }
+
         public static string Out(IGH_DocumentObject c, string output) => string.Join(" | ", Host.Items(c, output));
     }
 }

@@ -297,7 +297,7 @@ namespace NorraDex
         protected override string HelpPath_en => url_En;
         /// <summary>
         /// Reads the mesh file without filtering by element flags. Number receives the NodeNumber
-        /// attribute: 2 gives planar triangles, 3 gives tetrahedra reduced to their surface, and
+        /// attribute (Entity in mesh.xml as Createxml writes it): 2 gives planar triangles, 3 gives tetrahedra reduced to their surface, and
         /// any other value leaves the mesh empty. Dict1 maps each distinct node position to the
         /// file index of its first occurrence. Dict2 maps each element centroid to the index of the
         /// first element with that centroid.

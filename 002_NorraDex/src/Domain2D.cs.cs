@@ -19,7 +19,11 @@ namespace NorraDex
     public abstract class Domain2D : Ameba_Component
     {
         protected Domain2D(string name, string category)
-            : base(name, "Domain2D", "Elements of the 2D design domain", category, "02 Domain") { }
+            : base(name, "Domain2D", "Elements of the 2D design domain", category, "02 Domain")
+        {
+            _helpPath_zh = "NorraDex.Domain2D.html";
+            _helpPath_en = "NorraDex.Domain2D.html";
+        }
 
         private readonly string _helpPath_zh;
         private readonly string _helpPath_en;

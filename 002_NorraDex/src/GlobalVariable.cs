@@ -62,7 +62,7 @@ namespace NorraDex
         /// </summary>
         public static string baseAdddress { get; set; } = "http://localhost:5000/";
 
-        public static string AmebaVersion { get; set; }
+        public static string AmebaVersion { get { return PreProcessing.AmebaVer; } }
 
         public static MeshAssembly MeshAssembly
         {

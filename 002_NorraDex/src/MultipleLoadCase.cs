@@ -8,7 +8,7 @@ using System.Linq;
 namespace NorraDex
 {
     /// <summary>
-    /// Lanrorio Component MultipleLoadCase
+    /// Ameba Component MultipleLoadCase
     /// </summary>
     public abstract class MultipleLoadCase : Ameba_Component, IGH_VariableParameterComponent
     {

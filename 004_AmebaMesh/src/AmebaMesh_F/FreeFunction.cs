@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Rhino.Geometry;
+using Rhino.Geometry.Collections;
+using Plankton;
+using PlanktonGh;
 
 namespace AmebaMesh_F
 {
@@ -12,48 +14,71 @@ namespace AmebaMesh_F
             /// <summary>
             /// Vertices closer than the tolerance become one.
             /// </summary>
-            public static Mesh Weld(Mesh mesh, double tolerance) => NorraDex.MeshWeld.Weld(mesh, tolerance);
+            public static Mesh Weld(Mesh mesh, double tolerance)
+            {
+                return NorraDex.MeshWeld.Weld(mesh, tolerance);
+            }
         }
-
-        static int[] Ids(MeshFace f) => f.IsTriangle ? new[] { f.A, f.B, f.C } : new[] { f.A, f.B, f.C, f.D };
 
         /// <summary>
         /// Faces that share an edge with the face, in edge order.
         /// </summary>
         public static List<int> AdjancentFaces(Mesh mesh, int face)
         {
-            var te = mesh.TopologyEdges;
-            var res = new List<int>();
-            for (int e = 0; e < te.Count; e++)
+            List<int> adjacentFaces = new List<int>();
+            for (int edge = 0; edge < mesh.TopologyEdges.Count; edge++)
             {
-                var fs = te.GetConnectedFaces(e);
-                if (fs.Contains(face)) res.AddRange(fs.Where(f => f != face && !res.Contains(f)));
+                int[] connectedFaces = mesh.TopologyEdges.GetConnectedFaces(edge);
+                if (Array.IndexOf(connectedFaces, face) < 0) { continue; }
+                foreach (int other in connectedFaces)
+                {
+                    if (other != face && !adjacentFaces.Contains(other)) { adjacentFaces.Add(other); }
+                }
             }
-            return res;
+            return adjacentFaces;
         }
 
         /// <summary>
-        /// A corner is a vertex with one face. Ring 0 is the faces at the corners, ring k the faces
-        /// touching ring k-1; gives ring radRing, or with fill every ring up to it.
+        /// A corner is a vertex with one face. Ring 0 is the faces at the corners, each next ring
+        /// the faces touching the rings before; gives ring radRing, or with fill every ring up to it.
         /// </summary>
         public static List<int> CornerFaces(Mesh mesh, int radRing, bool fill)
         {
-            var tv = mesh.TopologyVertices;
-            var faceVs = Enumerable.Range(0, mesh.Faces.Count).Select(tv.IndicesFromFace).ToArray();
-            var count = new int[tv.Count];
-            foreach (var vs in faceVs) foreach (int v in vs) count[v]++;
-            var verts = new HashSet<int>(Enumerable.Range(0, tv.Count).Where(v => count[v] == 1));
-            var done = new HashSet<int>();
-            var res = new List<int>();
+            MeshTopologyVertexList topologyVertices = mesh.TopologyVertices;
+            int[][] faceVertices = new int[mesh.Faces.Count][];
+            int[] facesAtVertex = new int[topologyVertices.Count];
+            for (int face = 0; face < mesh.Faces.Count; face++)
+            {
+                faceVertices[face] = topologyVertices.IndicesFromFace(face);
+                foreach (int vertex in faceVertices[face]) { facesAtVertex[vertex]++; }
+            }
+            HashSet<int> reachedVertices = new HashSet<int>();
+            for (int vertex = 0; vertex < topologyVertices.Count; vertex++)
+            {
+                if (facesAtVertex[vertex] == 1) { reachedVertices.Add(vertex); }
+            }
+            bool[] reachedFaces = new bool[mesh.Faces.Count];
+            List<int> cornerFaces = new List<int>();
             for (int ring = 0; ring <= radRing; ring++)
             {
-                var layer = Enumerable.Range(0, faceVs.Length).Where(f => !done.Contains(f) && faceVs[f].Any(verts.Contains)).ToList();
-                if (fill || ring == radRing) res.AddRange(layer);
-                done.UnionWith(layer);
-                verts.UnionWith(layer.SelectMany(f => faceVs[f]));
+                List<int> ringFaces = new List<int>();
+                for (int face = 0; face < faceVertices.Length; face++)
+                {
+                    if (reachedFaces[face]) { continue; }
+                    foreach (int vertex in faceVertices[face])
+                    {
+                        if (reachedVertices.Contains(vertex)) { ringFaces.Add(face); break; }
+                    }
+                }
+                if (fill || ring == radRing) { cornerFaces.AddRange(ringFaces); }
+                foreach (int face in ringFaces)
+                {
+                    reachedFaces[face] = true;
+                    reachedVertices.UnionWith(faceVertices[face]);
+                }
             }
-            res.Sort();
-            return res;
+            cornerFaces.Sort();
+            return cornerFaces;
         }
 
         /// <summary>
@@ -63,79 +88,101 @@ namespace AmebaMesh_F
         /// </summary>
         public static List<Mesh> GetPiped(List<Polyline> polylines, int div, double radius, bool selfInter, bool end)
         {
-            div = Math.Max(3, div);
-            var res = new List<Mesh>();
-            foreach (var pl in polylines)
+            List<Mesh> pipes = new List<Mesh>();
+            foreach (Polyline polyline in polylines)
             {
-                bool closed = pl.IsClosed;
-                var pts = (closed ? pl.Take(pl.Count - 1) : pl).ToList();
-                int n = pts.Count, segs = closed ? n : n - 1;
-                var m = new Mesh();
-                var x = Vector3d.Zero;
-                for (int i = 0; i < n; i++)
+                bool closed = polyline.IsClosed;
+                List<Point3d> points = new List<Point3d>(polyline);
+                if (closed) { points.RemoveAt(points.Count - 1); }
+                int count = points.Count;
+                int segments = closed ? count : count - 1;
+                Mesh pipe = new Mesh();
+                Vector3d xAxis = Vector3d.Zero;
+                for (int i = 0; i < count; i++)
                 {
-                    var din = i > 0 || closed ? pts[i] - pts[(i + n - 1) % n] : Vector3d.Zero;
-                    var dout = i < n - 1 || closed ? pts[(i + 1) % n] - pts[i] : Vector3d.Zero;
-                    din.Unitize();
-                    dout.Unitize();
-                    var t = din + dout;
-                    t.Unitize();
-                    if (i == 0) x = Vector3d.CrossProduct(t, Math.Abs(t.Z) < 0.9 ? Vector3d.ZAxis : Vector3d.XAxis);
-                    x -= (x * t) * t;
-                    x.Unitize();
-                    var y = Vector3d.CrossProduct(t, x);
-                    double r = radius;
-                    for (int s = 0; selfInter && s < segs; s++)
-                        if (s != i && (s + 1) % n != i)
-                            r = Math.Min(r, new Line(pts[s], pts[(s + 1) % n]).ClosestPoint(pts[i], true).DistanceTo(pts[i]) / 2);
-                    for (int k = 0; k < div; k++)
+                    Vector3d incoming = Vector3d.Zero;
+                    Vector3d outgoing = Vector3d.Zero;
+                    if (i > 0 || closed) { incoming = points[i] - points[(i + count - 1) % count]; }
+                    if (i < count - 1 || closed) { outgoing = points[(i + 1) % count] - points[i]; }
+                    incoming.Unitize();
+                    outgoing.Unitize();
+                    Vector3d tangent = incoming + outgoing;
+                    tangent.Unitize();
+                    if (i == 0) { xAxis = Vector3d.CrossProduct(tangent, Math.Abs(tangent.Z) < 0.9 ? Vector3d.ZAxis : Vector3d.XAxis); }
+                    // The last section's x axis, made square to this tangent, keeps the pipe from twisting.
+                    xAxis -= (xAxis * tangent) * tangent;
+                    xAxis.Unitize();
+                    Vector3d yAxis = Vector3d.CrossProduct(tangent, xAxis);
+                    double sectionRadius = radius;
+                    for (int segment = 0; selfInter && segment < segments; segment++)
                     {
-                        double a = 2 * Math.PI * k / div;
-                        m.Vertices.Add(pts[i] + r * (Math.Cos(a) * x + Math.Sin(a) * y));
+                        if (segment == i || (segment + 1) % count == i) { continue; }
+                        Line line = new Line(points[segment], points[(segment + 1) % count]);
+                        sectionRadius = Math.Min(sectionRadius, line.ClosestPoint(points[i], true).DistanceTo(points[i]) / 2);
+                    }
+                    for (int j = 0; j < div; j++)
+                    {
+                        double angle = 2 * Math.PI * j / div;
+                        pipe.Vertices.Add(points[i] + sectionRadius * (Math.Cos(angle) * xAxis + Math.Sin(angle) * yAxis));
                     }
                 }
-                for (int i = 0; i < segs; i++)
-                    for (int k = 0, j = (i + 1) % n; k < div; k++)
-                        m.Faces.AddFace(i * div + k, i * div + (k + 1) % div, j * div + (k + 1) % div, j * div + k);
+                for (int i = 0; i < segments; i++)
+                {
+                    int next = (i + 1) % count;
+                    for (int j = 0; j < div; j++)
+                    {
+                        pipe.Faces.AddFace(i * div + j, i * div + (j + 1) % div, next * div + (j + 1) % div, next * div + j);
+                    }
+                }
                 if (end && !closed)
                 {
-                    int c0 = m.Vertices.Add(pts[0]), c1 = m.Vertices.Add(pts[n - 1]);
-                    for (int k = 0; k < div; k++)
+                    int startCenter = pipe.Vertices.Add(points[0]);
+                    int endCenter = pipe.Vertices.Add(points[count - 1]);
+                    for (int j = 0; j < div; j++)
                     {
-                        m.Faces.AddFace(c0, (k + 1) % div, k);
-                        m.Faces.AddFace(c1, (n - 1) * div + k, (n - 1) * div + (k + 1) % div);
+                        pipe.Faces.AddFace(startCenter, (j + 1) % div, j);
+                        pipe.Faces.AddFace(endCenter, (count - 1) * div + j, (count - 1) * div + (j + 1) % div);
                     }
                 }
-                m.Normals.ComputeNormals();
-                res.Add(m);
+                pipe.Normals.ComputeNormals();
+                pipes.Add(pipe);
             }
-            return res;
+            return pipes;
         }
 
         /// <summary>
-        /// Moves each vertex by the distance along its area-weighted normal (reversed with invert).
-        /// With unweldedEdges, vertices at one place share a normal, so unwelded seams stay closed.
+        /// Moves each vertex by the distance along its vertex normal (OffsetMesh.Normal), reversed
+        /// with invert. With unweldedEdges, vertices at one place share a normal, so unwelded seams
+        /// stay closed.
         /// </summary>
         public static Mesh OffsetMesh(Mesh mesh, double distance, bool unweldedEdges, bool invert)
         {
-            var key = Enumerable.Range(0, mesh.Vertices.Count).Select(i => unweldedEdges ? (object)mesh.Vertices[i] : i).ToArray();
-            var sum = key.Distinct().ToDictionary(k => k, k => Vector3d.Zero);
-            foreach (var f in mesh.Faces)
+            if (invert) { distance = -distance; }
+            PlanktonMesh plankton;
+            if (unweldedEdges)
             {
-                Point3d a = mesh.Vertices[f.A], b = mesh.Vertices[f.B], c = mesh.Vertices[f.C], d = mesh.Vertices[f.D];
-                var n = Vector3d.CrossProduct(c - a, d - b);
-                foreach (int v in Ids(f)) sum[key[v]] += n;
+                plankton = mesh.ToPlanktonMesh();
             }
-            var res = new Mesh();
-            for (int i = 0; i < key.Length; i++)
+            else
             {
-                var n = sum[key[i]];
-                n.Unitize();
-                res.Vertices.Add((Point3d)mesh.Vertices[i] + n * (invert ? -distance : distance));
+                plankton = new PlanktonMesh();
+                for (int i = 0; i < mesh.Vertices.Count; i++) { plankton.Vertices.Add((Point3d)mesh.Vertices[i]); }
+                foreach (MeshFace face in mesh.Faces)
+                {
+                    if (face.IsTriangle) { plankton.Faces.AddFace(face.A, face.B, face.C); }
+                    else { plankton.Faces.AddFace(face.A, face.B, face.C, face.D); }
+                }
             }
-            foreach (var f in mesh.Faces) res.Faces.AddFace(f);
-            res.Normals.ComputeNormals();
-            return res;
+            Mesh offset = new Mesh();
+            for (int i = 0; i < mesh.Vertices.Count; i++)
+            {
+                int vertex = unweldedEdges ? mesh.TopologyVertices.TopologyVertexIndex(i) : i;
+                Vector3d normal = AmebaMesh.OffsetMesh.Normal(plankton, vertex);
+                offset.Vertices.Add((Point3d)mesh.Vertices[i] + normal * distance);
+            }
+            foreach (MeshFace face in mesh.Faces) { offset.Faces.AddFace(face); }
+            offset.Normals.ComputeNormals();
+            return offset;
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Rhino.Geometry;
 
 namespace AmebaMesh_F
@@ -10,80 +9,157 @@ namespace AmebaMesh_F
     /// </summary>
     public static class MeshClass
     {
-        public static bool IsNakedEdge(Mesh mesh, int edge) => mesh.TopologyEdges.GetConnectedFaces(edge).Length == 1;
+        /// <summary>
+        /// Edges with one face.
+        /// </summary>
+        public static List<int> NakedEdges(Mesh mesh)
+        {
+            List<int> nakedEdges = new List<int>();
+            for (int edge = 0; edge < mesh.TopologyEdges.Count; edge++)
+            {
+                if (mesh.TopologyEdges.GetConnectedFaces(edge).Length == 1) { nakedEdges.Add(edge); }
+            }
+            return nakedEdges;
+        }
 
-        public static bool IsNonManifoldEdge(Mesh mesh, int edge) => mesh.TopologyEdges.GetConnectedFaces(edge).Length > 2;
-
-        public static List<int> NakedEdges(Mesh mesh) =>
-            Enumerable.Range(0, mesh.TopologyEdges.Count).Where(e => IsNakedEdge(mesh, e)).ToList();
-
-        public static List<int> NonManifoldEdges(Mesh mesh) =>
-            Enumerable.Range(0, mesh.TopologyEdges.Count).Where(e => IsNonManifoldEdge(mesh, e)).ToList();
+        /// <summary>
+        /// Edges shared by more than two faces.
+        /// </summary>
+        public static List<int> NonManifoldEdges(Mesh mesh)
+        {
+            List<int> nonManifoldEdges = new List<int>();
+            for (int edge = 0; edge < mesh.TopologyEdges.Count; edge++)
+            {
+                if (mesh.TopologyEdges.GetConnectedFaces(edge).Length > 2) { nonManifoldEdges.Add(edge); }
+            }
+            return nonManifoldEdges;
+        }
 
         /// <summary>
         /// The number of edges shared by more than two faces: 0 when the mesh is manifold.
         /// </summary>
-        public static int isNonManifold(Mesh mesh) => NonManifoldEdges(mesh).Count;
+        public static int isNonManifold(Mesh mesh)
+        {
+            return NonManifoldEdges(mesh).Count;
+        }
 
-        public static bool hasBoundary(Mesh mesh) => NakedEdges(mesh).Count > 0;
+        public static bool hasBoundary(Mesh mesh)
+        {
+            return NakedEdges(mesh).Count > 0;
+        }
 
         /// <summary>
         /// Hull of the points seen from above (XY), counter-clockwise, without repeating the first point.
         /// </summary>
         public static Point3d[] ConvexHull2D(Point3d[] pts)
         {
-            var p = pts.OrderBy(a => a.X).ThenBy(a => a.Y).ToArray();
-            Func<Point3d, Point3d, Point3d, double> cross = (o, a, b) => (a.X - o.X) * (b.Y - o.Y) - (a.Y - o.Y) * (b.X - o.X);
-            var h = new List<Point3d>();
+            List<Point3d> sorted = new List<Point3d>(pts);
+            sorted.Sort((a, b) => a.X != b.X ? a.X.CompareTo(b.X) : a.Y.CompareTo(b.Y));
+            List<Point3d> hull = new List<Point3d>();
+            // The lower chain from left to right, then the upper chain back; each chain drops its
+            // last point, which starts the other.
             for (int pass = 0; pass < 2; pass++)
             {
-                int start = h.Count;
-                foreach (var q in p)
+                int start = hull.Count;
+                foreach (Point3d point in sorted)
                 {
-                    while (h.Count >= start + 2 && cross(h[h.Count - 2], h[h.Count - 1], q) <= 0) h.RemoveAt(h.Count - 1);
-                    h.Add(q);
+                    while (hull.Count >= start + 2 && Turn(hull[hull.Count - 2], hull[hull.Count - 1], point) <= 0)
+                    {
+                        hull.RemoveAt(hull.Count - 1);
+                    }
+                    hull.Add(point);
                 }
-                h.RemoveAt(h.Count - 1);
-                Array.Reverse(p);
+                hull.RemoveAt(hull.Count - 1);
+                sorted.Reverse();
             }
-            return h.ToArray();
+            return hull.ToArray();
+        }
+
+        /// <summary>
+        /// Positive when origin, a, b turn counter-clockwise in XY.
+        /// </summary>
+        private static double Turn(Point3d origin, Point3d a, Point3d b)
+        {
+            return (a.X - origin.X) * (b.Y - origin.Y) - (a.Y - origin.Y) * (b.X - origin.X);
         }
 
         /// <summary>
         /// Incremental hull: triangles facing outwards; points on the hull's faces are left out.
+        /// Null when all points lie in one plane.
         /// </summary>
         public static Mesh ConvexHull3D(Point3d[] pts)
         {
-            int a = 0;
-            int b = Enumerable.Range(0, pts.Length).OrderBy(i => -pts[i].DistanceTo(pts[a])).First();
-            double eps = 1e-9 * Math.Max(1, pts[a].DistanceTo(pts[b]));
-            Func<int, Vector3d> n3 = i => Vector3d.CrossProduct(pts[b] - pts[a], pts[i] - pts[a]);
-            int c = Enumerable.Range(0, pts.Length).OrderBy(i => -n3(i).Length).First();
-            Vector3d n = n3(c);
-            int d = Enumerable.Range(0, pts.Length).OrderBy(i => -Math.Abs(n * (pts[i] - pts[a]))).First();
-            if (Math.Abs(n * (pts[d] - pts[a])) <= eps * Math.Max(eps, n.Length)) return null;
-            if (n * (pts[d] - pts[a]) > 0) { int t = b; b = c; c = t; }
-            var faces = new List<int[]> { new[] { a, b, c }, new[] { a, d, b }, new[] { b, d, c }, new[] { c, d, a } };
-            Func<int[], int, bool> sees = (f, i) =>
+            // The first tetrahedron: point 0, the point farthest from it, the point farthest from
+            // that line and the point farthest from that plane.
+            int first = 0;
+            int second = 0;
+            for (int i = 0; i < pts.Length; i++)
             {
-                var m = Vector3d.CrossProduct(pts[f[1]] - pts[f[0]], pts[f[2]] - pts[f[0]]);
-                m.Unitize();
-                return m * (pts[i] - pts[f[0]]) > eps;
+                if (pts[i].DistanceTo(pts[first]) > pts[second].DistanceTo(pts[first])) { second = i; }
+            }
+            double tolerance = 1e-9 * Math.Max(1, pts[first].DistanceTo(pts[second]));
+            int third = 0;
+            for (int i = 0; i < pts.Length; i++)
+            {
+                if (Vector3d.CrossProduct(pts[second] - pts[first], pts[i] - pts[first]).Length >
+                    Vector3d.CrossProduct(pts[second] - pts[first], pts[third] - pts[first]).Length) { third = i; }
+            }
+            Vector3d normal = Vector3d.CrossProduct(pts[second] - pts[first], pts[third] - pts[first]);
+            int fourth = 0;
+            for (int i = 0; i < pts.Length; i++)
+            {
+                if (Math.Abs(normal * (pts[i] - pts[first])) > Math.Abs(normal * (pts[fourth] - pts[first]))) { fourth = i; }
+            }
+            double height = normal * (pts[fourth] - pts[first]);
+            if (Math.Abs(height) <= tolerance * Math.Max(tolerance, normal.Length)) { return null; }
+            if (height > 0)
+            {
+                int swap = second;
+                second = third;
+                third = swap;
+            }
+            List<int[]> faces = new List<int[]>
+            {
+                new[] { first, second, third }, new[] { first, fourth, second },
+                new[] { second, fourth, third }, new[] { third, fourth, first }
             };
             for (int i = 0; i < pts.Length; i++)
             {
-                var seen = faces.Where(f => sees(f, i)).ToList();
-                if (seen.Count == 0) continue;
-                var sides = new HashSet<(int, int)>(seen.SelectMany(f => new[] { (f[0], f[1]), (f[1], f[2]), (f[2], f[0]) }));
-                faces.RemoveAll(seen.Contains);
-                foreach (var (u, v) in sides) if (!sides.Contains((v, u))) faces.Add(new[] { u, v, i });
+                // Each face the point lies outside of goes; a side of those faces whose reverse is
+                // not among them is on the horizon and gets a face to the point.
+                HashSet<(int, int)> sides = new HashSet<(int, int)>();
+                for (int f = faces.Count - 1; f >= 0; f--)
+                {
+                    int[] face = faces[f];
+                    Vector3d faceNormal = Vector3d.CrossProduct(pts[face[1]] - pts[face[0]], pts[face[2]] - pts[face[0]]);
+                    faceNormal.Unitize();
+                    if (faceNormal * (pts[i] - pts[face[0]]) > tolerance)
+                    {
+                        sides.Add((face[0], face[1]));
+                        sides.Add((face[1], face[2]));
+                        sides.Add((face[2], face[0]));
+                        faces.RemoveAt(f);
+                    }
+                }
+                foreach ((int start, int end) in sides)
+                {
+                    if (!sides.Contains((end, start))) { faces.Add(new[] { start, end, i }); }
+                }
             }
-            var mesh = new Mesh();
-            var id = new Dictionary<int, int>();
-            foreach (var f in faces)
+            Mesh mesh = new Mesh();
+            Dictionary<int, int> meshVertex = new Dictionary<int, int>();
+            foreach (int[] face in faces)
             {
-                var k = f.Select(i => id.TryGetValue(i, out int j) ? j : id[i] = mesh.Vertices.Add(pts[i])).ToArray();
-                mesh.Faces.AddFace(k[0], k[1], k[2]);
+                int[] vertices = new int[3];
+                for (int j = 0; j < 3; j++)
+                {
+                    if (!meshVertex.TryGetValue(face[j], out vertices[j]))
+                    {
+                        vertices[j] = mesh.Vertices.Add(pts[face[j]]);
+                        meshVertex.Add(face[j], vertices[j]);
+                    }
+                }
+                mesh.Faces.AddFace(vertices[0], vertices[1], vertices[2]);
             }
             return mesh;
         }

@@ -24,6 +24,7 @@ namespace Rhino.Geometry.Collections
 
         public int Count => Points.Count;
         public Point3f this[int i] => Points[i];
+        public int TopologyVertexIndex(int vertexIndex) => TopoOf[vertexIndex];
         public int[] IndicesFromFace(int faceIndex) => mesh.Faces[faceIndex].Ids.Select(i => TopoOf[i]).ToArray();
 
         public IEnumerator<Point3f> GetEnumerator() => Points.GetEnumerator();
