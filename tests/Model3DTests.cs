@@ -49,6 +49,8 @@ namespace Ameba.Tests
             Assert.Equal(tris, GlobalVariable.ExternalMesh.Faces.Count);
             var box = GlobalVariable.ExternalMesh.GetBoundingBox(true);
             Assert.Equal(new Point3d(2, 1, 1), box.Max);
+            // Size 0.4 cuts the box's 2-long edge into 5.
+            Assert.Equal(6, GlobalVariable.VerticesIndex.Keys.Count(p => p.Y == 0 && p.Z == 0));
         }
 
         [Fact]

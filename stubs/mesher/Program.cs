@@ -30,7 +30,7 @@ static class Program
         if (geo != input)
             File.Copy(input, geo, true);
         string clmax = double.Parse(size).ToString(CultureInfo.InvariantCulture);
-        var p = Process.Start(new ProcessStartInfo("gmsh", $"\"{geo}\" -{dim} -format msh2 -clmax {clmax} -o \"{output}\"") { UseShellExecute = false });
+        var p = Process.Start(new ProcessStartInfo("gmsh", $"\"{geo}\" -{dim} -format msh2 -clmin {clmax} -clmax {clmax} -o \"{output}\"") { UseShellExecute = false });
         p.WaitForExit();
         return p.ExitCode;
     }
