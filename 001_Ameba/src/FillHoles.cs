@@ -46,7 +46,7 @@ namespace Ameba
             //非流形或者有问题边直接输出
             if (MeshChecker.checkManifold(mesh) > 1)
             {
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, text: "This mesh has non-Manifold edges.");
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, Text: "This mesh has non-Manifold edges.");
                 return;
             }
             DA.SetData(0, FillMeshHoles(mesh));
@@ -524,7 +524,7 @@ namespace Ameba
             // nothing is output.
             if (MeshChecker.checkManifold(mesh) > 1)
             {
-                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, text: "This mesh has non-Manifold edges.");
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, Text: "This mesh has non-Manifold edges.");
                 return;
             }
             DA.GetData(1, ref withBoundaryPts);

@@ -42,9 +42,9 @@ namespace Grasshopper.Kernel
             get { lock (messages) return messages.Count == 0 ? GH_RuntimeMessageLevel.Blank : messages.Max(m => m.Key); }
         }
 
-        public void AddRuntimeMessage(GH_RuntimeMessageLevel level, string text)
+        public void AddRuntimeMessage(GH_RuntimeMessageLevel level, string Text)
         {
-            var message = new KeyValuePair<GH_RuntimeMessageLevel, string>(level, text);
+            var message = new KeyValuePair<GH_RuntimeMessageLevel, string>(level, Text);
             lock (messages)
                 if (!messages.Contains(message)) messages.Add(message);
         }
