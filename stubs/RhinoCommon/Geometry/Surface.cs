@@ -19,12 +19,6 @@ namespace Rhino.Geometry
         internal Point3d[] Loop { get; }
         internal Plane Frame { get; }
 
-        public bool TryGetPlane(out Plane plane)
-        {
-            plane = Frame;
-            return true;
-        }
-
         public Point3d PointAt(double u, double v) => Frame.PointAt(u, v);
         public Vector3d NormalAt(double u, double v) => Frame.ZAxis;
 
