@@ -81,6 +81,8 @@ namespace Ameba.Tests
             Host.Document.NewSolution(false);
             Assert.Equal("F", Out(s, "Sensitivity"));
             Assert.Equal("True", Out(d, "DisplayType"));
+            Host.Click(s, "Displacement");
+            Assert.Equal("U", Out(s, "Sensitivity"));
         }
     }
 }

@@ -72,6 +72,19 @@ namespace MeshTools001
         }
 
         [Fact]
+        public void HostPrintsTheLateResultOfRemeshing3d()
+        {
+            var obj = Path.GetTempFileName();
+            File.WriteAllText(obj, Cube);
+            var w = new StringWriter();
+            var console = System.Console.Out;
+            System.Console.SetOut(w);
+            try { Host.Main(new[] { "Remeshing3d", $"Mesh=mesh({obj})", "C=20", "menu=Run \n執行處理" }); }
+            finally { System.Console.SetOut(console); File.Delete(obj); }
+            Assert.Contains("  Message: cooked", w.ToString());
+        }
+
+        [Fact]
         public void SmoothFreeMovesTheCornerUnlessTheBoundaryIsHeld()
         {
             Assert.Equal(new Point3d(0.5, 0.5, 0), Vals<Mesh>(Run("Smooth_Free", ("M", Grid()), ("Iter", 1)), "Mesh")[0].Vertices[0]);

@@ -148,7 +148,7 @@ namespace Ameba.Tests
             {
                 var p = Solve("PreProcessing", ("Mesh", m.Params.Output[0]), ("Supports", new SupportsType("x")), ("Element Type", "TRI3"),
                     ("Model Name [WARNING:Chinese character or space is prohibited]", "plate"));
-                foreach (var n in names) p.Params.Input[2].AddSource(Source(n));
+                Host.Set(p, "Loads", names.Select(Source).ToArray());
                 p.ExpireSolution(true);
                 return p;
             }

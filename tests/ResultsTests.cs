@@ -9,7 +9,6 @@ using AmebaHost;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Parameters;
 using Grasshopper.Kernel.Special;
-using Rhino.Display;
 using Rhino.Geometry;
 using Xunit;
 
@@ -52,14 +51,6 @@ namespace Ameba.Tests
 
         static string Results(GH_Component d) => string.Join(" | ", Host.Items(d, "Results"));
 
-        static List<string> Draw(GH_Component c)
-        {
-            var p = new DisplayPipeline();
-            c.DrawViewportMeshes(new GH_PreviewArgs(p));
-            c.DrawViewportWires(new GH_PreviewArgs(p));
-            return p.Calls;
-        }
-
         [Fact]
         public void DisplayModeColoursVisibleElementsByMisesWithLegend()
         {
@@ -69,7 +60,7 @@ namespace Ameba.Tests
             Assert.Equal("1 | 2 | 4 | 5 | 6", Results(d));
             Assert.Equal(Color.Blue.ToArgb(), mesh.VertexColors[0].ToArgb());
             Assert.Equal(Color.Red.ToArgb(), mesh.VertexColors[4].ToArgb());
-            var calls = Draw(d);
+            var calls = Host.Preview(d);
             Assert.StartsWith("DrawMeshShaded 5 vertices 3 faces", calls[0]);
             Assert.Contains(calls, c => c.Contains("\"Structure Elements, Display_Mises\""));
             Assert.Equal(22, calls.Count(c => c.StartsWith("Draw2dRectangle")));
@@ -83,7 +74,7 @@ namespace Ameba.Tests
         {
             var d = Display(Plate, PlateRows, 0);
             Assert.Equal(("Structure Elements, No Result", 5, ""), (d.Message, MeshOf(d).Vertices.Count, Results(d)));
-            Assert.DoesNotContain(Draw(d), c => c.StartsWith("Draw2d"));
+            Assert.DoesNotContain(Host.Preview(d), c => c.StartsWith("Draw2d"));
             d = Display(Plate, PlateRows, 10);
             Assert.Equal("-2 | 0 | -1 | 2 | 1", Results(d));
             Assert.Equal(new[] { Color.Blue, Color.FromArgb(190, 0, 210), Color.Blue, Color.Red, Color.Red }.Select(c => c.ToArgb()), MeshOf(d).VertexColors.Select(c => c.ToArgb()));
@@ -125,11 +116,11 @@ namespace Ameba.Tests
         {
             var d = Display(Plate, PlateRows, 1);
             Host.Click(d, "ShowAxisWhenDisplay");
-            var calls = Draw(d);
+            var calls = Host.Preview(d);
             Host.Click(d, "ShowAxisWhenDisplay");
             Assert.DoesNotContain(calls, c => c.StartsWith("DrawMeshShaded"));
             Assert.Contains(calls, c => c.Contains("Display_Mises"));
-            Assert.StartsWith("DrawMeshShaded", Draw(d)[0]);
+            Assert.StartsWith("DrawMeshShaded", Host.Preview(d)[0]);
         }
 
         [Fact]
@@ -154,10 +145,10 @@ namespace Ameba.Tests
             var r = (GH_Component)Host.Create("RenderDisplay");
             Host.Set(r, "G", g);
             Host.Document.NewSolution(false);
-            Assert.Equal(new[] { "DrawMeshShaded", "DrawMeshWires", "DrawBrepShaded", "DrawBrepWires" }, Draw(r).Select(c => c.Split(' ')[0]));
+            Assert.Equal(new[] { "DrawMeshShaded", "DrawMeshWires", "DrawBrepShaded", "DrawBrepWires" }, Host.Preview(r).Select(c => c.Split(' ')[0]));
             Host.Set(r, r.Params.Input[1].Name, false);
             Host.Document.NewSolution(false);
-            Assert.Equal(new[] { "DrawMeshShaded", "DrawBrepShaded" }, Draw(r).Select(c => c.Split(' ')[0]));
+            Assert.Equal(new[] { "DrawMeshShaded", "DrawBrepShaded" }, Host.Preview(r).Select(c => c.Split(' ')[0]));
         }
     }
 }
