@@ -60,6 +60,13 @@ namespace MeshTools001
         }
 
         [Fact]
+        public void Rebuilding2dMakesTheInnerLoopAHoleOfTheOuterOne()
+        {
+            var b = Vals<Brep>(Run("Rebuilding2d", ("M", Grid(4)), ("S", 0)), "Brep");
+            Assert.Equal(9 - 1, AreaMassProperties.Compute(b.Single()).Area, 6);
+        }
+
+        [Fact]
         public void Remeshing3dShowsTheGridBoxThenTheVoxelShellAfterRun()
         {
             var c = Run("Remeshing3d", ("M", Obj(Cube)), ("C", 4));
@@ -69,6 +76,20 @@ namespace MeshTools001
             Host.Settle();
             Assert.Equal(6 * 16, Vals<Mesh>(c, "Mesh")[0].Faces.Count);
             Assert.Equal("cooked", c.Message);
+        }
+
+        // A box three times as tall as wide, and the unit cube seen from a plane whose grid cells meet its triangles' shared edges.
+        [Theory]
+        [InlineData(3, "plane(0,0,0;0,0,1)", 0.13, 6 * 6 * 2 + 6 * 15 * 4)]
+        [InlineData(1, "plane(0,0,0;0,1,0)", 0.1, 6 * 6 * 6)]
+        public void Remeshing3dShellsTheWholeBox(float height, string plane, double offset, int faces)
+        {
+            var m = Obj(Cube);
+            for (int i = 0; i < m.Vertices.Count; i++) m.Vertices[i] = new Point3f(m.Vertices[i].X, m.Vertices[i].Y, m.Vertices[i].Z * height);
+            var c = Run("Remeshing3d", ("M", m), ("P", Host.Parse(plane)), ("C", 6), ("O", offset));
+            Host.Click(c, "Run \n執行處理");
+            Host.Settle();
+            Assert.Equal(faces, Vals<Mesh>(c, "Mesh")[0].Faces.Count);
         }
 
         [Fact]

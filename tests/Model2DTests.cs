@@ -24,13 +24,13 @@ namespace Ameba.Tests
         static GH_Component Solve(string name, params (string, object)[] inputs) =>
             Run(name, inputs.Select(i => (i.Item1, i.Item2 is string s ? s.Split('|').Select(x => Host.Parse(x)).ToArray() : i.Item2)).ToArray());
 
-        // The 10 x 5 plate meshed with size 1: through the menu the first time, then reloaded from mesh.xml.
-        static GH_Component Plate(bool fresh = false)
+        // The 10 x 5 plate (or another region) meshed with size 1: through the menu the first time, then reloaded from mesh.xml.
+        static GH_Component Plate(bool fresh = false, string name = "plate", string geometry = "rect(0,0;10,5)")
         {
             if (fresh && Directory.Exists(Dir)) Directory.Delete(Dir, true);
             GlobalVariable.Dim = 0;
-            var m = Solve("AmebaMesh", ("Filepath", Dir), ("Model Name", "plate"), ("Geometry", "rect(0,0;10,5)"), ("Size", 1.0));
-            if (File.Exists(Xml)) return m;
+            var m = Solve("AmebaMesh", ("Filepath", Dir), ("Model Name", name), ("Geometry", geometry), ("Size", 1.0));
+            if (File.Exists(Path.Combine(Dir, "Quametro", name, "mesh.xml"))) return m;
             Host.Click(m, "生成网格");
             SpinWait.SpinUntil(() => m.Message.StartsWith("当前网格信息") || Msg(m, GH_RuntimeMessageLevel.Warning) != "", 60000);
             return m;
@@ -50,6 +50,15 @@ namespace Ameba.Tests
             m.ExpireSolution(true);
             Assert.Equal(2, GlobalVariable.Dim);
             Assert.Contains("\n" + tris + "。", Msg(m, GH_RuntimeMessageLevel.Error));
+        }
+
+        [Fact]
+        public void MenuMeshesTheRegionOfAClosedCurve()
+        {
+            Plate(true, "L", "poly(0,0,0;10,0,0;10,4,0;4,4,0;4,10,0;0,10,0;0,0,0)");
+            var x = GlobalVariable.ExternalMesh;
+            Point3d P(int i) => x.Vertices[i];
+            Assert.Equal(10 * 4 + 4 * 6, x.Faces.Sum(f => Vector3d.CrossProduct(P(f.B) - P(f.A), P(f.C) - P(f.A)).Length / 2), 6);
         }
 
         [Fact]

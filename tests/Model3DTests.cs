@@ -105,7 +105,7 @@ namespace Ameba.Tests
             MeshBox();
             var s = Run("Support3D", ("Geometry", P("pt(0.1,0,0)", "rect(0,0;2,1)")), ("Ux", P("1")), ("Dis", P("0.01")));
             var sup = Host.Items(s, "Supports");
-            Assert.Equal("[0,\r\n10]\r\n0\r\n", sup[0]);
+            Assert.Equal("[3,\r\n10]\r\n0\r\n", sup[0]);
             Assert.Equal(GlobalVariable.VerticesIndex.Keys.Count(p => p.Z == 0), sup[1].Split(new[] { ",\r\n" }, 0).Length - 1);
             Assert.Equal("Select 1 point support(s)\nSelect 1 surface support(s)", s.Message);
             Assert.Contains("Please set min distacne is not 0", Msg(Run("Support3D", ("Geometry", P("pt(0,0,0)")), ("Dis", P("0"))), GH_RuntimeMessageLevel.Warning));

@@ -58,7 +58,7 @@ namespace Ameba.Tests
         public void CurvesDomainKeepsCurvesAndDuplicatesBrepEdges()
         {
             var box = RhinoDoc.ActiveDoc.Objects.Add(Host.Parse("box(0,0,0;1,2,3)") as Brep);
-            var c = Picked("CurvesDomain", "Set Curves", Host.Parse("poly(0,0,0;3,4,0)"), new ObjRef(box, -1, 8));
+            var c = Picked("CurvesDomain", "Set Curves", Host.Parse("poly(0,0,0;3,4,0)"), new ObjRef(box, -1, 0));
             var expected = "Open curve, length 5 | Open curve, length 3";
             Assert.Equal(expected, Out(c));
             var copy = Reopened(c);
@@ -98,11 +98,11 @@ namespace Ameba.Tests
         public void SurfacesDomainDuplicatesPickedFaces()
         {
             var box = RhinoDoc.ActiveDoc.Objects.Add(Host.Parse("box(0,0,0;1,2,3)") as Brep);
-            var c = Picked("SurfacesDomain", "Select Surface", Host.Parse("rect(0,0;2,3)"), new ObjRef(box, 2));
+            var c = Picked("SurfacesDomain", "Select Surface", Host.Parse("rect(0,0;2,3)"), new ObjRef(box, 0));
             Assert.Equal("6 3", Areas(c));
             var copy = Reopened(c);
             Assert.Equal("6 3", Areas(copy));
-            DoubleClick(copy, new ObjRef(box, 0));
+            DoubleClick(copy, new ObjRef(box, 1));
             Assert.Equal("2", Areas(copy));
         }
     }

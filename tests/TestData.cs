@@ -19,9 +19,9 @@ namespace Ameba.Tests
             try { return Host.ReadObj(path); } finally { File.Delete(path); }
         }
 
-        // A 3 by 3 grid of unit quads; face 4 is the middle one.
-        public static Mesh Grid() => Obj(string.Join("\n", Enumerable.Range(0, 16).Select(i => $"v {i % 4} {i / 4} 0")
-            .Concat(Enumerable.Range(0, 9).Select(i => { int k = i / 3 * 4 + i % 3 + 1; return $"f {k} {k + 1} {k + 5} {k + 4}"; }))));
+        // A 3 by 3 grid of unit quads, less the face skip; face 4 is the middle one.
+        public static Mesh Grid(int skip = -1) => Obj(string.Join("\n", Enumerable.Range(0, 16).Select(i => $"v {i % 4} {i / 4} 0")
+            .Concat(Enumerable.Range(0, 9).Where(i => i != skip).Select(i => { int k = i / 3 * 4 + i % 3 + 1; return $"f {k} {k + 1} {k + 5} {k + 4}"; }))));
 
         public static GH_Component Run(string name, params (string, object)[] inputs)
         {

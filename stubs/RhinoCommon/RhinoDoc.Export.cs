@@ -1,4 +1,4 @@
-// Stand-in for Rhino's _ExportSelected: writes the selected planar breps and surfaces as a gmsh .geo script.
+// Stand-in for Rhino's _ExportSelected: writes the selected planar breps and surfaces (with their holes) as a gmsh .geo script.
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -15,7 +15,7 @@ namespace Rhino
             var geo = new StringBuilder();
             var pts = new List<Point3d>();
             var lines = new Dictionary<(int, int), int>();
-            int surf = 0, vol = 0;
+            int surf = 0, vol = 0, loops = 0;
             int PointId(Point3d p)
             {
                 int i = pts.FindIndex(q => q.DistanceTo(p) <= 1e-6) + 1;
@@ -24,6 +24,24 @@ namespace Rhino
                 geo.AppendLine(string.Format(CultureInfo.InvariantCulture, "Point({0}) = {{{1}, {2}, {3}}};", pts.Count, p.X, p.Y, p.Z));
                 return pts.Count;
             }
+            int CurveLoop(Point3d[] corners)
+            {
+                var ids = corners.Select(PointId).ToList();
+                var loop = new List<int>();
+                for (int i = 0; i < ids.Count; i++)
+                {
+                    int a = ids[i], b = ids[(i + 1) % ids.Count];
+                    if (lines.TryGetValue((b, a), out int back)) { loop.Add(-back); continue; }
+                    if (!lines.TryGetValue((a, b), out int l))
+                    {
+                        lines[(a, b)] = l = lines.Count + 1;
+                        geo.AppendLine($"Line({l}) = {{{a}, {b}}};");
+                    }
+                    loop.Add(l);
+                }
+                geo.AppendLine($"Curve Loop({++loops}) = {{{string.Join(", ", loop)}}};");
+                return loops;
+            }
             foreach (var o in Objects.GetSelectedObjects(false, false))
             {
                 var brep = o.Geometry as Brep ?? (o.Geometry as Surface)?.ToBrep();
@@ -31,22 +49,8 @@ namespace Rhino
                 var surfaces = new List<int>();
                 foreach (var f in brep.Faces)
                 {
-                    var ids = f.Loop.Select(PointId).ToList();
-                    var loop = new List<int>();
-                    for (int i = 0; i < ids.Count; i++)
-                    {
-                        int a = ids[i], b = ids[(i + 1) % ids.Count];
-                        if (lines.TryGetValue((b, a), out int back)) { loop.Add(-back); continue; }
-                        if (!lines.TryGetValue((a, b), out int l))
-                        {
-                            lines[(a, b)] = l = lines.Count + 1;
-                            geo.AppendLine($"Line({l}) = {{{a}, {b}}};");
-                        }
-                        loop.Add(l);
-                    }
                     surfaces.Add(++surf);
-                    geo.AppendLine($"Curve Loop({surf}) = {{{string.Join(", ", loop)}}};");
-                    geo.AppendLine($"Plane Surface({surf}) = {{{surf}}};");
+                    geo.AppendLine($"Plane Surface({surf}) = {{{string.Join(", ", new[] { f.Loop }.Concat(f.Holes).Select(CurveLoop))}}};");
                 }
                 if (brep.IsSolid)
                 {

@@ -154,6 +154,7 @@ namespace Grasshopper.Kernel
             {
                 case Brep b: brep = b; return true;
                 case Surface s when type != GH_Conversion.Exact: brep = s.ToBrep(); return true;
+                case Curve c when Sec(type) && Brep.CreatePlanarBreps(new[] { c }) is var b && b.Length == 1: brep = b[0]; return true;
             }
             return false;
         }
@@ -171,10 +172,12 @@ namespace Grasshopper.Kernel
         public static bool ToGHSurface(object data, GH_Conversion type, ref GH_Surface surface)
         {
             if (data is GH_Surface gs) { surface = gs; return true; }
+            Brep planar = null;
             switch (Raw(data))
             {
                 case Surface s: surface = new GH_Surface(s); return true;
                 case Brep b when type != GH_Conversion.Exact && b.Faces.Count == 1: surface = new GH_Surface(b); return true;
+                case Curve c when ToBrep(c, ref planar, type): surface = new GH_Surface(planar); return true;
             }
             return false;
         }

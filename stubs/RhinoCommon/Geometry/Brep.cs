@@ -11,9 +11,11 @@ namespace Rhino.Geometry
     public partial class Brep : GeometryBase
     {
         // Each loop is an open list of corners (the first is not repeated). Shared edges are found within tol.
-        internal Brep(IEnumerable<IEnumerable<Point3d>> loops, double tol = 1e-6)
+        // Holes are inner loops of the first face.
+        internal Brep(IEnumerable<IEnumerable<Point3d>> loops, double tol = 1e-6, IEnumerable<IEnumerable<Point3d>> holes = null)
         {
             var polys = loops.Select(Clean).Where(l => l.Count >= 3).ToList();
+            var inner = (holes ?? Enumerable.Empty<IEnumerable<Point3d>>()).Select(Clean).ToList();
             var verts = new List<Point3d>();
             Func<Point3d, int> vid = p =>
             {
@@ -23,9 +25,10 @@ namespace Rhino.Geometry
             };
             var ids = polys.Select(l => l.Select(vid).ToList()).ToList();
             Orient(ids);
-            var faces = ids.Select((l, i) => new BrepFace(this, i, l.Select(k => verts[k]).ToArray())).ToList();
+            var hids = inner.Select(l => l.Select(vid).ToList()).ToList();
+            var faces = ids.Select((l, i) => new BrepFace(this, i, l.Select(k => verts[k]).ToArray(), i == 0 ? inner.Select(h => h.ToArray()).ToArray() : null)).ToList();
             var edges = new Dictionary<(int, int), BrepEdge>();
-            foreach (var l in ids)
+            foreach (var l in ids.Concat(hids))
                 for (int i = 0; i < l.Count; i++)
                 {
                     var key = (Math.Min(l[i], l[(i + 1) % l.Count]), Math.Max(l[i], l[(i + 1) % l.Count]));
@@ -93,7 +96,7 @@ namespace Rhino.Geometry
 
         public double GetVolume() => Math.Abs(SignedVolume());
 
-        public double GetArea() => Faces.Sum(f => BrepMath.Area(f.Loop));
+        public double GetArea() => AreaMassProperties.Compute(this).Area;
 
         public Point3d[] DuplicateVertices() => Vertices.Select(v => v.Location).ToArray();
 
@@ -111,29 +114,35 @@ namespace Rhino.Geometry
         public override BoundingBox GetBoundingBox(bool accurate) => BoxIn(Plane.WorldXY);
         internal override BoundingBox BoxIn(Plane plane) => BoxOf(DuplicateVertices(), plane);
 
-        // Corners 0-3 go round the bottom, 4-7 round the top.
+        // Corners 0-3 go round the bottom, 4-7 round the top. The first face is the y-min side, from corner 1 upwards:
+        // its frame (x up, y along -x) flipped runs along -x and up from corner 1, its normal into the box.
         public static Brep CreateFromBox(IEnumerable<Point3d> corners)
         {
             var c = corners.ToArray();
-            int[][] f = { new[] { 0, 3, 2, 1 }, new[] { 4, 5, 6, 7 }, new[] { 0, 1, 5, 4 }, new[] { 1, 2, 6, 5 }, new[] { 2, 3, 7, 6 }, new[] { 3, 0, 4, 7 } };
+            int[][] f = { new[] { 1, 5, 4, 0 }, new[] { 0, 3, 2, 1 }, new[] { 4, 5, 6, 7 }, new[] { 1, 2, 6, 5 }, new[] { 2, 3, 7, 6 }, new[] { 3, 0, 4, 7 } };
             return new Brep(f.Select(l => l.Select(i => c[i])));
         }
 
         public static Brep[] CreatePlanarBreps(IEnumerable<Curve> inputLoops) => CreatePlanarBreps(inputLoops, RhinoMath.ZeroTolerance);
 
-        // One single-face brep per closed curve that lies in a plane within tolerance.
+        // One single-face brep per closed curve that lies in a plane within tolerance; a loop inside other loops
+        // of its plane is a hole of the smallest of them.
         public static Brep[] CreatePlanarBreps(IEnumerable<Curve> inputLoops, double tolerance)
         {
-            var res = new List<Brep>();
+            var res = new List<(List<Point3d>, Plane)>();
+            Func<Plane, List<Point3d>, bool> inPlane = (pl, pts) => pts.All(p => pl.ClosestPoint(p).DistanceTo(p) <= Math.Max(tolerance, 1e-9));
             foreach (var c in inputLoops)
             {
                 if (c == null || !c.IsClosed) continue;
                 var pts = Corners(c);
                 if (Plane.FitPlaneToPoints(pts, out var pl) == PlaneFitResult.Failure) continue;
-                if (pts.All(p => pl.ClosestPoint(p).DistanceTo(p) <= Math.Max(tolerance, 1e-9)))
-                    res.Add(new Brep(new[] { pts }));
+                if (inPlane(pl, pts))
+                    res.Add((pts, pl));
             }
-            return res.Where(b => b.Faces.Count > 0).ToArray();
+            var outer = res.Select(l => res.Where(o => o.Item1 != l.Item1 && inPlane(o.Item2, l.Item1) && BrepMath.Inside(o.Item1, o.Item2.ZAxis, l.Item1[0]))
+                .OrderBy(o => BrepMath.Area(o.Item1)).Select(o => o.Item1).FirstOrDefault()).ToList();
+            return res.Where((l, i) => outer[i] == null).Select(l => new Brep(new[] { l.Item1 }, holes: res.Where((h, k) => outer[k] == l.Item1).Select(h => h.Item1)))
+                .Where(b => b.Faces.Count > 0).ToArray();
         }
 
         internal static List<Point3d> Corners(Curve c) => c.TryGetPolyline(out var pl) ? pl.ToList() : c.Sample(64);
@@ -173,11 +182,13 @@ namespace Rhino.Geometry
 
     public class BrepFace
     {
-        internal BrepFace(Brep brep, int index, Point3d[] loop) { Brep = brep; FaceIndex = index; Loop = loop; }
+        internal BrepFace(Brep brep, int index, Point3d[] loop, Point3d[][] holes = null) { Brep = brep; FaceIndex = index; Loop = loop; Holes = holes ?? new Point3d[0][]; }
 
         internal Brep Brep { get; }
         // Corners of the outer loop, in order, oriented so that the Newell normal points out of a solid.
         internal Point3d[] Loop { get; }
+        // Corners of each inner loop.
+        internal Point3d[][] Holes { get; }
         public int FaceIndex { get; }
 
         public Surface DuplicateSurface() => new Surface(Loop);

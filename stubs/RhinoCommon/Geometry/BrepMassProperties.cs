@@ -6,11 +6,12 @@ namespace Rhino.Geometry
 {
     public class AreaMassProperties
     {
-        AreaMassProperties(IEnumerable<Point3d[]> polys)
+        // Holes take their area away.
+        AreaMassProperties(IEnumerable<Point3d[]> polys, IEnumerable<Point3d[]> holes = null)
         {
-            var l = polys.Where(p => p.Length >= 3).ToList();
-            Area = l.Sum(p => BrepMath.Area(p));
-            var s = l.Aggregate(Point3d.Origin, (c, p) => c + BrepMath.Centroid(p) * BrepMath.Area(p));
+            var l = polys.Where(p => p.Length >= 3).Select(p => (p, BrepMath.Area(p))).Concat((holes ?? new Point3d[0][]).Select(p => (p, -BrepMath.Area(p)))).ToList();
+            Area = l.Sum(p => p.Item2);
+            var s = l.Aggregate(Point3d.Origin, (c, p) => c + BrepMath.Centroid(p.Item1) * p.Item2);
             Centroid = Area > 0 ? s / Area : Point3d.Unset;
         }
 
@@ -18,7 +19,7 @@ namespace Rhino.Geometry
         public Point3d Centroid { get; }
 
         public static AreaMassProperties Compute(Surface surface) => new AreaMassProperties(new[] { surface.Loop });
-        public static AreaMassProperties Compute(Brep brep) => new AreaMassProperties(brep.Faces.Select(f => f.Loop));
+        public static AreaMassProperties Compute(Brep brep) => new AreaMassProperties(brep.Faces.Select(f => f.Loop), brep.Faces.SelectMany(f => f.Holes));
 
         public static AreaMassProperties Compute(Curve closedPlanarCurve) =>
             closedPlanarCurve.IsClosed ? new AreaMassProperties(new[] { Brep.Corners(closedPlanarCurve).Skip(1).ToArray() }) : null;

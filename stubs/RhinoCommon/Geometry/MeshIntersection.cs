@@ -24,7 +24,7 @@ namespace Rhino.Geometry.Intersect
             return res.ToArray();
         }
 
-        // Points where the edges of triangle a pass through triangle b (coplanar edges are skipped).
+        // Points where the edges of triangle a pass through triangle b or its edges (coplanar edges are skipped).
         static IEnumerable<Point3d> Crossings(Point3d[] a, Point3d[] b)
         {
             var n = BrepMath.Normal(b);
@@ -34,7 +34,7 @@ namespace Rhino.Geometry.Intersect
                 double dp = (p - b[0]) * n, dq = (q - b[0]) * n;
                 if (dp * dq > 0 || dp == dq) continue;
                 var x = p + (q - p) * (dp / (dp - dq));
-                if (BrepMath.Inside(b, n, x)) yield return x;
+                if (BrepMath.ClosestOnPolygon(b, x).DistanceTo(x) <= 1e-9) yield return x;
             }
         }
     }
