@@ -148,7 +148,7 @@ namespace AmebaHost
             if (int.TryParse(text, NumberStyles.Integer, Inv, out int n)) return n;
             if (double.TryParse(text, NumberStyles.Float, Inv, out double d)) return d;
             if (bool.TryParse(text, out bool b)) return b;
-            return new Grasshopper.Kernel.Types.GH_String(text);
+            return new GH_String(text);
         }
 
         static double[] Numbers(string s) => s.Split(',').Select(x => double.Parse(x, Inv)).ToArray();
@@ -194,7 +194,7 @@ namespace AmebaHost
                 foreach (var call in Preview(c)) w.WriteLine("  Preview: " + call);
             }
             else if (obj is IGH_Param p)
-                w.WriteLine("  " + p.Name + ": " + string.Join(" | ", p.VolatileData.AllData(true).Select(g => g.ToString())));
+                w.WriteLine("  " + p.Name + ": " + string.Join(" | ", Items(p, p.Name)));
             if (obj is GH_ActiveObject a)
                 foreach (GH_RuntimeMessageLevel level in new[] { GH_RuntimeMessageLevel.Error, GH_RuntimeMessageLevel.Warning, GH_RuntimeMessageLevel.Remark })
                     foreach (var m in a.RuntimeMessages(level))

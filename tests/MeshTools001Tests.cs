@@ -13,8 +13,6 @@ namespace MeshTools001
     {
         static GH_Component Run(string name, params (string, object)[] inputs) => Ameba.Tests.TestData.Run("Ameba." + name, inputs);
 
-        static T[] Vals<T>(GH_Component c, string output) => Host.Output(c, output).VolatileData.AllData(true).Select(g => (T)g.ScriptVariable()).ToArray();
-
         [Fact]
         public void FillHolesFansTheOuterLoopOfAGridIntoAClosedMesh()
         {

@@ -59,7 +59,7 @@ namespace Ameba.Tests
                 new XElement("nodes", nodes), new XElement("elements", cells))).ToString();
         }
 
-        static Mesh MeshOf(GH_Component d) => (Mesh)Host.Output(d, "DeformedMesh").VolatileData.AllData(true).FirstOrDefault()?.ScriptVariable();
+        static Mesh MeshOf(GH_Component d) => TestData.Vals<Mesh>(d, "DeformedMesh").FirstOrDefault();
 
         static string Results(GH_Component d) => string.Join(" | ", Host.Items(d, "Results"));
 

@@ -38,6 +38,9 @@ namespace Ameba.Tests
             return (faces.Count(n => n == 1), faces.Count(n => n > 2));
         }
 
+        // Each item of an output, as the value it wraps.
+        public static T[] Vals<T>(IGH_DocumentObject c, string output) => Host.Output(c, output).VolatileData.AllData(true).Select(g => (T)g.ScriptVariable()).ToArray();
+
         public static string Out(IGH_DocumentObject c, string output) => string.Join(" | ", Host.Items(c, output));
     }
 }
