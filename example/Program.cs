@@ -171,15 +171,17 @@ namespace AmebaHost
             return mesh;
         }
 
-        /// <summary>Waits for work that components run on the thread pool (a mesher run) to end.</summary>
+        /// <summary>Waits for work that components run on the thread pool (a mesher run) to end, running
+        /// the calls it hands to the UI thread.</summary>
         public static bool Settle()
         {
             System.Threading.ThreadPool.GetMaxThreads(out int max, out _);
             for (bool waited = false; ; waited = true)
             {
                 System.Threading.Thread.Sleep(100);
+                RhinoApp.Wait();
                 System.Threading.ThreadPool.GetAvailableThreads(out int free, out _);
-                if (free >= max) return waited;
+                if (free >= max) { RhinoApp.Wait(); return waited; }
             }
         }
 

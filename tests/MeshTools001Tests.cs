@@ -88,6 +88,31 @@ namespace MeshTools001
             Assert.Equal(faces, Vals<Mesh>(c, "Mesh")[0].Faces.Count);
         }
 
+        // The second component's solve, while the first one's cell tasks still run, leaves the first one's mesh as it was.
+        [Fact]
+        public void Remeshing3dShellsEachComponentsOwnMesh()
+        {
+            var far = Obj(Cube);
+            for (int i = 0; i < far.Vertices.Count; i++) far.Vertices[i] = new Point3f(far.Vertices[i].X + 100, far.Vertices[i].Y, far.Vertices[i].Z);
+            var a = Run("Remeshing3d", ("M", Obj(Cube)), ("C", 20));
+            var b = Run("Remeshing3d", ("M", far), ("C", 20));
+            Host.Click(a, "Run \n執行處理");
+            Host.Click(b, "Run \n執行處理");
+            Host.Settle();
+            Assert.Equal(0, Vals<Mesh>(a, "Mesh")[0].GetBoundingBox(true).Min.X, 0);
+            Assert.Equal(100, Vals<Mesh>(b, "Mesh")[0].GetBoundingBox(true).Min.X, 0);
+        }
+
+        [Fact]
+        public void Remeshing3dRefusesCellsSmallerThanTheModelTolerance()
+        {
+            var m = Obj(Cube);
+            for (int i = 0; i < m.Vertices.Count; i++) m.Vertices[i] = new Point3f(m.Vertices[i].X / 100, m.Vertices[i].Y / 100, m.Vertices[i].Z / 100);
+            var c = Run("Remeshing3d", ("M", m), ("C", 60), ("O", 0.001));
+            Assert.Equal("", Out(c, "Mesh"));
+            Assert.Contains("Grid Count is too large for this mesh and the model tolerance \n網格數對此網格及模型公差過大", c.RuntimeMessages(GH_RuntimeMessageLevel.Error));
+        }
+
         [Fact]
         public void HostPrintsTheLateResultOfRemeshing3d()
         {

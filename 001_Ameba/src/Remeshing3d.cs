@@ -80,10 +80,13 @@ namespace Ameba
 
         #region 新方法
         /// <summary>
-        /// Static so that the static MatchBox can read it. All instances of this component share
-        /// this one field.
+        /// The input mesh of the last solve; AddboxCalculate hands it to each MatchBox task.
         /// </summary>
-        static Mesh _m;
+        Mesh _m;
+        /// <summary>
+        /// The shell of the last run, output by the solve that its task starts.
+        /// </summary>
+        Mesh _result;
         [MethodImpl(MethodImplOptions.NoInlining)] 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
@@ -93,7 +96,7 @@ namespace Ameba
             int count = 0;
             List<double> offset = new List<double>();
 
-            // The input mesh is stored in the shared static field that every MatchBox task reads.
+            // The input mesh is stored in the field that AddboxCalculate hands to every MatchBox task.
             if (!DA.GetData(0, ref _m)) { return; }
             if (!DA.GetData(1, ref plane)) { return; }
             if (!DA.GetData(2, ref count)) { return; }
@@ -130,6 +133,11 @@ namespace Ameba
             // number of decimals in the model tolerance. For example, length 10.2, count 20 and
             // tolerance 0.001 give a divisor of 0.51.
             double divisor = Math.Round(length / count, digits);
+            if (divisor == 0)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Grid Count is too large for this mesh and the model tolerance \n網格數對此網格及模型公差過大");
+                return;
+            }
             int widthCount = Convert.ToInt32(width / divisor), heightCount = Convert.ToInt32(height / divisor);
 
             NurbsSurface ns = boxReal.ToBrep().Faces[0].ToNurbsSurface();
@@ -166,6 +174,8 @@ namespace Ameba
             Box box = new Box(bboxPlane, new Interval(0, count * divisor), new Interval(0, heightCount * divisor), new Interval(0, widthCount * divisor));
             #endregion
 
+            // The solve that a finished run starts outputs its shell and starts no other run.
+            if (_result != null) { DA.SetData(0, _result); _result = null; return; }
             // Until Run is clicked or Auto is on, only the outer grid box is output as a preview
             // and no intersection work is done.
             if (!Start && !Auto) { Message = "auto"; DA.SetData(0, Mesh.CreateFromBox(box, 1, 1, 1)); return; }
@@ -173,7 +183,8 @@ namespace Ameba
 
             tasklist = AddboxCalculate(bboxPlane, count, widthCount, heightCount, divisor);
             // The wait and the merge run on a background task so the UI is not blocked.
-            // SolveInstance returns first, and the output is set later from that task.
+            // SolveInstance returns first; the task hands its result to the UI thread, whose new
+            // solve outputs it.
             Task.Run(() =>
             {
                 Task[] to = tasklist.ToArray();
@@ -187,8 +198,12 @@ namespace Ameba
                 }
                 if (!inter_Meshtemp.Faces.Any())
                 {
-                    Message = "No mesh result";
-                    AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "No mesh result");
+                    RhinoApp.InvokeOnUiThread(new Action(() =>
+                    {
+                        Message = "No mesh result";
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "No mesh result");
+                        OnDisplayExpired(true);
+                    }));
                     return;
                 }
                 Mesh newMesh = new Mesh();
@@ -200,33 +215,27 @@ namespace Ameba
                 {
                     if (newMesh.TopologyEdges.GetConnectedFaces(z).Length > 2) { countDup++; }
                 }
-                if (countDup != 0)
+                // The component's state changes on the UI thread. Expiring the component solves it
+                // again, which outputs the result and clears its messages, so they are added after.
+                RhinoApp.InvokeOnUiThread(new Action(() =>
                 {
-                    AddRuntimeMessage(
-                        GH_RuntimeMessageLevel.Error, 
-                        $"Mesh is not watertight. Need to remesh \n網格結果有{countDup}個重疊的邊，需要進行網格化處理");
-                }
-                else
-                {
-                    AddRuntimeMessage(GH_RuntimeMessageLevel.Remark, "Mesh is watertight! \n網格結果是次貼網格!");
-                }
-
-                Message = "cooked";
-                // Downstream recipients are expired by hand because the result arrives after the
-                // normal solve pass has already finished.
-                OnDisplayExpired(true);
-                Params.Output[0].ExpireSolution(true);
-                DA.SetData(0, newMesh);
-
-                foreach (var item in Params.Output)
-                {
-                    foreach (var item2 in item.Recipients)
+                    _result = newMesh;
+                    ExpireSolution(true);
+                    if (countDup != 0)
                     {
-                        item2.ExpireSolution(true);
+                        AddRuntimeMessage(
+                            GH_RuntimeMessageLevel.Error, 
+                            $"Mesh is not watertight. Need to remesh \n網格結果有{countDup}個重疊的邊，需要進行網格化處理");
                     }
-                }
-                OnDisplayExpired(true);
-                RhinoDoc.ActiveDoc.Views.Redraw();
+                    else
+                    {
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Remark, "Mesh is watertight! \n網格結果是次貼網格!");
+                    }
+
+                    Message = "cooked";
+                    OnDisplayExpired(true);
+                    RhinoDoc.ActiveDoc.Views.Redraw();
+                }));
             });
             // Reset right after the background task is queued, so one Run click causes a single
             // computation.
@@ -236,6 +245,7 @@ namespace Ameba
         public List<Task<Mesh>> AddboxCalculate(Plane plane, int xCount, int yCount, int zCount, double unit)
         {
             List<Task<Mesh>> taskList = new List<Task<Mesh>>();
+            Mesh mesh = _m;
             for (int i = 0; i < xCount; i++)
             {
                 int asy1 = i;
@@ -245,21 +255,21 @@ namespace Ameba
                     for (int k = 0; k < zCount; k++)
                     {
                         int asy3 = k;
-                        taskList.Add(Task.Run(() => MatchBox(plane, asy1, asy2, asy3, unit)));
+                        taskList.Add(Task.Run(() => MatchBox(mesh, plane, asy1, asy2, asy3, unit)));
                     }
                 }
             }
             return taskList;
         }
         [MethodImpl(MethodImplOptions.NoInlining)] 
-        public static Mesh MatchBox(Plane plane, int x, int y, int z, double unit)
+        public static Mesh MatchBox(Mesh mesh, Plane plane, int x, int y, int z, double unit)
         {
             Mesh inter_Mesh = Mesh.CreateFromBox(new Box(plane,
                                                        new Interval(unit * x, (x + 1) * unit), 
                                                        new Interval(unit * z, (z + 1) * unit), 
                                                        new Interval(unit * y, (y + 1) * unit)),
                                                  1, 1, 1);
-            Line[] inter_MeshMeshIntersectMesh = Intersection.MeshMeshFast(_m, inter_Mesh);
+            Line[] inter_MeshMeshIntersectMesh = Intersection.MeshMeshFast(mesh, inter_Mesh);
             if (inter_MeshMeshIntersectMesh.Length != 0)
                 return inter_Mesh;
             else

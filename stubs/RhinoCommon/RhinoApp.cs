@@ -1,10 +1,14 @@
-// Stand-in for the Rhino application: its version and the one script command the project runs.
+// Stand-in for the Rhino application: its version, the one script command the project runs, and calls
+// handed to the UI thread, which the host runs when it pumps its messages (Wait).
 using System;
+using System.Collections.Concurrent;
 
 namespace Rhino
 {
     public static class RhinoApp
     {
+        static readonly ConcurrentQueue<Tuple<Delegate, object[]>> uiCalls = new ConcurrentQueue<Tuple<Delegate, object[]>>();
+
         public static int ExeVersion => 7;
 
         public static bool RunScript(string script, bool echo)
@@ -15,6 +19,14 @@ namespace Rhino
                 return false;
             var path = s.Substring(export.Length).Trim().Trim('"');
             return RhinoDoc.ActiveDoc.ExportSelected(path);
+        }
+
+        public static void InvokeOnUiThread(Delegate method, params object[] args) => uiCalls.Enqueue(Tuple.Create(method, args));
+
+        // Runs the calls handed to the UI thread, on the calling thread (the host's UI thread).
+        public static void Wait()
+        {
+            while (uiCalls.TryDequeue(out var call)) call.Item1.DynamicInvoke(call.Item2);
         }
     }
 }

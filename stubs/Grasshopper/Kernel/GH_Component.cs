@@ -72,8 +72,10 @@ namespace Grasshopper.Kernel
                 int items = Math.Max(1, inputs.Select((p, i) => p.Access == GH_ParamAccess.item ? branches[i].Count : 0).DefaultIfEmpty(0).Max());
                 for (int k = 0; k < items; k++)
                 {
-                    try { SolveInstance(new GH_DataAccess(this, branches, k, path, items > 1 ? path.AppendElement(k) : path)); }
+                    var access = new GH_DataAccess(this, branches, k, path, items > 1 ? path.AppendElement(k) : path);
+                    try { SolveInstance(access); }
                     catch (Exception e) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Solve failed: " + e.Message); }
+                    access.Done = true;
                 }
             }
         }

@@ -27,7 +27,10 @@ namespace Grasshopper.Kernel
         readonly int item;
         readonly GH_Path itemPath, listPath;
 
-        // Outputs are written straight into the output parameters, so late writes still land.
+        // Set once SolveInstance has returned: the iteration is over and its outputs take no more data.
+        internal bool Done;
+
+        // Outputs are written straight into the output parameters.
         internal GH_DataAccess(GH_Component owner, List<IList> branches, int item, GH_Path itemPath, GH_Path listPath)
         {
             this.owner = owner;
@@ -92,14 +95,14 @@ namespace Grasshopper.Kernel
 
         public bool SetData(int index, object data)
         {
-            if (index < 0 || index >= owner.Params.Output.Count) return false;
+            if (Done || index < 0 || index >= owner.Params.Output.Count) return false;
             owner.Params.Output[index].AddVolatileData(itemPath, data);
             return true;
         }
 
         public bool SetDataList(int index, IEnumerable data)
         {
-            if (index < 0 || index >= owner.Params.Output.Count || data == null) return false;
+            if (Done || index < 0 || index >= owner.Params.Output.Count || data == null) return false;
             owner.Params.Output[index].AddVolatileDataList(listPath, data);
             return true;
         }

@@ -119,7 +119,7 @@ namespace Rhino.Geometry
         public Point3d ClosestPoint(Point3d testPoint) =>
             Triangles().Select(t => BrepMath.ClosestOnPolygon(t, testPoint)).OrderBy(p => p.DistanceTo(testPoint)).DefaultIfEmpty(Point3d.Unset).First();
 
-        // Naked edges (used by one face) chained into polylines.
+        // Naked edges (used by one face) chained into polylines; null when there are none.
         public Polyline[] GetNakedEdges()
         {
             var edges = TopologyEdges;
@@ -145,7 +145,7 @@ namespace Rhino.Geometry
                 }
                 res.Add(new Polyline(chain.Select(i => (Point3d)TopologyVertices[i])));
             }
-            return res.ToArray();
+            return res.Count == 0 ? null : res.ToArray();
         }
 
         // Ear clipping of the loop, seen along its Newell normal.
