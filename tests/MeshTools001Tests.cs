@@ -19,6 +19,7 @@ namespace MeshTools001
             var m = Vals<Mesh>(Run("FillHoles", ("M", Grid())), "Mesh")[0];
             Assert.Equal(9 + 12, m.Faces.Count);
             Assert.Equal((0, 0), Edges(m));
+            Assert.Equal(6, Vals<Mesh>(Run("FillHoles", ("M", Obj(Cube))), "Mesh")[0].Faces.Count);
         }
 
         [Fact]

@@ -32,7 +32,7 @@ namespace Ameba.Tests
             var m = Solve("AmebaMesh", ("Filepath", Dir), ("Model Name", name), ("Geometry", geometry), ("Size", 1.0));
             if (File.Exists(Path.Combine(Dir, "Quametro", name, "mesh.xml"))) return m;
             Host.Click(m, "生成网格");
-            SpinWait.SpinUntil(() => m.Message.StartsWith("当前网格信息") || Msg(m, GH_RuntimeMessageLevel.Warning) != "", 60000);
+            Host.Settle();
             return m;
         }
 
@@ -75,6 +75,22 @@ namespace Ameba.Tests
             var two = Solve("AmebaMesh", ("Filepath", Dir), ("Model Name", "a"), ("Geometry", "rect(0,0;1,1)|rect(0,0;2,2)"));
             Assert.Equal("仅支持单一输入", Msg(two, GH_RuntimeMessageLevel.Warning));
             Assert.Equal("", Out(two, "netMesh"));
+        }
+
+        // With no geometry the menu meshes nothing; an open curve is no region to mesh.
+        [Fact]
+        public void MeshNeedsARegionToMesh()
+        {
+            var dir = Dir + "3";
+            if (Directory.Exists(dir)) Directory.Delete(dir, true);
+            var none = Solve("AmebaMesh", ("Filepath", dir), ("Model Name", "none"), ("Size", 1.0));
+            Host.Click(none, "生成网格");
+            Host.Settle();
+            Assert.Equal("", Msg(none, GH_RuntimeMessageLevel.Warning));
+            Assert.Equal("未找到网格文件，图像呈空白。", Msg(none, GH_RuntimeMessageLevel.Remark).Split('\n').Last());
+            Assert.False(File.Exists(Path.Combine(dir, "Quametro", "none", "none.stp")));
+            var line = Solve("AmebaMesh", ("Filepath", dir), ("Model Name", "line"), ("Geometry", "line(0,0,0;1,0,0)"));
+            Assert.Equal("输入的几何类型非法\n支持输入曲线、平面曲面或非面状实体", Msg(line, GH_RuntimeMessageLevel.Warning));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using AmebaHost;
@@ -35,10 +36,15 @@ namespace Ameba.Tests
 
         static object[] P(params string[] values) => values.Select(v => Host.Parse(v)).ToArray();
 
+        // Meshed where the decimal separator is a comma: the size still reaches the mesher as 0.4.
         [Fact]
         public void MeshOfSolidIsTetrahedraWithItsSurface()
         {
-            var m = MeshBox();
+            var culture = CultureInfo.DefaultThreadCurrentCulture;
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+            GH_Component m;
+            try { m = MeshBox(); }
+            finally { CultureInfo.DefaultThreadCurrentCulture = culture; }
             var msh = File.ReadAllLines(Path.Combine(Dir, "Quametro", "box", "box.msh"));
             int tets = msh.Count(l => l.Split(' ').Length == 9), tris = msh.Count(l => l.Split(' ').Length == 8);
             var xml = File.ReadAllText(Path.Combine(Dir, "Quametro", "box", "mesh.xml"));

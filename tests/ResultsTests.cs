@@ -143,7 +143,7 @@ namespace Ameba.Tests
             using (var view = map.CreateViewAccessor())
             {
                 view.Write(0, 123);
-                for (int i = 0; i < 40 && Host.Items(s, "").FirstOrDefault() != "123"; i++) Thread.Sleep(100);
+                for (int i = 0; i < 40 && Host.Items(s, "").FirstOrDefault() != "123"; i++) { Thread.Sleep(100); Rhino.RhinoApp.Wait(); }
             }
             Assert.Equal((123m, "123"), (s.Slider.Value, Host.Items(s, "").FirstOrDefault()));
         }

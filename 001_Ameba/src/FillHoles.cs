@@ -88,7 +88,7 @@ namespace Ameba
         public static Mesh FillMeshHoles(Mesh m)
         {
 
-            Polyline[] nakededges = m.GetNakedEdges();
+            Polyline[] nakededges = m.GetNakedEdges() ?? new Polyline[0];
 
             List<Polyline> triangleHoles = new List<Polyline>();
             List<Polyline> otherpolys = new List<Polyline>();
@@ -300,7 +300,7 @@ namespace Ameba
             {
                 // The reported count is the total number of segments over all naked outlines. For
                 // example, outlines of 3 and 5 segments give 8.
-                Polyline[] nakededges = newMesh.GetNakedEdges();
+                Polyline[] nakededges = newMesh.GetNakedEdges() ?? new Polyline[0];
                 int total = 0;
                 foreach (Polyline pl in nakededges)
                 {

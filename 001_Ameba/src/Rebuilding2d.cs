@@ -44,7 +44,7 @@ namespace Ameba
             if (!DA.GetData(1, ref smooth)) { return; }
 
             List<NurbsCurve> list = new List<NurbsCurve>();
-            foreach (Polyline polyline in mesh.GetNakedEdges())
+            foreach (Polyline polyline in mesh.GetNakedEdges() ?? new Polyline[0])
             {
                 if(polyline.IsClosed)
                 {

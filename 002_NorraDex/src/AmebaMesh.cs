@@ -15,6 +15,7 @@ using System.IO;
 using System.Drawing;
 using System.Xml;
 using System.Diagnostics;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using SolverIcons;
@@ -137,7 +138,7 @@ namespace NorraDex
                     else
                     {
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"已有如下电磁场及网格数据保存在当前目录下,modelname为\n{ReadXmlToShow(meshxmlInfo.FullName)}。");
-                        RestartLoadSupport();
+                        RhinoApp.InvokeOnUiThread(new Action(RestartLoadSupport));
                         return;
                     }
                 }
@@ -169,8 +170,8 @@ namespace NorraDex
                 RhinoDoc.ActiveDoc.Objects.Delete(temInstanceGuid, true);
 
                 // RunExe runs on the thread pool through Task.Run, so SolveInstance returns and
-                // emits its output before the mesh exists. Everything below, including Message,
-                // AddRuntimeMessage and RestartLoadSupport, is called from that background thread.
+                // emits its output before the mesh exists. Message, runtime messages, the preview
+                // mesh and RestartLoadSupport are handed to the UI thread.
                 void RunExe()
                 {
                     try
@@ -187,18 +188,18 @@ namespace NorraDex
                         if (ghmsh.ActionMode == "display")
                         {
 
-                            // The numbers are interpolated with the current culture, so 1e-3 is
-                            // written as "0.001" only where the decimal separator is a point.
-                            MeshCmd = $"{stpPath} {1e-3} {size} {dimensionality} {dimensionality} {mshPath}";
+                            // The numbers are written in the invariant culture, so 1e-3 is "0.001"
+                            // whatever the machine's decimal separator.
+                            MeshCmd = FormattableString.Invariant($"{stpPath} {1e-3} {size} {dimensionality} {dimensionality} {mshPath}");
                         }
                         else if (ghmsh.ActionMode == "CleanAll")
                         {
-                            MeshCmd = $"{stpPath} {1e-3} {size} {dimensionality} {dimensionality} {mshPath}";
+                            MeshCmd = FormattableString.Invariant($"{stpPath} {1e-3} {size} {dimensionality} {dimensionality} {mshPath}");
                         }
                         else
                         {
 
-                            MeshCmd = $"file={stpPath} mode=1 meshsize_global={1e-3}meter meshsize_surface={size}meter dimension={dimensionality} format=2 output={mshPath} outputformat=3 log=1";
+                            MeshCmd = FormattableString.Invariant($"file={stpPath} mode=1 meshsize_global={1e-3}meter meshsize_surface={size}meter dimension={dimensionality} format=2 output={mshPath} outputformat=3 log=1");
                         }
                         if (System.IO.File.Exists(assemblyPath1))
                         {
@@ -241,28 +242,34 @@ namespace NorraDex
                         }
                         else
                         {
-                            ghmsh.AddRuntimeMessage(GH_RuntimeMessageLevel.Remark, "缺少网格生成组件");
+                            RhinoApp.InvokeOnUiThread(new Action(() => ghmsh.AddRuntimeMessage(GH_RuntimeMessageLevel.Remark, "缺少网格生成组件")));
                             return;
                         }
 
-                        ghmsh.Message = "网格生成完毕，正在进行电磁场计算";
-                        ghmsh.OnDisplayExpired(true);
+                        RhinoApp.InvokeOnUiThread(new Action(() =>
+                        {
+                            ghmsh.Message = "网格生成完毕，正在进行电磁场计算";
+                            ghmsh.OnDisplayExpired(true);
+                        }));
                         // Createxml overwrites mesh.xml. A missing or malformed .msh throws and
                         // ends up as the warning in the catch below.
                         var sucMessage = Createxml(mshPath, meshxmlInfo.FullName, out int elms, out int dim);
-                        ghmsh.Message = "计算完毕，正在展示";
-                        ghmsh.OnDisplayExpired(true);
-                        ghmsh.AddRuntimeMessage(GH_RuntimeMessageLevel.Error, sucMessage);
-                        if (new FileInfo(Path.Combine(fullprojectpath, "mesh.xml")).Exists)
+                        RhinoApp.InvokeOnUiThread(new Action(() =>
                         {
-                            ghmsh.Message = $"当前网格信息为：\n{ ghmsh.ReadXmlToShow(meshxmlInfo.FullName)}";
-                        }
-                        ghmsh.OnDisplayExpired(true);
-                        ghmsh.RestartLoadSupport();
+                            ghmsh.Message = "计算完毕，正在展示";
+                            ghmsh.OnDisplayExpired(true);
+                            ghmsh.AddRuntimeMessage(GH_RuntimeMessageLevel.Error, sucMessage);
+                            if (new FileInfo(Path.Combine(fullprojectpath, "mesh.xml")).Exists)
+                            {
+                                ghmsh.Message = $"当前网格信息为：\n{ ghmsh.ReadXmlToShow(meshxmlInfo.FullName)}";
+                            }
+                            ghmsh.OnDisplayExpired(true);
+                            ghmsh.RestartLoadSupport();
+                        }));
                     }
                     catch (Exception e)
                     {
-                        ghmsh.AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, e.Message);
+                        RhinoApp.InvokeOnUiThread(new Action(() => ghmsh.AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, e.Message)));
                     }
                 }
                 Task.Run(new Action(RunExe));
@@ -270,11 +277,12 @@ namespace NorraDex
             else
             {
                 // When not armed, an existing mesh.xml is reloaded through ReadXmlToShow. That
-                // refreshes the static preview mesh and the globals, then expires dependants.
+                // refreshes the static preview mesh and the globals; dependants are expired on the
+                // UI thread once this solve is over.
                 if (meshxmlInfo.Exists)
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"已有如下网格数据保存在当前目录下,modelname为\n{ReadXmlToShow(meshxmlInfo.FullName)}。");
-                    RestartLoadSupport();
+                    RhinoApp.InvokeOnUiThread(new Action(RestartLoadSupport));
                 }
                 else
                 {
@@ -406,7 +414,7 @@ namespace NorraDex
                 var geoisSurface = GH_Convert.ToGHSurface_Primary(geometry, ref gHSurface);
                 var geoisCurve = GH_Convert.ToCurve(geometry, ref curve, GH_Conversion.Both);
                 var geoisBrep = GH_Convert.ToBrep(geometry, ref brep, GH_Conversion.Both);
-                if ((geoisSurface || geoisCurve) && !(geometry is Brep) && brep.IsSolid == false)
+                if ((geoisSurface || geoisCurve) && !(geometry is Brep) && brep?.IsSolid == false)
                 {
                     GH_Convert.ToGHSurface(geometry, GH_Conversion.Both, ref gHSurface);
                     // The surface is treated as lying on the XY plane when the Z values of its
@@ -462,8 +470,10 @@ namespace NorraDex
             }
             else
             {
-                // With no geometry, CreateMesh gets null geometry and zero sizes. Unarmed, this
-                // only reports or reloads an existing mesh.xml.
+                // With no geometry, CreateMesh gets null geometry and zero sizes, and there is
+                // nothing to mesh: a menu click is dropped, so this only reports or reloads an
+                // existing mesh.xml.
+                updateFlag = false;
                 CreateMesh(0, 0, brep, filePath, modelName, 2, ref updateFlag);//传递参数 
             }
             // The output carries only the path and model name. Dependants are expired again by
@@ -575,7 +585,7 @@ namespace NorraDex
                     }
                     xmlnodes.AppendChild(xmlnode);
                     ChildnodeXmlElement[i] = xmlnode;
-                    pts[i] = new Point3d(double.Parse(nodestr[1]), double.Parse(nodestr[2]), double.Parse(nodestr[3]));
+                    pts[i] = new Point3d(double.Parse(nodestr[1], CultureInfo.InvariantCulture), double.Parse(nodestr[2], CultureInfo.InvariantCulture), double.Parse(nodestr[3], CultureInfo.InvariantCulture));
                 }
 
                 // A 2D mesh drops the Z attribute from every node.

@@ -10,6 +10,7 @@ using Grasshopper.GUI.Canvas;
 using Grasshopper.GUI;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Special;
+using Rhino;
 
 using System.Drawing;
 using NorraDex.Attribute;
@@ -27,9 +28,21 @@ namespace NorraDex
             SubCategory = "Ameba";
             Slider.Minimum = 0;
             Slider.Maximum = 200;
+        }
+        // Set while the slider is in a document: its polling thread runs only then.
+        private bool reading;
+        public override void AddedToDocument(GH_Document document)
+        {
+            base.AddedToDocument(document);
+            reading = true;
             // Polling runs on its own thread so the one-second sleep doesn't block the canvas.
             Thread readingThread = new Thread(Reading_from_ameba) { IsBackground = true };
             readingThread.Start();
+        }
+        public override void RemovedFromDocument(GH_Document document)
+        {
+            reading = false;
+            base.RemovedFromDocument(document);
         }
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
@@ -82,24 +95,28 @@ namespace NorraDex
             // Starting at 0 means a zero in the map at startup neither moves the slider nor reruns
             // the solution.
             int value_OLD = 0;
-            while (true)
+            while (reading)
             {
                 // A fresh view each pass makes the read start at offset 0 again.
                 using (BinaryReader binaryReader = new BinaryReader(memoryMappedFile.CreateViewStream()))
                 {
                     int value = binaryReader.ReadInt32();
                     // Only a changed value reruns the solution, so a steady value doesn't trigger
-                    // a solve every second.
+                    // a solve every second. The slider and the solution change on the UI thread.
                     if(value != value_OLD)
                     {
-                        Slider.Value = value;
                         value_OLD = value;
-                        ExpireSolution(true);
+                        RhinoApp.InvokeOnUiThread(new Action(() =>
+                        {
+                            Slider.Value = value;
+                            ExpireSolution(true);
+                        }));
                     }
                     
                 }
                 Thread.Sleep(1000);
             }
+            memoryMappedFile.Dispose();
         }
 
 

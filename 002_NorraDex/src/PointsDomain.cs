@@ -109,8 +109,8 @@ namespace NorraDex
 
             if (pointCreated == true)
             {
-                // Only Cancel ends the loop. Every other result appends whatever gp.Point()
-                // returns.
+                // A picked point is appended; any other result (Cancel, or Enter to finish) ends
+                // the loop.
                 while (true)
                 {
                     var gp = new Rhino.Input.Custom.GetPoint();
@@ -118,12 +118,12 @@ namespace NorraDex
                     gp.Get();
 
                     // Added to the preview before the result is checked, so the cancelled pick is
-                    // drawn too. The Clear on Cancel removes all preview points together.
+                    // drawn too. The Clear when picking ends removes all preview points together.
                     gH.AddPoint(gp.Point());
                     gH.Redraw();
                     RhinoDoc.ActiveDoc.Views.ActiveView.Redraw();
 
-                    if (gp.CommandResult() == Rhino.Commands.Result.Cancel)
+                    if (gp.CommandResult() != Rhino.Commands.Result.Success)
                     {
                         gH.Clear();
                         break;

@@ -177,10 +177,10 @@ namespace NorraDex
       // The editor is hidden so the user can pick in the Rhino viewport, and it is shown again
       // even when nothing was picked.
       Grasshopper.Instances.DocumentEditor.Hide();
+      this.RecordUndoEvent("Select Surface");
       // A fresh structure replaces the previous picks before the prompt, so a pick that returns
       // nothing leaves the component with no surfaces.
       surfaces = new GH_Structure<GH_Surface>();
-      this.RecordUndoEvent("Select Surface");
       // Passing true lets the user finish without picking anything, so obj_refs may come back null
       // and the list stays empty.
       Rhino.Input.RhinoGet.GetMultipleObjects("Select Surface", true, Rhino.DocObjects.ObjectType.Surface, out Rhino.DocObjects.ObjRef[] obj_refs);

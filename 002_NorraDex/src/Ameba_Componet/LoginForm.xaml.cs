@@ -186,7 +186,7 @@ namespace NorraDex.Ameba_Componet
                     data.Content = null;
                 }
             });
-            component.ExpireSolution(true);
+            Rhino.RhinoApp.InvokeOnUiThread(new Action(() => component.ExpireSolution(true)));
         }
 
         public void WriteMessage(string content)

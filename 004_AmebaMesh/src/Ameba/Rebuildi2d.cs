@@ -37,7 +37,7 @@ namespace Ameba
 
             // Each naked-edge polyline is one run of border edges, and only closed runs can bound
             // a planar face.
-            Polyline[] V = mesh.GetNakedEdges();
+            Polyline[] V = mesh.GetNakedEdges() ?? new Polyline[0];
 
             foreach(var polyline in V)
             {

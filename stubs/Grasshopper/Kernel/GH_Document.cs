@@ -20,6 +20,7 @@ namespace Grasshopper.Kernel
             objects.Add(obj);
             ((GH_DocumentObject)obj).m_document = this;
             if (obj.Attributes == null) obj.CreateAttributes();
+            ((GH_DocumentObject)obj).AddedToDocument(this);
             if (update) NewSolution(false);
         }
 

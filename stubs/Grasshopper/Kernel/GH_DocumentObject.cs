@@ -75,6 +75,16 @@ namespace Grasshopper.Kernel
 
         public virtual void ExpireSolution(bool recompute) => GH_Document.Expire(this, recompute);
 
+        public virtual void AddedToDocument(GH_Document document)
+        {
+            // a hook for derived objects, called once the document holds this object
+        }
+
+        public virtual void RemovedFromDocument(GH_Document document)
+        {
+            // a hook for derived objects, called once the document no longer holds this object
+        }
+
         public void RecordUndoEvent(string name) => OnPingDocument()?.UndoRecords.Add(name);
 
         public void OnDisplayExpired(bool redraw)
