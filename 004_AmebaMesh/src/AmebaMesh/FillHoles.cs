@@ -59,7 +59,8 @@ namespace AmebaMesh
             }
 
             PlanktonMesh mPl;
-            var edges = input.GetNakedEdges();
+            // A closed mesh has no naked edges (null): nothing is capped and it passes through.
+            var edges = input.GetNakedEdges() ?? new Polyline[0];
 
             // split polylines
             List<Polyline> closedPl = new List<Polyline>();
@@ -101,8 +102,8 @@ namespace AmebaMesh
                     soboundaries.Add(soboundary);
                 }
 
-                // Each boundary vertex gives at most one fan triangle: its outgoing boundary edge
-                // joined to the centre of every open loop that contains both ends within 0.01.
+                // Each boundary vertex gives one fan triangle per open loop that contains both ends
+                // of its outgoing boundary edge within 0.01: that edge joined to the loop's centre.
                 for (int i = 0; i < mPl.Vertices.Count; i++)
                 {
                     if (mPl.Vertices.IsBoundary(i))
@@ -131,10 +132,8 @@ namespace AmebaMesh
                             if (distance < 0.01 && distance2 < 0.01)
                             {
                                 newP.Vertices.Add(soboundaries[j]);
-                                // Each match appends a new centre vertex as index 2 and again uses
-                                // 0 and 1, so a second matching loop adds a face that reuses the
-                                // first centre.
-                                newP.Faces.AddFace(0, 2, 1);
+                                // Each match appends its loop's centre and joins the edge to it.
+                                newP.Faces.AddFace(0, newP.Vertices.Count - 1, 1);
                             }
                         }
                         // Per-vertex fragments have duplicate vertices; the Weld at the end joins

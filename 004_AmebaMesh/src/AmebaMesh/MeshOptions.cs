@@ -72,14 +72,15 @@ namespace AmebaMesh
             }
             DA.GetData(3, ref tempbool);
 
-            // One entry only: Subdivision copies the last value to every further curve, so all set
-            // creases are hard.
-            _harden_creases.Add(true);
+            // One entry only: Subdivision copies the last value to every further curve, so input 3
+            // makes all set creases hard or none.
+            _harden_creases.Add(tempbool);
 
 
             MeshOptionsInfo MeshOpt = new MeshOptionsInfo
             {
-                HardBoundaries = tempbool,
+                // No input sets the boundary flag, so it is false as in Subdivision without options.
+                HardBoundaries = false,
                 HardCreases = _harden_creases,
                 SetCreases = _setCrvs,
                 TargetCreases = _targetCrvs,
