@@ -23,15 +23,23 @@ namespace AmebaMesh
         public QuadMesh() : base("QuadMesh", "Quad", "Remeshes into quads", "Ameba", "Mesh") { }
 
         /// <summary>
-        /// Set by the Run menu item and cleared only after a successful result, so an ordinary
-        /// upstream change does not start the remesher again.
+        /// Set by the Run menu item and cleared when the run starts, so an ordinary upstream
+        /// change does not start the remesher again.
         /// </summary>
         private bool Solve = false;
         /// <summary>
         /// Set by Abort; the background task checks it after the process exits and skips reading
-        /// the output file, then clears it for the next run.
+        /// the output file. Each run clears it when it starts.
         /// </summary>
         private bool Stop = false;
+        /// <summary>
+        /// The mesh of the last run, output by the solve that its task starts.
+        /// </summary>
+        private Mesh _result;
+        /// <summary>
+        /// The task of the last run; while it goes no other run starts.
+        /// </summary>
+        private Task _run;
         public override Bitmap Icon_64x64 => Properties.Resources.QuadMesh_64;
 
         protected override Bitmap Icon => Properties.Resources.QuadMesh_24;
@@ -119,6 +127,11 @@ namespace AmebaMesh
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Multiple meshes are detected. Meshes will be joined together while processing.");
             }
 
+            // The solve that a finished run starts outputs its mesh and starts no other run. While a
+            // run is going no other starts, and a Run picked meanwhile is dropped.
+            if (_result != null) { DA.SetData(0, _result); _result = null; return; }
+            if (_run != null && !_run.IsCompleted) { Solve = false; return; }
+
             // Runs only after the Run menu item set Solve; otherwise, and whenever the target
             // exceeds 100,000 faces, control falls to the message below and no output is set.
             if (Solve && faceCount <= 100000)
@@ -136,21 +149,18 @@ namespace AmebaMesh
                 Mesh mm = new Mesh();
 
                 // Runs on a worker thread so the canvas stays responsive while the external
-                // program works; results reach the output through DA from this thread.
+                // program works; it hands its result and messages to the UI thread, whose new
+                // solve outputs the result.
                 void f1()
                 {
                     try
                     {
-                        // Needed because Message and runtime messages are changed from the worker
-                        // thread.
-                        Control.CheckForIllegalCrossThreadCalls = false;
-                        this.Message = "Calculating";
                         int parameterR = 4;
                         int parameterP = 4;
-                        // Fixed file names in the temp folder, so two components running at the
-                        // same time overwrite each other's input and output.
-                        string path_Input = Path.Combine(Path.GetTempPath(), "input.stl");
-                        string path_Output = Path.Combine(Path.GetTempPath(), "output_mesh.stl");
+                        // File names in the temp folder are named after this instance, so two
+                        // components running at the same time keep their own input and output.
+                        string path_Input = Path.Combine(Path.GetTempPath(), "input" + InstanceGuid + ".stl");
+                        string path_Output = Path.Combine(Path.GetTempPath(), "output_mesh" + InstanceGuid + ".stl");
                         string bList = null;
                         if (isboundaries) bList = "-b";
                         string programPath = Path.Combine(Grasshopper.Folders.DefaultAssemblyFolder, "QuadMesh_F", "QuadMesh.exe");
@@ -174,12 +184,16 @@ namespace AmebaMesh
                                 p.StartInfo.CreateNoWindow = true;
 
                                 p.Start();
+                                // Standard error is read alongside, so a full error pipe cannot
+                                // stall the remesher.
+                                p.BeginErrorReadLine();
 
-                                // The " -exit" suffix makes cmd close after the remesher finishes,
-                                // otherwise WaitForExit would never return.
+                                // Standard input is closed after the command, so cmd exits once the
+                                // remesher finishes (or is aborted) and ReadToEnd and WaitForExit
+                                // return.
                                 p.StandardInput.WriteLine(ar + @" -exit");
 
-                                p.StandardInput.AutoFlush = true;
+                                p.StandardInput.Close();
 
                                 // Draining standard output before waiting keeps the child from
                                 // blocking on a full pipe buffer.
@@ -190,7 +204,11 @@ namespace AmebaMesh
                         }
                         else
                         {
-                            AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Cannot find remeshing program, reinstall Ameba Plugin, check the QuadMesh_F folder for the program!");
+                            Rhino.RhinoApp.InvokeOnUiThread(new Action(() =>
+                            {
+                                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Cannot find remeshing program, reinstall Ameba Plugin, check the QuadMesh_F folder for the program!");
+                                OnDisplayExpired(true);
+                            }));
                             return;
                         }
 
@@ -210,32 +228,8 @@ namespace AmebaMesh
                         // Normals are unified before the manifold and boundary checks and before
                         // output.
                         mm.UnifyNormals();
-                        if (AmebaMesh_F.MeshClass.isNonManifold(mm) != 0)
-                        {
-                            this.AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "The mesh is Non-Manifold! Consider using another algorithm.\n" +
-                                                        "How to make non-manifold geometry okay in Rhino workflow:\n" +
-                                            "1. If your input mesh is joined (i.e., one .obj file), you may want to consider using the boundaries option, which will preserve the seams of the input mesh.\n" +
-                                            "2. If your input mesh contains multiple parts (i.e., different mesh at different location, which will not be joined together), the resulting mesh will inherently be nonmanifold\n" +
-                                            "3. For quad-mesh: You want to check 'Quads' after Welding\n" +
-                                            "4. For Triangular mesh: You want to use 'Weld' after Welding\n" +
-                                            "Reference: https://wiki.mcneel.com/airscript/mesh-joinandweld , https://wiki.mcneel.com/rhino/creatingassemblies.");
-                        }
-                        if (AmebaMesh_F.MeshClass.hasBoundary(mm))
-                        {
-                            this.AddRuntimeMessage(GH_RuntimeMessageLevel.Blank, "The mesh has boundary, try adjust parameters to make a closed mesh, or " +
-                                                    "you may want to consider using Extrusion to make a solid \"Extrude Mesh\" component and use \"Solid Mesh\" component at " +
-                                                    "Ameba Mesh toolbar!");
 
-
-                        }
-
-                        //resetting the parameters and message
-                        Solve = false;
-                        this.Message = "Done";
-                        OnDisplayExpired(true);
-                        //Clear output
-                        Params.Output[0].ClearData();
-
+                        Mesh result;
                         // Keeps the remeshed topology but moves each vertex to its closest point
                         // on the welded input, so faces keep their vertex indices; for example,
                         // vertex 5 of the result becomes the closest point to it, still at index
@@ -251,34 +245,67 @@ namespace AmebaMesh
                             {
                                 finalMesh.Faces.AddFace(face);
                             }
-                            DA.SetData(0, finalMesh);
+                            result = finalMesh;
                         }
                         else
                         {
                             //Output the final QuadMesh
-                            DA.SetData(0, mm);
+                            result = mm;
                         }
 
+                        // The component's state changes on the UI thread. Expiring the component
+                        // solves it again, which outputs the result and expires its recipients, and
+                        // clears its messages, so they are added after.
+                        Rhino.RhinoApp.InvokeOnUiThread(new Action(() =>
+                        {
+                            //Clear output
+                            Params.Output[0].ClearData();
+                            _result = result;
+                            ExpireSolution(true);
+                            if (AmebaMesh_F.MeshClass.isNonManifold(mm) != 0)
+                            {
+                                this.AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "The mesh is Non-Manifold! Consider using another algorithm.\n" +
+                                                            "How to make non-manifold geometry okay in Rhino workflow:\n" +
+                                                "1. If your input mesh is joined (i.e., one .obj file), you may want to consider using the boundaries option, which will preserve the seams of the input mesh.\n" +
+                                                "2. If your input mesh contains multiple parts (i.e., different mesh at different location, which will not be joined together), the resulting mesh will inherently be nonmanifold\n" +
+                                                "3. For quad-mesh: You want to check 'Quads' after Welding\n" +
+                                                "4. For Triangular mesh: You want to use 'Weld' after Welding\n" +
+                                                "Reference: https://wiki.mcneel.com/airscript/mesh-joinandweld , https://wiki.mcneel.com/rhino/creatingassemblies.");
+                            }
+                            if (AmebaMesh_F.MeshClass.hasBoundary(mm))
+                            {
+                                this.AddRuntimeMessage(GH_RuntimeMessageLevel.Blank, "The mesh has boundary, try adjust parameters to make a closed mesh, or " +
+                                                        "you may want to consider using Extrusion to make a solid \"Extrude Mesh\" component and use \"Solid Mesh\" component at " +
+                                                        "Ameba Mesh toolbar!");
+
+
+                            }
+
+                            this.Message = "Done";
+                            OnDisplayExpired(true);
+                            //Redraw
+                            Rhino.RhinoDoc.ActiveDoc.Views.Redraw();
+                        }));
                     }
                     catch (Exception e)
                     {
                         // Any failure, including a missing output file, is reported as a warning
-                        // and leaves the output empty.
-                        AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, e.Message);
+                        // on the UI thread and leaves the output empty.
+                        Rhino.RhinoApp.InvokeOnUiThread(new Action(() =>
+                        {
+                            this.Message = "Error";
+                            AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, e.Message);
+                            OnDisplayExpired(true);
+                        }));
                         return;
                     }
-                    //Redraw
-                    List<IGH_Param> objList = Params.Output[0].Recipients.ToList();
-
-                    foreach (IGH_Param r in objList)
-                    {
-                        r.ExpireSolution(true);
-                    }
-                    Rhino.RhinoDoc.ActiveDoc.Views.Redraw();
                 }
-                // Fire and forget: SolveInstance returns at once with the Calculating message and
-                // no output yet.
-                Task.Run(f1);
+                // One Run click starts one run, and an Abort clicked before it does not end it.
+                // SolveInstance returns at once with the Calculating message and no output yet.
+                Solve = false;
+                Stop = false;
+                this.Message = "Calculating";
+                _run = Task.Run(f1);
                 return;
             }
             // Reached both when Run was not requested and when the face count is too high, so the

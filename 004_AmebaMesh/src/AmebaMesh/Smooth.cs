@@ -59,8 +59,8 @@ namespace AmebaMesh
 
             
 
-            // Converted once, before the loops; every iteration passes this same Plankton mesh,
-            // not the result of the previous iteration.
+            // Converted before the loops; each iteration converts its result again, so the next
+            // one subdivides it.
             var planktonMesh = PlanktonGh.RhinoSupport.ToPlanktonMesh(mesh);
 
             int NonManifold = AmebaMesh_F.MeshClass.isNonManifold(mesh);
@@ -93,6 +93,7 @@ namespace AmebaMesh
                 {
 
                     mesh = (Rhino.Geometry.Mesh)CatmullClarkMethod.Invoke(null, new object[] { planktonMesh });
+                    planktonMesh = PlanktonGh.RhinoSupport.ToPlanktonMesh(mesh);
                 }
             }
             else
@@ -102,6 +103,7 @@ namespace AmebaMesh
                 {
 
                     mesh = (Rhino.Geometry.Mesh)CatmullClarkMethod_With_Options.Invoke(null, new object[] { planktonMesh,Options });
+                    planktonMesh = PlanktonGh.RhinoSupport.ToPlanktonMesh(mesh);
                 }
 
 

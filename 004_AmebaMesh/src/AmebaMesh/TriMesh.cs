@@ -97,6 +97,16 @@ namespace AmebaMesh
         }
 
         /// <summary>
+        /// The mesh of the last run, output by the solve that its task starts.
+        /// </summary>
+        private Mesh _result;
+
+        /// <summary>
+        /// The task of the last run; while it goes no other run starts.
+        /// </summary>
+        private System.Threading.Tasks.Task _run;
+
+        /// <summary>
         /// This is the method that actually does the work.
         /// </summary>
         /// <param name="DA">The DA object is used to retrieve from inputs and store in outputs.</param>
@@ -117,14 +127,18 @@ namespace AmebaMesh
             if (!DA.GetData("Pullback", ref pullBack)) return;
 
             if (inputMesh.DisjointMeshCount > 1) this.AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "入力メッシュの形状が分割されているため、意図した結果を返したいことがあります。");
+            // The solve that a finished run starts outputs its mesh and starts no other run. While a
+            // run is going no other starts, and a Solve picked meanwhile is dropped.
+            if (_result != null) { DA.SetData(0, _result); _result = null; return; }
+            if (_run != null && !_run.IsCompleted) { Solve = false; return; }
             // Normal recomputes do nothing until Solve is set; the face count is capped at 100000
             // and larger values only set a message.
             if (Solve && faceCount <= 100000)
             {
-                // Both temp files have fixed names, so two instances solving at once write to the
-                // same files.
-                string objPath = Path.Combine(Path.GetTempPath(), "Temp.obj");
-                string outputPath = Path.Combine(Path.GetTempPath(), "Temp_remeshed.obj");
+                // Both temp files are named after this instance, so two instances solving at once
+                // write to their own files.
+                string objPath = Path.Combine(Path.GetTempPath(), "Temp" + InstanceGuid + ".obj");
+                string outputPath = Path.Combine(Path.GetTempPath(), "Temp" + InstanceGuid + "_remeshed.obj");
                 string InstantMeshesPath = Path.Combine(Folders.DefaultAssemblyFolder, "Ameba", @"Lib\Dep\Instant Meshes.exe");
 
                 // The remesh helpers are reached by reflection; GetType returns null if the type
@@ -143,14 +157,14 @@ namespace AmebaMesh
                 var parameterR = 6;
                 var parameterP = 6;
 
-                // The remesh runs off the UI thread so Grasshopper stays responsive; output is
-                // written from this task after SolveInstance has already returned.
-                System.Threading.Tasks.Task.Run(() =>
+                // One Solve pick starts one run, and a Stop picked before it does not end it.
+                this.Solve = false;
+                this.Stop = false;
+                this.Message = "— Triangulating —";
+                // The remesh runs off the UI thread so Grasshopper stays responsive; the task hands
+                // its result and messages to the UI thread, whose new solve outputs the result.
+                _run = System.Threading.Tasks.Task.Run(() =>
                 {
-                    // Turns off the cross-thread check for the whole process, not only this task,
-                    // so the Message and redraw calls below do not throw.
-                    System.Windows.Forms.Control.CheckForIllegalCrossThreadCalls = false;
-                    this.Message = "— Triangulating —";
                     string faceCount2 = null;
                     if (isboundaries)
                     {
@@ -160,8 +174,7 @@ namespace AmebaMesh
                     }
                     string cmd1 = (string)method1.Invoke(null, new object[] { inputMesh, faceCount, faceCount2, creaseAngle, parameterR, parameterP, InstantMeshesPath, objPath, outputPath });
 
-                    // If the executable is missing the task exits with a warning and Solve stays
-                    // true, so later recomputes try again.
+                    // If the executable is missing the task exits with a warning.
                     if (File.Exists(InstantMeshesPath))
                     {
                         Process proc = new Process();
@@ -172,6 +185,9 @@ namespace AmebaMesh
                         proc.StartInfo.RedirectStandardError = true;
                         proc.StartInfo.CreateNoWindow = true;
                         proc.Start();
+                        // Standard error is read alongside, so a full error pipe cannot stall the
+                        // child.
+                        proc.BeginErrorReadLine();
                         // "& exit" closes the shell once the command ends, so ReadToEnd below can
                         // reach end of stream and does not block for ever.
                         proc.StandardInput.WriteLine(cmd1 + " & exit");
@@ -184,7 +200,11 @@ namespace AmebaMesh
                     }
                     else
                     {
-                        this.AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, @"こっちは開放済み。InstantMesh のレスポンスがない場合から出力したメッセージを移す。");
+                        Rhino.RhinoApp.InvokeOnUiThread(new Action(() =>
+                        {
+                            this.AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, @"こっちは開放済み。InstantMesh のレスポンスがない場合から出力したメッセージを移す。");
+                            OnDisplayExpired(true);
+                        }));
                         return;
                     }
 
@@ -192,8 +212,7 @@ namespace AmebaMesh
                     if (!this.Stop) mm = (Mesh)method2.Invoke(null, new object[] { outputPath });
                     else
                     {
-                        // Stop is cleared so the next Solve is not aborted; Solve stays true, so a
-                        // recompute would run again.
+                        // The run ends without output; Stop is cleared.
                         this.Stop = false;
                         return;
                     }
@@ -205,18 +224,7 @@ namespace AmebaMesh
 
                     mm.UnifyNormals();
 
-                    // instantMeshesはnon-manifoldをノーマル方向に関係なく既存ノードから繋げる。
-                    if (MeshClass.isNonManifold(mm) != 0) this.AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "三角形メッシュに非多様体を含んでいる可能性があります。InstantMesh は非多様体を対応しないので、入力メッシュの法線方向を修正してください。");
-                    if (MeshClass.hasBoundary(mm)) this.AddRuntimeMessage(GH_RuntimeMessageLevel.Blank, "三角形メッシュに境界を含んでいます。もし可能なら、メッシュを閉じた状態で入力してください。");
-
-                    this.Solve = false;
-                    this.Message = "— Done —";
-                    OnDisplayExpired(true);
-
-                    // Output is cleared and set from the task, and recipients are expired by hand,
-                    // because the normal solve has already finished.
-                    this.Params.Output[0].ClearData();
-
+                    Mesh result;
                     // テーパメッシュを入力する場合、戻す。
                     if (pullBack)
                     {
@@ -233,16 +241,34 @@ namespace AmebaMesh
 
                             mNew.Faces.AddFace(face);
 
-                        DA.SetData(0, mNew);
+                        result = mNew;
                     }
-                    else DA.SetData(0, mm);
+                    else result = mm;
 
-                    foreach (IGH_Param recipient in this.Params.Output[0].Recipients)
+                    // The component's state changes on the UI thread. Expiring the component solves
+                    // it again, which outputs the result and expires its recipients, and clears its
+                    // messages, so they are added after.
+                    Rhino.RhinoApp.InvokeOnUiThread(new Action(() =>
+                    {
+                        this.Params.Output[0].ClearData();
+                        _result = result;
+                        ExpireSolution(true);
 
-                        recipient.ExpireSolution(true);
+                        // instantMeshesはnon-manifoldをノーマル方向に関係なく既存ノードから繋げる。
+                        if (MeshClass.isNonManifold(mm) != 0) this.AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "三角形メッシュに非多様体を含んでいる可能性があります。InstantMesh は非多様体を対応しないので、入力メッシュの法線方向を修正してください。");
+                        if (MeshClass.hasBoundary(mm)) this.AddRuntimeMessage(GH_RuntimeMessageLevel.Blank, "三角形メッシュに境界を含んでいます。もし可能なら、メッシュを閉じた状態で入力してください。");
 
-                    Rhino.RhinoDoc.ActiveDoc.Views.Redraw();
-                });
+                        this.Message = "— Done —";
+                        OnDisplayExpired(true);
+                        Rhino.RhinoDoc.ActiveDoc.Views.Redraw();
+                    }));
+                }).ContinueWith(t => Rhino.RhinoApp.InvokeOnUiThread(new Action(() =>
+                {
+                    // A failure inside the run is shown on the component.
+                    this.Message = "— Error —";
+                    this.AddRuntimeMessage(GH_RuntimeMessageLevel.Error, t.Exception.GetBaseException().Message);
+                    OnDisplayExpired(true);
+                })), System.Threading.Tasks.TaskContinuationOptions.OnlyOnFaulted);
             }
             else if (faceCount > 100000) this.Message = "— Over the upper limit of 100,000 faces —";
         }
