@@ -145,11 +145,11 @@ namespace NorraDex
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void Input(object sender, EventArgs e)
         {
+            RecordUndoEvent("Info");
             _Material = Materials.User;
             // E and v are not registered here; SolveInstance adds them on the run that this expiry
             // triggers.
             Params.OnParametersChanged();
-            RecordUndoEvent("Info");
             this.ExpireSolution(true);
         }
 
@@ -157,6 +157,7 @@ namespace NorraDex
         private void UpdateMessage(object sender, EventArgs e)
         {
             var typeName = ((ToolStripMenuItem)sender).Text;
+            RecordUndoEvent("Info");
             switch (typeName)
             {
                 case "S235JR":
@@ -177,7 +178,6 @@ namespace NorraDex
                 Params.UnregisterInputParameter(Params.Input[Params.Input.Count - 1]);
 
             Params.OnParametersChanged();
-            RecordUndoEvent("Info");
             this.ExpireSolution(true);
         }
     }

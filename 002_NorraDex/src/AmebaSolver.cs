@@ -37,12 +37,13 @@ namespace NorraDex
         MemoryMappedFile mmf;
 
         /// <summary>
-        /// Opened before every solve so the map exists while SolveInstance writes; CreateOrOpen
-        /// attaches to the same 5120-byte map if the external solver already created it.
+        /// Opened before the first solve and kept, so the map exists while SolveInstance writes;
+        /// CreateOrOpen attaches to the same 5120-byte map if the external solver already created it.
         /// </summary>
         protected override void BeforeSolveInstance()
         {
-            mmf = MemoryMappedFile.CreateOrOpen("Temporary",
+            if (mmf == null)
+                mmf = MemoryMappedFile.CreateOrOpen("Temporary",
                         5120, MemoryMappedFileAccess.ReadWrite);
         }
 

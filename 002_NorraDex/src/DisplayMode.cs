@@ -779,7 +779,7 @@ namespace NorraDex
                     scaleLabels.Clear();
                     // Principal mode shows only the sign of each value, as three swatches labelled
                     // "+", "0" and "-".
-                    Color[] standardcolor = new Color[3] { Color.Red, Color.FromArgb(255, 0, 255), Color.Blue };//色彩标准 红紫蓝
+                    Color[] standardcolor = new Color[3] { Color.Red, Color.FromArgb(190, 0, 210), Color.Blue };//色彩标准 红紫蓝
                     for (int i = 0; i < standardcolor.Length; i++)
                     {
                         colorSwatches.Add(new ColorSwatch(new Rectangle(70, (Rhino.RhinoApp.ExeVersion == 6 ? 84 : 70) + i * 15, 55, 15), standardcolor[i]));

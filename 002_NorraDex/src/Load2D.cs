@@ -24,6 +24,7 @@ namespace NorraDex
         List<Point3d> matchedPoints = new List<Point3d>() ;
         double epsilon ;
         bool showArrow = false ;
+        BoundingBox arrowBox = BoundingBox.Empty ;
         protected override void RegisterInputParams ( GH_InputParamManager pManager )
         {
             pManager.AddGeometryParameter ( "Geometry" , "Geometry" , "Geometry with the load attached" , GH_ParamAccess.list ) ;
@@ -46,6 +47,7 @@ namespace NorraDex
             // earlier solve from staying on screen.
             loadEntries.Clear ( ) ;
             matchedPoints.Clear ( ) ;
+            Message = null ;
             List<double> force_x = new List<double> ( ) ;
             List<double> force_y = new List<double> ( ) ;
             List<IGH_GeometricGoo> geometry_list = new List<IGH_GeometricGoo> ( ) ;
@@ -283,14 +285,19 @@ namespace NorraDex
         }
         private void ToggleArrow ( object e , EventArgs f )
         {
+            RecordUndoEvent ( "Show the arrow" ) ;
             if ( showArrow ) { showArrow = false ; }
             else { showArrow = true ; }
-            RecordUndoEvent ( "Show the arrow" ) ;
             // Expiring the solution redraws the viewport with the new arrow setting.
             ExpireSolution ( true ) ;
         }
+        public override BoundingBox ClippingBox
+        {
+            get { var box = base.ClippingBox ; box.Union ( arrowBox ) ; return box ; }
+        }
         public override void DrawViewportWires ( IGH_PreviewArgs args )
         {
+            arrowBox = BoundingBox.Empty ;
             // Nothing is drawn until the Geometry input holds data.
             if ( Params.Input[ 0 ].VolatileDataCount != 0 )       // 第一个输入参数
             {
@@ -337,7 +344,7 @@ namespace NorraDex
                                     arrow_matrix.Flip ( ) ;
                                     // The clipping box is grown so arrows that stick out past the
                                     // geometry are not cut off in the viewport.
-                                    ClippingBox.Union(arrow_matrix.BoundingBox);
+                                    arrowBox.Union(arrow_matrix.BoundingBox);
                                     Color matrix_color = Attributes.Selected ? args.WireColour_Selected : Color.FromArgb ( 50 , 50 , 50 ) ;
                                     args.Display.DrawLineArrow ( arrow_matrix , matrix_color , 2 , arrow_matrix.Length * 0.2 ) ;
                                 }

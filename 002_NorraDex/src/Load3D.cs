@@ -33,6 +33,7 @@ namespace NorraDex
         private bool showPoints = false;
         private List<LoadItem> showMeshes = new List<LoadItem>();
         private List<Point3d> getGuidPoints = new List<Point3d>();
+        private BoundingBox arrowBox = BoundingBox.Empty;
 
         private double iniH = 0;
 
@@ -74,6 +75,7 @@ namespace NorraDex
         /// </summary>
         private void Clicked1(object sender, EventArgs e)
         {
+            RecordUndoEvent(Resources.Show);
             if (showPoints)
             {
                 showPoints = false;
@@ -82,7 +84,6 @@ namespace NorraDex
             {
                 showPoints = true;
             }
-            RecordUndoEvent(Resources.Show);
             ExpireSolution(true);
         }
 
@@ -93,6 +94,7 @@ namespace NorraDex
             // from the previous run in the preview.
             showMeshes.Clear();
             getGuidPoints.Clear();
+            Message = null;
             List<IGH_GeometricGoo> input = new List<IGH_GeometricGoo>();
             List<double> inputFx = new List<double>();
             List<double> inputFy = new List<double>();
@@ -331,8 +333,14 @@ namespace NorraDex
             return Brep.JoinBreps(breps, 0.1)[0];
         }
 
+        public override BoundingBox ClippingBox
+        {
+            get { var box = base.ClippingBox; box.Union(arrowBox); return box; }
+        }
+
         public override void DrawViewportWires(IGH_PreviewArgs args)
         {
+            arrowBox = BoundingBox.Empty;
             base.DrawViewportWires(args);
             if (Params.Input[0].VolatileDataCount == 0) return;
             if (showPoints)
@@ -373,7 +381,7 @@ namespace NorraDex
                         {
                             var line = new Line(pt, -length);
                             line.Flip();
-                            ClippingBox.Union(line.BoundingBox);
+                            arrowBox.Union(line.BoundingBox);
                             var newColor = Attributes.Selected ? args.WireColour_Selected : Color.FromArgb(50, 50, 50);
                             args.Display.DrawLineArrow(line, newColor, 2, line.Length * 0.2);
                         }

@@ -230,6 +230,8 @@ namespace NorraDex
 
         private void Click(object sender, EventArgs e)
         {
+            // The undo record is made before the toggle, so the toggle can be undone.
+            RecordUndoEvent("板面");
             if (priType)
             {
                 priType = false;
@@ -238,8 +240,6 @@ namespace NorraDex
             {
                 priType = true;
             }
-            // The undo record is made before the solution is expired, so the toggle can be undone.
-            RecordUndoEvent("板面");
             ExpireSolution(true);
         }
 

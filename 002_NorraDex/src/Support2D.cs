@@ -36,6 +36,8 @@ namespace NorraDex
 
         private bool ShowPoints = false;
 
+        private BoundingBox arrowBox = BoundingBox.Empty;
+
         private readonly GH_Exposure exposure;
         private readonly Bitmap icon;
         private readonly string helpPathZh;
@@ -69,6 +71,7 @@ namespace NorraDex
             // supports.
             StructDisplay_lst.Clear();
             AllVerticesPoint_lst.Clear();
+            Message = null;
 
             List<IGH_GeometricGoo> Supp_lst = new List<IGH_GeometricGoo>();
             List<DisplacementType> XDisp_lst = new List<DisplacementType>();
@@ -310,6 +313,8 @@ namespace NorraDex
 
         private void ToggleShowPoints(object sender, EventArgs e)
         {
+            // The undo record is made before the toggle, so the toggle can be undone.
+            RecordUndoEvent("开启节点识别显示");
             if (ShowPoints)
             {
                 ShowPoints = false;
@@ -318,8 +323,6 @@ namespace NorraDex
             {
                 ShowPoints = true;
             }
-            // The undo record is made before re-solving, so the toggle can be undone.
-            RecordUndoEvent("开启节点识别显示");
             ExpireSolution(true);
         }
         #endregion
@@ -335,9 +338,15 @@ namespace NorraDex
         protected override string HelpPath_zh => helpPathZh;
         protected override string HelpPath_en => helpPathEn;
 
+        public override BoundingBox ClippingBox
+        {
+            get { var box = base.ClippingBox; box.Union(arrowBox); return box; }
+        }
+
         //重绘
         public override void DrawViewportMeshes(IGH_PreviewArgs args)
         {
+            arrowBox = BoundingBox.Empty;
             // Nothing is drawn when the Supp input has no source.
             if (Params.Input[0].SourceCount != 0)
             {
@@ -374,7 +383,7 @@ namespace NorraDex
                                 Line lin = new Line(pt, -Vector3d.XAxis, displaylength);
                                 // Growing the clipping box keeps the arrows from being clipped
                                 // when they extend past the component's own geometry.
-                                ClippingBox.Union(lin.BoundingBox);
+                                arrowBox.Union(lin.BoundingBox);
 
                                 args.Display.DrawLine(lin, DispXColor, 3);
                                 //约束的方向
@@ -389,7 +398,7 @@ namespace NorraDex
                             foreach (Point3d pt in structdisplay.GetPoints())
                             {
                                 Line lin = new Line(pt, -Vector3d.YAxis, displaylength);
-                                ClippingBox.Union(lin.BoundingBox);
+                                arrowBox.Union(lin.BoundingBox);
 
                                 args.Display.DrawLine(lin, DispYColor, 3);
                                 Mesh tempMesh_2 = Mesh.CreateFromSphere(new Sphere(lin.To, lin.Length * 0.2), 15, 15);

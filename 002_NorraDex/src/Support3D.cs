@@ -30,6 +30,8 @@ namespace NorraDex
         private bool DrawInOriginal = false;
         /// <summary>用于绘制支撑位置的点列表</summary>
         private List<Point3d> DrawPositionPoints = new List<Point3d>();
+        /// <summary>绘制的箭头所占范围，用于 ClippingBox</summary>
+        private BoundingBox arrowBox = BoundingBox.Empty;
         /// <summary>初始化用的支撑原始数据</summary>
         private List<SupportDisplayItem> SupportRawData = new List<SupportDisplayItem>();
         /// <summary>最小投影背景距离判断条件</summary>
@@ -106,14 +108,14 @@ namespace NorraDex
         /// </summary>
         private void ChangeDrawInOriginal(object sender, EventArgs e)
         {
+            // The undo record is made before the toggle so the toggle can be undone like any
+            // other change.
+            RecordUndoEvent(Resources.MenuDisplayInMaterialDomain);
             // Toggles between previewing the matched vertex points and previewing the arrows only.
             if (DrawInOriginal)
                 DrawInOriginal = false;
             else
                 DrawInOriginal = true;
-            // The undo record is made before recomputing so the toggle can be undone like any
-            // other change.
-            RecordUndoEvent(Resources.MenuDisplayInMaterialDomain);
             // Recomputing refreshes the preview and the menu label for the new state.
             ExpireSolution(true);
         }
@@ -126,9 +128,10 @@ namespace NorraDex
         {
             // 清空绘制数据
             SupportRawData.Clear();
-            // Both lists are cleared before any early return so the preview never shows supports
-            // from a previous solve.
+            // Both lists and the message are cleared before any early return so the preview never
+            // shows supports from a previous solve.
             DrawPositionPoints.Clear();
+            Message = null;
 
             // 获取输入数据
             List<IGH_GeometricGoo> geomInput = new List<IGH_GeometricGoo>();
@@ -226,8 +229,8 @@ namespace NorraDex
                         }
                     }
                     indexText.Append(string.Format("{0},\r\n", vertices[cp]));
-                    // The preview marks the input point itself, not the matched vertex cp.
-                    DrawPositionPoints.Add(pt);
+                    // The preview marks the matched vertex cp, as the other branches do.
+                    DrawPositionPoints.Add(cp);
                     if (indexText.Length == 0)
                     {
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "There is no vertices too close to curve!");
@@ -369,7 +372,7 @@ namespace NorraDex
             // 提示输出框里输入栏的信息
             List<string> messages = new List<string>();
 
-            // Message is assigned only when at least one support of some kind was counted.
+            // Message lists the supports counted; with none it stays cleared.
             if (point != default)
                 messages.Add(string.Format("Select {0} point support(s)", point));
             if (curve != default)
@@ -393,12 +396,18 @@ namespace NorraDex
 
         protected override string HelpPath_en => HelpPathEn;
 
+        public override BoundingBox ClippingBox
+        {
+            get { var box = base.ClippingBox; box.Union(arrowBox); return box; }
+        }
+
         /// <summary>
         /// 重写预览绘制方法
         /// </summary>
         /// <param name="args">预览参数</param>
         public override void DrawViewportMeshes(IGH_PreviewArgs args)
         {
+            arrowBox = BoundingBox.Empty;
             // Preview is drawn only while the geometry input has a wired source.
             if (Params.Input[0].SourceCount != 0)
             {
@@ -440,11 +449,11 @@ namespace NorraDex
                                 // The arrow starts at the support and runs along the negative
                                 // axis, so the sphere sits at the far end.
                                 Line line = new Line(p, -Vector3d.XAxis, length);
-                                ClippingBox.Union(line.BoundingBox);
+                                arrowBox.Union(line.BoundingBox);
                                 args.Display.DrawLine(line, color, 3);
                                 var pt = line.To;
                                 Mesh cone = Mesh.CreateFromSphere(new Sphere(pt, line.Length * 0.2), 15, 15);
-                                ClippingBox.Union(cone.GetBoundingBox(false));
+                                arrowBox.Union(cone.GetBoundingBox(false));
                                 // DrawMeshFalseColors uses vertex colours, so the sphere must be
                                 // given a single colour first.
                                 cone.VertexColors.CreateMonotoneMesh(color);
@@ -454,11 +463,11 @@ namespace NorraDex
                             {
                                 var color = Attributes.Selected ? args.WireColour_Selected : Color.ForestGreen;
                                 Line line = new Line(p, -Vector3d.YAxis, length);
-                                ClippingBox.Union(line.BoundingBox);
+                                arrowBox.Union(line.BoundingBox);
                                 args.Display.DrawLine(line, color, 3);
                                 var pt = line.To;
                                 Mesh cone = Mesh.CreateFromSphere(new Sphere(pt, line.Length * 0.2), 15, 15);
-                                ClippingBox.Union(cone.GetBoundingBox(false));
+                                arrowBox.Union(cone.GetBoundingBox(false));
                                 cone.VertexColors.CreateMonotoneMesh(color);
                                 args.Display.DrawMeshFalseColors(cone);
                             }
@@ -466,11 +475,11 @@ namespace NorraDex
                             {
                                 var color = Attributes.Selected ? args.WireColour_Selected : Color.SteelBlue;
                                 Line line = new Line(p, -Vector3d.ZAxis, length);
-                                ClippingBox.Union(line.BoundingBox);
+                                arrowBox.Union(line.BoundingBox);
                                 args.Display.DrawLine(line, color, 3);
                                 var pt = line.To;
                                 Mesh cone = Mesh.CreateFromSphere(new Sphere(pt, line.Length * 0.2), 15, 15);
-                                ClippingBox.Union(cone.GetBoundingBox(false));
+                                arrowBox.Union(cone.GetBoundingBox(false));
                                 cone.VertexColors.CreateMonotoneMesh(color);
                                 args.Display.DrawMeshFalseColors(cone);
                             }

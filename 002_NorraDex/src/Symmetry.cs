@@ -107,8 +107,9 @@ namespace NorraDex
                 }
             }
             // Distance always ends up as the last line. With no usable items the output is only a
-            // newline followed by "Distance=" and the value, e.g. "\nDistance=2".
-            resultString = string.Format("{0}" + "\n" + "Distance=" + "{1}", resultString, distance); //两个%0,%1%为占位符
+            // newline followed by "Distance=" and the value, e.g. "\nDistance=2". A row's newline
+            // left by a skipped last item is trimmed, so no empty row comes before it.
+            resultString = string.Format("{0}" + "\n" + "Distance=" + "{1}", resultString?.TrimEnd('\n'), distance); //两个%0,%1%为占位符
 
             DA.SetData(0, resultString);
 

@@ -64,11 +64,12 @@ namespace NorraDex
             base.AppendAdditionalMenuItems(menu);
         }
         /// <summary>
-        /// Toggles the captured-vertex markers. The undo record comes before the expiry so that the
+        /// Toggles the captured-vertex markers. The undo record comes before the toggle so that the
         /// toggle can be undone, and the expiry then forces a redraw.
         /// </summary>
         private void Menu_DirLabel(object sender, EventArgs e)
         {
+            RecordUndoEvent(Strings.StringTable.Jmt5To9Ky0(1090));
             if (showPoints)
             {
                 showPoints = false;
@@ -77,7 +78,6 @@ namespace NorraDex
             {
                 showPoints = true;
             }
-            RecordUndoEvent(Strings.StringTable.Jmt5To9Ky0(1090));
             ExpireSolution(true);
         }
 
@@ -252,6 +252,7 @@ namespace NorraDex
         }
         public override void DrawViewportMeshes(IGH_PreviewArgs args)
         {
+            boundingBoxInternal = BoundingBox.Empty;
             if (Params.Input[0].SourceCount != 0)
             {
                 if (showPoints)

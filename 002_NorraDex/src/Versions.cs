@@ -75,13 +75,14 @@ namespace NorraDex
         }
 
         /// <summary>
-        /// Runs before every solve so the map exists before SolveInstance writes to it. The name is
-        /// global, so another process opening the same name sees the same 32 bytes.
+        /// Opens the map before the first solve and keeps it, so it exists before SolveInstance writes
+        /// to it. The name is global, so another process opening the same name sees the same 32 bytes.
         /// </summary>
         protected override void BeforeSolveInstance()
         {
             //グローバルメモリを外部から書き込むために作成
-            file = MemoryMappedFile.CreateOrOpen("NorraDex_MemoryV", 32, MemoryMappedFileAccess.ReadWrite);
+            if (file == null)
+                file = MemoryMappedFile.CreateOrOpen("NorraDex_MemoryV", 32, MemoryMappedFileAccess.ReadWrite);
         }
 
         protected override void SolveInstance(IGH_DataAccess DA)

@@ -182,7 +182,10 @@ namespace NorraDex.Attribute
                 {
                     Brush brush;
                     brush = new SolidBrush(Color.FromArgb(60, 0, 0, 0));
-                    graphics.FillPath(brush, GH_CapsuleRenderEngine.CreateRoundedRectangle(m_innerBounds, 3f));
+                    GraphicsPath innerPath = GH_CapsuleRenderEngine.CreateRoundedRectangle(m_innerBounds, 3f);
+                    graphics.FillPath(brush, innerPath);
+                    innerPath.Dispose();
+                    brush.Dispose();
                     StringFormat middleMiddle = GH_TextRenderingConstants.CenterCenter;
                     Font fontToUse = transFont;
                     int StringLength = GH_FontServer.StringWidth(base.Owner.NickName, fontToUse);
@@ -232,6 +235,7 @@ namespace NorraDex.Attribute
                 graphics.DrawLine(pen, point8, point9);
                 pen.Dispose();
             }
+            graphicsPath.Dispose();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -247,6 +251,8 @@ namespace NorraDex.Attribute
             graphics.Transform = matrix;
             graphics.DrawString(s, font, brush, point);
             graphics.Transform = transform;
+            matrix.Dispose();
+            transform.Dispose();
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void DrawPorts(Graphics graphics, GraphicsPath componentPath, Color portIn_Normal, Color portIn_Fatal, Color boltSelect, Color boltUnSelect,
@@ -292,6 +298,7 @@ namespace NorraDex.Attribute
                 graphics.FillPath(solidBrush2, graphicsPath);
                 solidBrush2.Dispose();
             }
+            graphicsPath.Dispose();
             // An error outranks a warning; any other level gets the normal border.
             if (base.Owner.RuntimeMessageLevel == GH_RuntimeMessageLevel.Error)
             {
@@ -327,6 +334,7 @@ namespace NorraDex.Attribute
                 bounds.Width -= textHorizontalMargins;
                 bounds.X += textHorizontalMargins;
                 graphics.DrawString(input2.NickName, fontToUse, textBrush, bounds, format);
+                format.Dispose();
             }
             foreach (IGH_Param output2 in base.Owner.Params.Output)
             {
@@ -340,6 +348,7 @@ namespace NorraDex.Attribute
                 // short of the right edge.
                 bounds2.Width -= textHorizontalMargins;
                 graphics.DrawString(output2.NickName, fontToUse, textBrush, bounds2, format2);
+                format2.Dispose();
             }
             string GH_MessageText = base.Owner.Message;
             // With no message set, nothing is drawn above the component.

@@ -84,7 +84,6 @@ namespace NorraDex.Attribute
 			{
 				GraphicsPath path = new GraphicsPath();
 				Brush brush = new SolidBrush((!base.Selected) ? Color.FromArgb(100, 90, 90, 100) : Color.FromArgb(140, 90, 90, 100));
-				graphics.DrawString(displayName, labelFont, Brushes.Black, new PointF(nameBounds.Location.X + 5f, nameBounds.Location.Y + 3f));
 				RectangleF dummy = RectangleF.Union(nameBounds, sliderBounds);
 				// Capsule covers name and slider together and extends 10 units past their right
 				// edge.
@@ -94,17 +93,25 @@ namespace NorraDex.Attribute
 				PointF startPoint = new PointF(nameBounds.X + 3f + nameBounds.Width, nameBounds.Location.Y);
 				PointF endPoint = new PointF(nameBounds.X + 3f + nameBounds.Width, nameBounds.Location.Y + nameBounds.Height);
 				graphics.DrawLine(pen2, startPoint, endPoint);
+				GraphicsPath capsule = GH_CapsuleRenderEngine.CreateRoundedRectangle(dummy, 4f);
 				// Grip ellipse joins the capsule path, so both are filled in one pass.
-				path.AddPath(GH_CapsuleRenderEngine.CreateRoundedRectangle(dummy, 4f), connect: true);
+				path.AddPath(capsule, connect: true);
 				path.AddEllipse(DrawGripCircle(graphics, base.OutputGrip, Color.FromArgb(50, 50, 50)));
 				graphics.FillPath(brush, path);
-				graphics.DrawPath(pen, GH_CapsuleRenderEngine.CreateRoundedRectangle(dummy, 4f));
+				graphics.DrawPath(pen, capsule);
+				// The name goes over the fill, so the translucent capsule does not dim it.
+				graphics.DrawString(displayName, labelFont, Brushes.Black, new PointF(nameBounds.Location.X + 5f, nameBounds.Location.Y + 3f));
 				if (base.Owner.Locked)
 				{
 					Brush brush2 = new SolidBrush(Color.FromArgb(80, 90, 90, 90));
-					graphics.FillPath(brush2, GH_CapsuleRenderEngine.CreateRoundedRectangle(dummy, 4f));
-					brush.Dispose();
+					graphics.FillPath(brush2, capsule);
+					brush2.Dispose();
 				}
+				brush.Dispose();
+				pen.Dispose();
+				pen2.Dispose();
+				capsule.Dispose();
+				path.Dispose();
 				// Slider control is drawn only while GH_Canvas.ZoomFadeLow is above zero.
 				if (GH_Canvas.ZoomFadeLow > 0)
 				{

@@ -47,6 +47,7 @@ namespace NorraDex.Attribute
 			if (!base.Owner.Locked)
 			{
 				RenderCapsule(graphics, path, renderBox, Color.FromArgb(50, 50, 50), Color.FromArgb(140, 90, 90, 100), Color.FromArgb(100, 90, 90, 100), Color.FromArgb(120, 0, 0, 0), Color.Black);
+				path.Dispose();
 				return;
 			}
 			// Locked lists use grey colours plus an extra translucent grey overlay on top.
@@ -54,6 +55,7 @@ namespace NorraDex.Attribute
 			Brush brush = new SolidBrush(Color.FromArgb(60, 90, 90, 90));
 			graphics.FillPath(brush, path);
 			brush.Dispose();
+			path.Dispose();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -68,6 +70,7 @@ namespace NorraDex.Attribute
 			Brush brush = new SolidBrush(base.Selected ? t : x);
 			e.FillPath(brush, capsule);
 			brush.Dispose();
+			capsule.Dispose();
 			Pen p = new Pen(Color.FromArgb(120, 120, 120));
 			int stringWidth = GH_FontServer.StringWidth(base.Owner.NickName, bz);
 			// Separator sits 3 units right of the nickname's measured width.

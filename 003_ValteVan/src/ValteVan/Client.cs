@@ -97,11 +97,12 @@ namespace ValteVan
 
         private void SendFile(FileInfo sendFile)
         {
-            FileStream fileStream = new FileStream(sendFile.FullName, FileMode.Open);
-            m_writer.Write(sendFile.Name);
-            m_writer.Write(fileStream.Length);
-            fileStream.CopyTo(m_network);
-            fileStream.Dispose();
+            using (FileStream fileStream = new FileStream(sendFile.FullName, FileMode.Open))
+            {
+                m_writer.Write(sendFile.Name);
+                m_writer.Write(fileStream.Length);
+                fileStream.CopyTo(m_network);
+            }
             m_network.Flush();
         }
 

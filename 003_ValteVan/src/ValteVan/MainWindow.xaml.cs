@@ -52,9 +52,10 @@ namespace ValteVan
             m_volumeValue.Clear();
             m_totalValue.Clear();
             // Connect runs on a separate thread so the window keeps responding while Client.Start
-            // runs.
+            // runs; a background thread, so closing the window ends the program.
             var threadStart = new ThreadStart(Connect);
             var thread = new Thread(threadStart);
+            thread.IsBackground = true;
             thread.Start();
 
         }
