@@ -113,6 +113,12 @@ namespace Ameba.Tests
             Assert.All(ring, r => Assert.Equal(10, new Vector3d(double.Parse(r.Split(',')[1]), double.Parse(r.Split(',')[2]), 0).Length, 1));
             var t = Solve("TangentLoad2D", ("UNREADABLE_306", "circle(5,2.5,0;1)"), ("UNREADABLE_3236", 2.0), ("UNREADABLE_464", 0.3));
             Assert.Equal(ring.Length, Out(t, "UNREADABLE_598").Split(new[] { "UNREADABLE_2062" }, 0).Length - 1);
+            // A circle shorter than 5 units still previews its arrows.
+            var small = new Grasshopper.Kernel.Parameters.Param_Curve();
+            Host.Document.AddObject(small, false);
+            small.SetPersistentData(Host.Parse("circle(5,2.5,0;0.5)"));
+            Assert.Contains(Host.Preview(Run("NormalLoad2D", ("C", small), ("F0", 10.0), ("F1", 20.0), ("T", 0.3))), c => c.StartsWith("DrawLineArrow"));
+            Assert.Contains(Host.Preview(Run("TangentLoad2D", ("UNREADABLE_306", small), ("UNREADABLE_3236", 2.0), ("UNREADABLE_464", 0.3))), c => c.StartsWith("DrawLineArrow"));
         }
 
         [Fact]
@@ -122,6 +128,8 @@ namespace Ameba.Tests
             var s = Solve("Support2D", ("Supp", "line(0,0,0;0,5,0)"), ("XDisp", 1), ("YDisp", 0), ("T", 0.01));
             var nodes = string.Concat(GlobalVariable.VerticesIndex.Where(v => v.Key.X == 0).Select(v => v.Value + "、"));
             Assert.Equal($"({nodes};1;0)", Out(s, "Ss"));
+            var half = Run("Support2D", ("Supp", Host.Parse("line(0,0,0;0,5,0)")), ("XDisp", 0.5), ("YDisp", "0.25"), ("T", 0.01));
+            Assert.Equal($"({nodes};0.5;0.25)", Out(half, "Ss"));
         }
 
         [Fact]
@@ -137,6 +145,8 @@ namespace Ameba.Tests
             Assert.Contains(text, t => t.StartsWith($"*Support Types = ({Node(0, 0)}、;1;1)\t"));
             Assert.Contains(text, t => t.StartsWith($"*Load Types = pt{Node(10, 0)}  Fx 0 Fy -1\t"));
             Assert.Contains("*Load [m/s²] = 0,-9.8,0, ", text);
+            Assert.Contains(text, t => t.StartsWith("*Poisson's Ratio = 0.3\t"));
+            Assert.Contains("*Density = 7.85", text);
             Solve("AmebaSolver", ("Data", p.Params.Output[0]));
             using (var r = new BinaryReader(MemoryMappedFile.OpenExisting("Temporary").CreateViewStream()))
                 Assert.Equal(Dir + " plate", r.ReadString() + " " + r.ReadString());

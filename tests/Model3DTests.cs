@@ -98,6 +98,10 @@ namespace Ameba.Tests
             var e = Out(n, "Loads").Split(' ');
             Assert.Equal(onFace.Length, e.Length);
             Assert.All(e, s => Assert.EndsWith(",0,0,-5", s));
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try { Assert.All(Out(Run("NormalLoad3D", ("Srf", P("rect(0,0;2,1)")), ("Values", new object[] { -2.5 }), ("R", P("0.01"))), "Loads").Split(' '), s => Assert.EndsWith(",0,0,-2.5", s)); }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
             Assert.Contains("Invalid search tolerance", Msg(Run("Load3D", ("Geometry", P("pt(0,0,0)")), ("Tol", P("0"))), GH_RuntimeMessageLevel.Warning));
         }
 

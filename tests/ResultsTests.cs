@@ -115,6 +115,19 @@ namespace Ameba.Tests
             Assert.Equal((6, 4, ""), (MeshOf(d).Vertices.Count, MeshOf(d).Faces.Count, Results(d)));
         }
 
+        // Node 2 repeats node 1; the elements name nodes by their place in the file.
+        [Fact]
+        public void RepeatedNodeKeepsTheFileIndicesOfTheElements()
+        {
+            Point3d[] Corners() { var x = NorraDex.GlobalVariable.ExternalMesh; return x.Faces.SelectMany(f => new[] { f.A, f.B, f.C }).Select(i => (Point3d)x.Vertices[i]).Distinct().OrderBy(p => p.ToString()).ToArray(); }
+            Display("<anbaqus NodeNumber=\"2\"><node x=\"0\" y=\"0\"/><node x=\"1\" y=\"0\"/><node x=\"1\" y=\"0\"/><node x=\"0\" y=\"1\"/><node x=\"1\" y=\"1\"/>" +
+                "<element n1=\"0\" n2=\"2\" n3=\"4\"/><element n1=\"0\" n2=\"4\" n3=\"3\"/></anbaqus>", "1\n1\n", 0, factor: 0);
+            Assert.Equal(new[] { new Point3d(0, 0, 0), new Point3d(0, 1, 0), new Point3d(1, 0, 0), new Point3d(1, 1, 0) }, Corners());
+            Display(Tets.Replace("<node x=\"1\" y=\"0\" z=\"0\"/>", "<node x=\"1\" y=\"0\" z=\"0\"/><node x=\"1\" y=\"0\" z=\"0\"/>").Replace("n1=\"1\" n2=\"2\" n3=\"3\" n4=\"4\"", "n1=\"2\" n2=\"3\" n3=\"4\" n4=\"5\"")
+                .Replace("n2=\"1\" n3=\"2\" n4=\"3\"", "n2=\"2\" n3=\"3\" n4=\"4\""), "1\n1\n", 0, factor: 0);
+            Assert.Equal(new[] { new Point3d(0, 0, 0), new Point3d(0, 0, 1), new Point3d(0, 1, 0), new Point3d(1, 0, 0), new Point3d(1, 1, 1) }, Corners());
+        }
+
         [Fact]
         public void NegativeAmplificationIsRefused()
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Grasshopper.Kernel;
 using NorraDex.Attribute;
 using System.Windows.Forms;
@@ -108,8 +109,8 @@ namespace NorraDex
                     }
                     break;
             }
-            // For Steel this gives "206000,0.3".
-            Instance = String.Format("{0},{1}", E, v);
+            // For Steel this gives "206000,0.3" in any culture.
+            Instance = String.Format(CultureInfo.InvariantCulture, "{0},{1}", E, v);
             DA.SetData(0, Instance);
         }
 

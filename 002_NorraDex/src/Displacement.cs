@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using Grasshopper.Kernel;
@@ -96,11 +97,11 @@ namespace NorraDex
 
         public override bool CastTo<Q>(ref Q target)
         {
-            // Value must parse as a double or double.Parse throws. Parsing follows the current
-            // culture.
+            // Value must parse as a double or double.Parse throws. It is read with a point as
+            // decimal separator, as CastFrom writes it.
             if (typeof(Q).IsAssignableFrom(typeof(GH_Number)))
             {
-                var temp_value = new GH_Number(double.Parse(this.Value));
+                var temp_value = new GH_Number(double.Parse(this.Value, CultureInfo.InvariantCulture));
                 target = (Q)(object)temp_value;
                 return true;
             }
@@ -115,10 +116,10 @@ namespace NorraDex
             if (source == null)
                 return false;
             
-            // from int
-            if (GH_Convert.ToInt32(source, out var v, GH_Conversion.Both))
+            // from a number, or text holding one, fraction kept
+            if (GH_Convert.ToDouble(source, out var v, GH_Conversion.Both))
             {
-                Value = v.ToString();
+                Value = v.ToString(CultureInfo.InvariantCulture);
                 return true;
             }
 

@@ -337,10 +337,11 @@ namespace NorraDex
                             double y = double.Parse(Attr(xmlReader, "y", "Y"));
                             Point3d p = new Point3d(x, y, 0);
                             // Point3d keys compare exactly, so nodes that differ only in the last
-                            // digit count as distinct.
+                            // digit count as distinct. Every node is added, so elements find their
+                            // nodes by file index even when a position repeats.
+                            Mesh.Vertices.Add(p);
                             if (Dict1.Keys.Contains(p) == false)
                             {
-                                Mesh.Vertices.Add(p);
                                 Dict1.Add(p, num2);
                             }
                             num2++;
@@ -379,9 +380,9 @@ namespace NorraDex
                             double y = double.Parse(Attr(xmlReader, "y", "Y"));
                             double z = double.Parse(Attr(xmlReader, "z", "Z"));
                             Point3d p = new Point3d(x, y, z);
+                            Mesh.Vertices.Add(p);
                             if (Dict1.Keys.Contains(p) == false)
                             {
-                                Mesh.Vertices.Add(p);
                                 Dict1.Add(p, num2);
                             }
                             num2++;

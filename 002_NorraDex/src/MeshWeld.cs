@@ -241,9 +241,10 @@ namespace NorraDex
                         root.Add(point);
                         return;
                     }
-                    // A point within tolerance of the last leaf's box goes straight there,
-                    // skipping the root bounds check and any growth.
-                    if (pendingNode != null && pendingNode.Contains(x, y, z))
+                    // A point inside the last leaf's box goes straight there, skipping the root
+                    // bounds check and any growth. One only near the box would sit on the wrong
+                    // side of a split plane, where a search from root may not reach it.
+                    if (pendingNode != null && pendingNode.MinDistanceSquared(x, y, z) == 0.0)
                     {
                         pendingNode.Add(point);
                         return;
@@ -768,8 +769,10 @@ namespace NorraDex
                         // Subdivided nodes pass the point down and never set it.
                         owner.pendingNode = this;
                         // A leaf holds up to leafCapacity points. The next one makes it split.
-                        // With a capacity of 200, the 201st point triggers Distribute.
-                        if (points.Count < owner.leafCapacity)
+                        // With a capacity of 200, the 201st point triggers Distribute. Points
+                        // that all coincide (tolerance 0 welds none) cannot be split apart, so
+                        // the leaf keeps them.
+                        if (points.Count < owner.leafCapacity || points.TrueForAll(p => p.X == point.X && p.Y == point.Y && p.Z == point.Z))
                         {
                             points.Add(point);
                             return;
@@ -889,9 +892,9 @@ namespace NorraDex
                     ChildHighXLowYHighZ = null;
                     ChildHighXHighYHighZ = null;
                     ChildLowXHighYHighZ = null;
-                    // A list that fits within capacity makes this node a leaf holding those
-                    // points.
-                    if (list.Count <= owner.leafCapacity)
+                    // A list that fits within capacity, or whose points all coincide, makes
+                    // this node a leaf holding those points.
+                    if (list.Count <= owner.leafCapacity || list.TrueForAll(p => p.X == list[0].X && p.Y == list[0].Y && p.Z == list[0].Z))
                     {
                         for (int i = 0; i < list.Count; i++)
                         {
@@ -914,16 +917,14 @@ namespace NorraDex
                         double x = point.X;
                         double y = point.Y;
                         double z = point.Z;
-                        // This split needs a coordinate to exceed the mid value by more than
-                        // tolerance before a point counts as high, while Add counts anything above
-                        // mid as high. A point between mid and mid + tolerance can therefore sit
-                        // low after a split and high after an Add. Find searches both sides within
-                        // tolerance, so either placement is found.
-                        if (z > midZ && z - midZ > owner.tolerance)
+                        // As in Add, a point counts as high when it lies above the mid value, so
+                        // it sits on its own side of the plane and Find, which searches both sides
+                        // within tolerance, reaches it.
+                        if (z > midZ)
                         {
-                            if (y > midY && y - midY > owner.tolerance)
+                            if (y > midY)
                             {
-                                if (x > midX && x - midX > owner.tolerance)
+                                if (x > midX)
                                 {
                                     highXHighYHighZ.Add(list[j]);
                                 }
@@ -932,7 +933,7 @@ namespace NorraDex
                                     lowXHighYHighZ.Add(list[j]);
                                 }
                             }
-                            else if (x > midX && x - midX > owner.tolerance)
+                            else if (x > midX)
                             {
                                 highXLowYHighZ.Add(list[j]);
                             }
@@ -941,9 +942,9 @@ namespace NorraDex
                                 lowXLowYHighZ.Add(list[j]);
                             }
                         }
-                        else if (y > midY && y - midY > owner.tolerance)
+                        else if (y > midY)
                         {
-                            if (x > midX && x - midX > owner.tolerance)
+                            if (x > midX)
                             {
                                 highXHighYLowZ.Add(list[j]);
                             }
@@ -952,7 +953,7 @@ namespace NorraDex
                                 lowXHighYLowZ.Add(list[j]);
                             }
                         }
-                        else if (x > midX && x - midX > owner.tolerance)
+                        else if (x > midX)
                         {
                             highXLowYLowZ.Add(list[j]);
                         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Grasshopper.Kernel;
 using Rhino.Display;
@@ -104,8 +105,8 @@ namespace NorraDex
                                 // the normal.
                                 normal *= value;
                                 // For example, value 2, unit normal (0,0,1) and vertex index 5
-                                // give "E,5,0,0,2".
-                                neighboring.Add(string.Format("E,{0},{1},{2},{3}", verticesIndex[vertex], normal.X, normal.Y, normal.Z));
+                                // give "E,5,0,0,2", with a point as decimal separator in any culture.
+                                neighboring.Add(string.Format(CultureInfo.InvariantCulture, "E,{0},{1},{2},{3}", verticesIndex[vertex], normal.X, normal.Y, normal.Z));
                                 showPoints.Add(vertex);
                             }
                         }

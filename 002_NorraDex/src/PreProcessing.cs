@@ -33,8 +33,8 @@ namespace NorraDex
             pManager.AddVectorParameter("Load [Recommend -9.8]", "Load [Recommend -9.8]", "选择重力方向 推荐为z轴负方向", GH_ParamAccess.item, new Vector3d());
 
             pManager.AddTextParameter("Elastic Modulus", "Elastic Modulus [WARNING:Chinese character or space is prohibited]", "Elastic Modulus", GH_ParamAccess.list, "206.0");
-            pManager.AddTextParameter("Poisson's Ratio", "Poisson's Ratio [WARNING:Chinese character or space is prohibited]", "Poisson's Ratio", GH_ParamAccess.list, "206.0");
-            pManager.AddTextParameter("Density", "Density [WARNING:Chinese character or space is prohibited]", "Density", GH_ParamAccess.list, "206.0");
+            pManager.AddTextParameter("Poisson's Ratio", "Poisson's Ratio [WARNING:Chinese character or space is prohibited]", "Poisson's Ratio", GH_ParamAccess.list, "0.3");
+            pManager.AddTextParameter("Density", "Density [WARNING:Chinese character or space is prohibited]", "Density", GH_ParamAccess.list, "7.85");
 
             // There is no default, so without a name GetData fails and nothing is written.
             pManager.AddTextParameter("Model Name [WARNING:Chinese character or space is prohibited]", "Model Name [WARNING:Chinese character or space is prohibited]", "请输入模型名称", GH_ParamAccess.item);

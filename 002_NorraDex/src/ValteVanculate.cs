@@ -8,13 +8,13 @@ namespace NorraDex
     {
         /// <summary>
         /// Splits the curve into segments of about 5 units. A length of 23 gives (int)4.6 = 4
-        /// segments, and 5 points when addEnd is true. Curves shorter than 5 units give a count of
-        /// zero.
+        /// segments, and 5 points when addEnd is true. Curves shorter than 5 units get one
+        /// segment.
         /// </summary>
         public static List<Point3d> DivFromCurveLength(Curve curve, bool addEnd)
         {
             var points = new List<Point3d>(); 
-            int seg = (int)(curve.GetLength() / 5);
+            int seg = Math.Max(1, (int)(curve.GetLength() / 5));
             var div_param = curve.DivideByCount(seg, addEnd);
             foreach(var t in div_param)
             {
@@ -30,7 +30,7 @@ namespace NorraDex
         public static List<Point3d> DivFromCurveLengthOutT(Curve curve, bool addEnd, out double[] t)
         {
             var points = new List<Point3d>();
-            int seg = (int)(curve.GetLength() / 5);
+            int seg = Math.Max(1, (int)(curve.GetLength() / 5));
             t = curve.DivideByCount(seg, addEnd);
             foreach (var t_value in t)
             {
