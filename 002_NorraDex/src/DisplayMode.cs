@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -185,13 +186,13 @@ namespace NorraDex
                                     }
                                     string[] subValues = data.Split(',');
                                     double calValue1;
-                                    // TryParse uses the current culture.
-                                    if (double.TryParse(subValues[0], out calValue1))
+                                    // TryParse reads the invariant decimal point.
+                                    if (double.TryParse(subValues[0], NumberStyles.Float, CultureInfo.InvariantCulture, out calValue1))
                                     {
                                         calValues1.Add(calValue1);
                                     }
                                     double calValue2;
-                                    if (double.TryParse(subValues[1], out calValue2))
+                                    if (double.TryParse(subValues[1], NumberStyles.Float, CultureInfo.InvariantCulture, out calValue2))
                                     {
                                         calValues2.Add(calValue2);
                                     }
@@ -200,17 +201,17 @@ namespace NorraDex
                                     if (subValues.Length > 2)
                                     {
                                         double calValue4;
-                                        if (double.TryParse(subValues[2], out calValue4))
+                                        if (double.TryParse(subValues[2], NumberStyles.Float, CultureInfo.InvariantCulture, out calValue4))
                                         {
                                             calValues4.Add(calValue4);
                                         }
                                         double calValue5;
-                                        if (double.TryParse(subValues[3], out calValue5))
+                                        if (double.TryParse(subValues[3], NumberStyles.Float, CultureInfo.InvariantCulture, out calValue5))
                                         {
                                             calValues5.Add(calValue5);
                                         }
                                         double calValue6;
-                                        if (double.TryParse(subValues[4], out calValue6))
+                                        if (double.TryParse(subValues[4], NumberStyles.Float, CultureInfo.InvariantCulture, out calValue6))
                                         {
                                             calValues6.Add(calValue6);
                                         }
@@ -331,10 +332,10 @@ namespace NorraDex
                         {
                             // Name is tested without checking NodeType, so node and element
                             // entries must be empty elements. A closing tag with the same name
-                            // would reach this point with no attributes. double.Parse uses the
-                            // current culture, so coordinates must use its decimal separator.
-                            double x = double.Parse(Attr(xmlReader, "x", "X"));
-                            double y = double.Parse(Attr(xmlReader, "y", "Y"));
+                            // would reach this point with no attributes. Coordinates are read with
+                            // the invariant decimal point, as Createxml copies them from the mesher.
+                            double x = double.Parse(Attr(xmlReader, "x", "X"), CultureInfo.InvariantCulture);
+                            double y = double.Parse(Attr(xmlReader, "y", "Y"), CultureInfo.InvariantCulture);
                             Point3d p = new Point3d(x, y, 0);
                             // Point3d keys compare exactly, so nodes that differ only in the last
                             // digit count as distinct. Every node is added, so elements find their
@@ -376,9 +377,9 @@ namespace NorraDex
                         //Vertices
                         if (xmlReader.Name == "node" || xmlReader.Name == "Child")
                         {
-                            double x = double.Parse(Attr(xmlReader, "x", "X"));
-                            double y = double.Parse(Attr(xmlReader, "y", "Y"));
-                            double z = double.Parse(Attr(xmlReader, "z", "Z"));
+                            double x = double.Parse(Attr(xmlReader, "x", "X"), CultureInfo.InvariantCulture);
+                            double y = double.Parse(Attr(xmlReader, "y", "Y"), CultureInfo.InvariantCulture);
+                            double z = double.Parse(Attr(xmlReader, "z", "Z"), CultureInfo.InvariantCulture);
                             Point3d p = new Point3d(x, y, z);
                             Mesh.Vertices.Add(p);
                             if (Dict1.Keys.Contains(p) == false)
@@ -521,8 +522,8 @@ namespace NorraDex
                         //Vertices
                         if (xmlReader.Name == "node")
                         {
-                            ModelMesh.Vertices.Add(double.Parse(xmlReader.GetAttribute("x")),
-                                double.Parse(xmlReader.GetAttribute("y")),
+                            ModelMesh.Vertices.Add(double.Parse(xmlReader.GetAttribute("x"), CultureInfo.InvariantCulture),
+                                double.Parse(xmlReader.GetAttribute("y"), CultureInfo.InvariantCulture),
                                 0);
 
                             ModelVertexNum++;
@@ -554,9 +555,9 @@ namespace NorraDex
                         //Vertices
                         if (xmlReader.Name == "node")
                         {
-                            ModelMesh.Vertices.Add(double.Parse(xmlReader.GetAttribute("x")),
-                                double.Parse(xmlReader.GetAttribute("y")),
-                                double.Parse(xmlReader.GetAttribute("z")));
+                            ModelMesh.Vertices.Add(double.Parse(xmlReader.GetAttribute("x"), CultureInfo.InvariantCulture),
+                                double.Parse(xmlReader.GetAttribute("y"), CultureInfo.InvariantCulture),
+                                double.Parse(xmlReader.GetAttribute("z"), CultureInfo.InvariantCulture));
 
                             ModelVertexNum++;
                         }
@@ -639,8 +640,8 @@ namespace NorraDex
                         //Vertices
                         if (xmlReader.Name == "node")
                         {
-                            ModelMesh.Vertices.Add(double.Parse(xmlReader.GetAttribute("x")),
-                                double.Parse(xmlReader.GetAttribute("y")),
+                            ModelMesh.Vertices.Add(double.Parse(xmlReader.GetAttribute("x"), CultureInfo.InvariantCulture),
+                                double.Parse(xmlReader.GetAttribute("y"), CultureInfo.InvariantCulture),
                                 0);
                         }
                         //Faces
@@ -669,9 +670,9 @@ namespace NorraDex
                         //Vertices
                         if (xmlReader.Name == "node")
                         {
-                            ModelMesh.Vertices.Add(double.Parse(xmlReader.GetAttribute("x")),
-                                double.Parse(xmlReader.GetAttribute("y")),
-                                double.Parse(xmlReader.GetAttribute("z")));
+                            ModelMesh.Vertices.Add(double.Parse(xmlReader.GetAttribute("x"), CultureInfo.InvariantCulture),
+                                double.Parse(xmlReader.GetAttribute("y"), CultureInfo.InvariantCulture),
+                                double.Parse(xmlReader.GetAttribute("z"), CultureInfo.InvariantCulture));
                         }
                         //Faces
                         else if (xmlReader.Name == "element")
@@ -837,7 +838,7 @@ namespace NorraDex
                         //Vertices
                         if (xmlReader.Name == "node")
                         {
-                            p = new Point3d(double.Parse(xmlReader.GetAttribute("x")), double.Parse(xmlReader.GetAttribute("y")), 0);
+                            p = new Point3d(double.Parse(xmlReader.GetAttribute("x"), CultureInfo.InvariantCulture), double.Parse(xmlReader.GetAttribute("y"), CultureInfo.InvariantCulture), 0);
                             if (colortype == CalColorType.Displacement_Ux) { amp = new Point3d(amplification * ux[ModelVertexNum], 0, 0); }
                             if (colortype == CalColorType.Displacement_Uy) { amp = new Point3d(0, amplification * uy[ModelVertexNum], 0); }
                             if (colortype == CalColorType.Displacement_Uz) { amp = new Point3d(0, 0, amplification * uz[ModelVertexNum]); }
@@ -869,7 +870,7 @@ namespace NorraDex
                         //Vertices
                         if (xmlReader.Name == "node")
                         {
-                            p = new Point3d(double.Parse(xmlReader.GetAttribute("x")), double.Parse(xmlReader.GetAttribute("y")), double.Parse(xmlReader.GetAttribute("z")));
+                            p = new Point3d(double.Parse(xmlReader.GetAttribute("x"), CultureInfo.InvariantCulture), double.Parse(xmlReader.GetAttribute("y"), CultureInfo.InvariantCulture), double.Parse(xmlReader.GetAttribute("z"), CultureInfo.InvariantCulture));
                             //此处加入放大操作
 
                             if (colortype == CalColorType.Displacement_Ux) { amp = new Point3d(amplification * ux[ModelVertexNum], 0, 0); }
