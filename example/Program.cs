@@ -279,6 +279,7 @@ namespace AmebaHost
             }
             foreach (var (obj, key, values) in later) Set(obj, key, values);
             if (later.Count > 0) Document.NewSolution(true);
+            Settle();
             foreach (var obj in named) Print(obj, w);
             if (png != null)
             {

@@ -29,7 +29,7 @@ static class Program
         string geo = Path.ChangeExtension(input, ".geo");
         if (geo != input)
             File.Copy(input, geo, true);
-        string clmax = double.Parse(size).ToString(CultureInfo.InvariantCulture);
+        string clmax = double.Parse(size, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);
         var p = Process.Start(new ProcessStartInfo("gmsh", $"\"{geo}\" -{dim} -format msh2 -clmin {clmax} -clmax {clmax} -o \"{output}\"") { UseShellExecute = false });
         p.WaitForExit();
         return p.ExitCode;
