@@ -27,14 +27,7 @@ namespace Ameba.Tests
             Host.Document.NewSolution(false);
             Host.Click(m, "Nylon");
             Assert.Equal("2910,0.41", Out(m, "Material"));
-            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
-            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
-            try
-            {
-                ((GH_Component)m).ExpireSolution(true);
-                Assert.Equal("2910,0.41", Out(m, "Material"));
-            }
-            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+            Assert.Equal("2910,0.41", InCommaCulture(() => { ((GH_Component)m).ExpireSolution(true); return Out(m, "Material"); }));
             Host.Click(m, "User Defined");
             Host.Set(m, "E", 200.0);
             Host.Set(m, "v", 0.6);

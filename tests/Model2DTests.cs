@@ -1,7 +1,6 @@
 using System.IO;
 using System.IO.MemoryMappedFiles;
 using System.Linq;
-using System.Threading;
 using AmebaHost;
 using Grasshopper.Kernel;
 using NorraDex;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using AmebaHost;
@@ -40,11 +39,7 @@ namespace Ameba.Tests
         [Fact]
         public void MeshOfSolidIsTetrahedraWithItsSurface()
         {
-            var culture = CultureInfo.DefaultThreadCurrentCulture;
-            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
-            GH_Component m;
-            try { m = MeshBox(); }
-            finally { CultureInfo.DefaultThreadCurrentCulture = culture; }
+            var m = InCommaCulture(MeshBox);
             var msh = File.ReadAllLines(Path.Combine(Dir, "Quametro", "box", "box.msh"));
             int tets = msh.Count(l => l.Split(' ').Length == 9), tris = msh.Count(l => l.Split(' ').Length == 8);
             var xml = File.ReadAllText(Path.Combine(Dir, "Quametro", "box", "mesh.xml"));
@@ -104,10 +99,8 @@ namespace Ameba.Tests
             var e = Out(n, "Loads").Split(' ');
             Assert.Equal(onFace.Length, e.Length);
             Assert.All(e, s => Assert.EndsWith(",0,0,-5", s));
-            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
-            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
-            try { Assert.All(Out(Run("NormalLoad3D", ("Srf", P("rect(0,0;2,1)")), ("Values", new object[] { -2.5 }), ("R", P("0.01"))), "Loads").Split(' '), s => Assert.EndsWith(",0,0,-2.5", s)); }
-            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+            var comma = InCommaCulture(() => Out(Run("NormalLoad3D", ("Srf", P("rect(0,0;2,1)")), ("Values", new object[] { -2.5 }), ("R", P("0.01"))), "Loads"));
+            Assert.All(comma.Split(' '), s => Assert.EndsWith(",0,0,-2.5", s));
             Assert.Contains("Invalid search tolerance", Msg(Run("Load3D", ("Geometry", P("pt(0,0,0)")), ("Tol", P("0"))), GH_RuntimeMessageLevel.Warning));
         }
 

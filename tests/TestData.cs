@@ -1,5 +1,8 @@
+using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using AmebaHost;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
@@ -40,6 +43,15 @@ namespace Ameba.Tests
 
         // Each item of an output, as the value it wraps.
         public static T[] Vals<T>(IGH_DocumentObject c, string output) => Host.Output(c, output).VolatileData.AllData(true).Select(g => (T)g.ScriptVariable()).ToArray();
+
+        // Runs the work where the decimal separator is a comma, on this thread and on the threads it starts.
+        public static T InCommaCulture<T>(Func<T> work)
+        {
+            var (thread, others) = (Thread.CurrentThread.CurrentCulture, CultureInfo.DefaultThreadCurrentCulture);
+            Thread.CurrentThread.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+            try { return work(); }
+            finally { (Thread.CurrentThread.CurrentCulture, CultureInfo.DefaultThreadCurrentCulture) = (thread, others); }
+        }
 
         public static string Out(IGH_DocumentObject c, string output) => string.Join(" | ", Host.Items(c, output));
     }

@@ -258,8 +258,6 @@ namespace AmebaMesh
                         // clears its messages, so they are added after.
                         Rhino.RhinoApp.InvokeOnUiThread(new Action(() =>
                         {
-                            //Clear output
-                            Params.Output[0].ClearData();
                             _result = result;
                             ExpireSolution(true);
                             if (AmebaMesh_F.MeshClass.isNonManifold(mm) != 0)

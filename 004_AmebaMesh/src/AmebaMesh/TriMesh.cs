@@ -250,7 +250,6 @@ namespace AmebaMesh
                     // messages, so they are added after.
                     Rhino.RhinoApp.InvokeOnUiThread(new Action(() =>
                     {
-                        this.Params.Output[0].ClearData();
                         _result = result;
                         ExpireSolution(true);
 
