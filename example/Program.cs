@@ -172,16 +172,17 @@ namespace AmebaHost
         }
 
         /// <summary>Waits for work that components run on the thread pool (a mesher run) to end, running
-        /// the calls it hands to the UI thread.</summary>
+        /// the calls it hands to the UI thread; says whether there was such work or such calls, however soon it ended.</summary>
         public static bool Settle()
         {
             System.Threading.ThreadPool.GetMaxThreads(out int max, out _);
+            bool ran = false;
             for (bool waited = false; ; waited = true)
             {
                 System.Threading.Thread.Sleep(100);
-                RhinoApp.Wait();
+                ran |= RhinoApp.Wait();
                 System.Threading.ThreadPool.GetAvailableThreads(out int free, out _);
-                if (free >= max) { RhinoApp.Wait(); return waited; }
+                if (free >= max) { ran |= RhinoApp.Wait(); return waited || ran; }
             }
         }
 

@@ -23,10 +23,12 @@ namespace Rhino
 
         public static void InvokeOnUiThread(Delegate method, params object[] args) => uiCalls.Enqueue(Tuple.Create(method, args));
 
-        // Runs the calls handed to the UI thread, on the calling thread (the host's UI thread).
-        public static void Wait()
+        // Runs the calls handed to the UI thread, on the calling thread (the host's UI thread); says whether it ran any.
+        public static bool Wait()
         {
-            while (uiCalls.TryDequeue(out var call)) call.Item1.DynamicInvoke(call.Item2);
+            bool ran = false;
+            for (; uiCalls.TryDequeue(out var call); ran = true) call.Item1.DynamicInvoke(call.Item2);
+            return ran;
         }
     }
 }
