@@ -41,7 +41,7 @@ namespace ValteVan
             TotalSeries.DataContext = m_totalValue;
           
         }   
-        private Client _server;
+        private Client _client;
         private void Start_Click(object sender, RoutedEventArgs e)
         {
 
@@ -67,11 +67,11 @@ namespace ValteVan
                 // false.
                 if (!ConnectionStatus)
                 {
-                    // The client is kept in _server so Stop_Click can set StopCal while Start is
+                    // The client is kept in _client so Stop_Click can set StopCal while Start is
                     // running on this thread, and it is disposed when Start returns or throws.
-                    using (var client = _server = new Client(Server, this))
+                    using (var client = _client = new Client(Server, this))
                     {
-                        _server.Start();
+                        _client.Start();
 
 
                     }
@@ -138,10 +138,10 @@ namespace ValteVan
         }
         private void Stop_Click(object sender, RoutedEventArgs e)
         {
-            // Nothing happens before the first run, because _server is only set in Connect.
-            if (_server != null)
+            // Nothing happens before the first run, because _client is only set in Connect.
+            if (_client != null)
             {
-                _server.StopCal = true;
+                _client.StopCal = true;
                 StopEnabled(false);
                 AddMessage("停止计算");
                 ConnectionStatus = false;
