@@ -69,7 +69,7 @@ namespace Ameba.Resources
         }
 
         [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static global::System.Drawing.Bitmap LoadIcon1()
+        internal static global::System.Drawing.Bitmap LoadPluginIcon()
         {
             // The resource key comes from the same lookup helper as the other keys here, with a
             // different index for each icon. GetObject returns null when the key is absent, and
@@ -350,7 +350,7 @@ namespace Ameba
 			Initialization.Initializer.Prepare();
 			name = NMm9oxQwfewCPbG6WR.oWQmNG4VaFtwNWmpCc.xHRbfjT9wT(630);
 			// If the resource is missing, this leaves the icon null; it does not throw.
-			icon = Ameba.Resources.ImageResources.LoadIcon1();
+			icon = Ameba.Resources.ImageResources.LoadPluginIcon();
 			description = NMm9oxQwfewCPbG6WR.oWQmNG4VaFtwNWmpCc.xHRbfjT9wT(644);
 			// The Guid constructor throws FormatException if the string is not in a recognised
 			// GUID format. That would make construction of the plug-in info fail.
