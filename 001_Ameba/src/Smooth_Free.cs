@@ -62,7 +62,7 @@ namespace Ameba
                         // Neighbour average minus the current position. For example, neighbours
                         // (0,0,0), (2,0,0) and (1,3,0) around a vertex at (1,0,0) give (1,1,0) -
                         // (1,0,0) = (0,1,0).
-                        displacements [i] = sum * (1.0 / (double)P.Vertices.GetValence (i)) - position;
+                        displacements [i] = sum * (1.0 / P.Vertices.GetValence (i)) - position;
                     }
                 }
             }

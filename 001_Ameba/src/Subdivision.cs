@@ -86,7 +86,7 @@ namespace Ameba
                         }
                     }
                     newPosition = sourceMesh.Vertices [i].ToPoint3d () * 0.75;
-                    newPosition += neighbourSum / (double)neighbourCount * 0.25;
+                    newPosition += neighbourSum / neighbourCount * 0.25;
                     // On hard creases the smoothed point is pulled back onto the crease curve.
                     // When several hard creases meet, the closest points on each are averaged.
                     if (hardCreaseIds.Count > 0)
@@ -96,7 +96,7 @@ namespace Ameba
                         {
                             double t;
                             Creases [creaseId].ClosestPoint (newPosition, out t);
-                            projected += Creases [creaseId].PointAt (t) / (double)hardCreaseIds.Count;
+                            projected += Creases [creaseId].PointAt (t) / hardCreaseIds.Count;
                         }
                         newPosition = projected;
                     }
@@ -111,10 +111,10 @@ namespace Ameba
                         // edgeWeight = 3/8 and faceWeight = 1/16. These are shared among
                         // neighbours as 3/32 per edge and 1/64 per face point, and the vertex
                         // keeps 9/16 of itself.
-                        double edgeWeight = 3.0 / (double)(2 * incomingHalfedges.Length);
-                        double faceWeight = 0.25 / (double)incomingHalfedges.Length;
-                        double edgeShare = edgeWeight / (double)incomingHalfedges.Length;
-                        double faceShare = faceWeight / (double)incomingHalfedges.Length;
+                        double edgeWeight = 3.0 / (2 * incomingHalfedges.Length);
+                        double faceWeight = 0.25 / incomingHalfedges.Length;
+                        double edgeShare = edgeWeight / incomingHalfedges.Length;
+                        double faceShare = faceWeight / incomingHalfedges.Length;
                         newPosition = sourceMesh.Vertices [i].ToPoint3d () * (1.0 - edgeWeight - faceWeight);
                         foreach (int halfedge in incomingHalfedges)
                         {
@@ -129,8 +129,8 @@ namespace Ameba
                         // beta depends only on valence. For valence 6: cos(2π/6) = 0.5, (3 + 1)² /
                         // 64 = 0.25, so beta = 0.375, which gives each neighbour 0.0625 and the
                         // vertex 0.625.
-                        double beta = 0.625 - 0.015625 * Math.Pow(3.0 + 2.0 * Math.Cos(6.2831853071795862 / (double)valence), 2.0);
-                        double neighbourWeight = beta / (double)valence;
+                        double beta = 0.625 - 0.015625 * Math.Pow(3.0 + 2.0 * Math.Cos(6.2831853071795862 / valence), 2.0);
+                        double neighbourWeight = beta / valence;
                         newPosition = sourceMesh.Vertices [i].ToPoint3d () * (1.0 - beta);
                         foreach (int neighbour in vertexNeighbours)
                         {
