@@ -248,14 +248,14 @@ namespace Ameba
             Mesh mesh = _m;
             for (int i = 0; i < xCount; i++)
             {
-                int asy1 = i;
+                int x = i;
                 for (int j = 0; j < yCount; j++)
                 {
-                    int asy2 = j;
+                    int y = j;
                     for (int k = 0; k < zCount; k++)
                     {
-                        int asy3 = k;
-                        taskList.Add(Task.Run(() => MatchBox(mesh, plane, asy1, asy2, asy3, unit)));
+                        int z = k;
+                        taskList.Add(Task.Run(() => MatchBox(mesh, plane, x, y, z, unit)));
                     }
                 }
             }
