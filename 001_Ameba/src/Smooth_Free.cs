@@ -13,7 +13,6 @@ namespace Ameba
     {
         public Smooth_Free() : base("Smooth_Free", "Smooth", "Laplacian smoothing of a mesh", "Ameba", "Mesh") { }
 
-        // Methods
         [MethodImpl (MethodImplOptions.NoInlining)]
         protected override void RegisterInputParams (GH_InputParamManager pManager)
         {
@@ -166,14 +165,11 @@ namespace Ameba
             }
         }
 
-        // Nested Types
         public class VertexP
         {
-            // Fields
             public Point3d p;
             public bool Solve;
 
-            // Methods
             [MethodImpl (MethodImplOptions.NoInlining)]
             public VertexP (Point3d point)
             {

@@ -17,7 +17,6 @@ namespace Ameba
     {
         public Subdivision_Free() : base("Subdivision_Free", "SubD", "Subdivides a mesh", "Ameba", "Mesh") { }
 
-        // Methods
         [MethodImpl (MethodImplOptions.NoInlining)]
         protected override void RegisterInputParams (GH_InputParamManager pManager)
         {
