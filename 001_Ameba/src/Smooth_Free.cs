@@ -50,9 +50,9 @@ namespace Ameba
                     // keep their exact positions.
                     if (holdingBoundaries && P.Vertices.IsBoundary (i))
                     {
-                        vertexP.Solve = true;
+                        vertexP.Held = true;
                     }
-                    if (!vertexP.Solve)
+                    if (!vertexP.Held)
                     {
                         for (int j = 0; j < vertexNeighbours.Length; j++)
                         {
@@ -168,13 +168,13 @@ namespace Ameba
         public class VertexP
         {
             public Point3d p;
-            public bool Solve;
+            public bool Held;
 
             [MethodImpl (MethodImplOptions.NoInlining)]
             public VertexP (Point3d point)
             {
                 p = point;
-                Solve = false;
+                Held = false;
             }
         }
     }
