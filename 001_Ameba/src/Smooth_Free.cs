@@ -13,7 +13,6 @@ namespace Ameba
     {
         public Smooth_Free() : base("Smooth_Free", "Smooth", "Laplacian smoothing of a mesh", "Ameba", "Mesh") { }
 
-        // Methods
         [MethodImpl (MethodImplOptions.NoInlining)]
         protected override void RegisterInputParams (GH_InputParamManager pManager)
         {
@@ -51,9 +50,9 @@ namespace Ameba
                     // keep their exact positions.
                     if (holdingBoundaries && P.Vertices.IsBoundary (i))
                     {
-                        vertexP.Solve = true;
+                        vertexP.Held = true;
                     }
-                    if (!vertexP.Solve)
+                    if (!vertexP.Held)
                     {
                         for (int j = 0; j < vertexNeighbours.Length; j++)
                         {
@@ -62,7 +61,7 @@ namespace Ameba
                         // Neighbour average minus the current position. For example, neighbours
                         // (0,0,0), (2,0,0) and (1,3,0) around a vertex at (1,0,0) give (1,1,0) -
                         // (1,0,0) = (0,1,0).
-                        displacements [i] = sum * (1.0 / (double)P.Vertices.GetValence (i)) - position;
+                        displacements [i] = sum * (1.0 / P.Vertices.GetValence (i)) - position;
                     }
                 }
             }
@@ -166,19 +165,16 @@ namespace Ameba
             }
         }
 
-        // Nested Types
         public class VertexP
         {
-            // Fields
             public Point3d p;
-            public bool Solve;
+            public bool Held;
 
-            // Methods
             [MethodImpl (MethodImplOptions.NoInlining)]
             public VertexP (Point3d point)
             {
                 p = point;
-                Solve = false;
+                Held = false;
             }
         }
     }
