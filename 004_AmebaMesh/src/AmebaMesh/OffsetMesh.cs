@@ -73,7 +73,7 @@ namespace AmebaMesh
         {
             Mesh _mesh = new Mesh();
             double _offsetValue = 0;
-            bool _insureSolid = false;
+            bool _invertNormal = false;
             bool _unE = true;
 
             DA.GetData(0, ref _mesh);
@@ -95,10 +95,10 @@ namespace AmebaMesh
             DA.GetData(1, ref _offsetValue);
             // Input 2 (invert normal) is passed to OffsetMesh as its fourth argument, after the
             // unwelded-edges flag.
-            DA.GetData(2, ref _insureSolid);
+            DA.GetData(2, ref _invertNormal);
             DA.GetData(3, ref _unE);
 
-            Mesh _meshO = FreeFunction.OffsetMesh(_mesh, _offsetValue, _unE, _insureSolid);
+            Mesh _meshO = FreeFunction.OffsetMesh(_mesh, _offsetValue, _unE, _invertNormal);
             DA.SetData(0, _meshO);
         }
 
