@@ -57,10 +57,10 @@ namespace AmebaMesh
             List<Curve> _setCrvs = new List<Curve>();
             List<Curve> _targetCrvs = new List<Curve>();
             List<bool> _hardCrease = new List<bool>();
-            bool tempbool = false;
+            bool hardBoundaries = false;
             // Distance tolerance for matching vertices to anchors and crease curves, even when
             // MeshOpt is supplied.
-            double tempDouble = 0.01;
+            double tolerance = 0.01;
 
             if (!(DA.GetData(0, ref _mesh)))
             {
@@ -96,8 +96,8 @@ namespace AmebaMesh
                 _setCrvs = new List<Curve>();
                 _targetCrvs = new List<Curve>();
                 _hardCrease = new List<bool>();
-                tempbool = false;
-                tempDouble = 0.01;
+                hardBoundaries = false;
+                tolerance = 0.01;
             }
             else
             {
@@ -105,7 +105,7 @@ namespace AmebaMesh
                 _setCrvs = Opt.SetCreases;
                 _targetCrvs = Opt.TargetCreases;
                 _hardCrease = Opt.HardCreases;
-                tempbool = Opt.HardBoundaries;
+                hardBoundaries = Opt.HardBoundaries;
             }
 
 
@@ -131,7 +131,7 @@ namespace AmebaMesh
             var vertexDataList = new List<VertexData>();
             var anchorpts = new Point3dList(_anchors);
 
-            var samecrsinvarts = new List<List<int>>();
+            var vertexCreaseIds = new List<List<int>>();
 
             // Guarantees a last value to copy below; with no flags given, extra curves default to
             // soft.
@@ -170,12 +170,12 @@ namespace AmebaMesh
                 var ishard = false;
                 // Boundary vertices take hardness from HardBoundaries and get the -1 crease id,
                 // which stands for the boundary itself.
-                var islaptop = p.Vertices.IsBoundary(i);
+                var isBoundary = p.Vertices.IsBoundary(i);
                 var Crvindex = new List<int>();
 
-                if (islaptop)
+                if (isBoundary)
                 {
-                    ishard = tempbool;
+                    ishard = hardBoundaries;
                     Crvindex.Add(-1);
                 }
 
@@ -183,7 +183,7 @@ namespace AmebaMesh
                 {
                     // ClosestIndex returns -1 for an empty anchor list, so no anchor is matched.
                     var pindex = anchorpts.ClosestIndex(vertix);
-                    if (pindex > -1 && vertix.DistanceTo(_anchors[pindex]) < tempDouble)
+                    if (pindex > -1 && vertix.DistanceTo(_anchors[pindex]) < tolerance)
                     {
                         ishard = true;
                     }
@@ -195,7 +195,7 @@ namespace AmebaMesh
                 {
                     double t;
                     _setCrvs[j].ClosestPoint(vertix, out t);
-                    if (vertix.DistanceTo(_setCrvs[j].PointAt(t)) < tempDouble)
+                    if (vertix.DistanceTo(_setCrvs[j].PointAt(t)) < tolerance)
                     {
                         Crvindex.Add(j);
                         if (!ishard)
@@ -212,15 +212,15 @@ namespace AmebaMesh
                     }
                 }
 
-                // samecrsinvarts stays index-aligned with the vertices, one list each, including
+                // vertexCreaseIds stays index-aligned with the vertices, one list each, including
                 // empty ones.
-                samecrsinvarts.Add(Crvindex);
+                vertexCreaseIds.Add(Crvindex);
                 if (Crvindex.Count > 0)
                 {
                     creasedIndices.Add(i);
                 }
 
-                vertexDataList.Add(new VertexData(ishard, islaptop));
+                vertexDataList.Add(new VertexData(ishard, isBoundary));
 
 
             }
@@ -235,12 +235,12 @@ namespace AmebaMesh
                     var v1 = vertexDataList[index];
 
                     var nVertixIndex = p.Vertices.GetVertexNeighbours(index);
-                    foreach (var item in samecrsinvarts[index])
+                    foreach (var item in vertexCreaseIds[index])
                     {
                         foreach (var nIndex in nVertixIndex)
                         {
                             var v2 = vertexDataList[nIndex];
-                            if (samecrsinvarts[nIndex].Contains(item))
+                            if (vertexCreaseIds[nIndex].Contains(item))
                             {
                                 // Skips a pair already recorded from the other end, so each edge
                                 // is added once.
@@ -274,9 +274,9 @@ namespace AmebaMesh
             // zero or negative steps return the input unchanged.
             for (int i = 0; i < _subdSteps; i++)
             {
-                p = (PlanktonMesh)nonQuadSubD.Invoke((object)null, new object[]
+                p = (PlanktonMesh)nonQuadSubD.Invoke(null, new object[]
                 {
-                    _algorithmInput, p, tempbool, vertexDataList, _targetCrvs, _hardCrease
+                    _algorithmInput, p, hardBoundaries, vertexDataList, _targetCrvs, _hardCrease
                 });
             }
 
