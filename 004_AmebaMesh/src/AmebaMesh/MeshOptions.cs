@@ -51,7 +51,7 @@ namespace AmebaMesh
             List<bool> _harden_creases = new List<bool>();
 
             // Starts true but is overwritten by input 3, whose default is false.
-            var tempbool = true;
+            var keepCreasesStiff = true;
 
             if (!DA.GetDataList(0, _anchors))
             {
@@ -70,11 +70,11 @@ namespace AmebaMesh
                 // other.
                 _targetCrvs = _setCrvs;
             }
-            DA.GetData(3, ref tempbool);
+            DA.GetData(3, ref keepCreasesStiff);
 
             // One entry only: Subdivision copies the last value to every further curve, so input 3
             // makes all set creases hard or none.
-            _harden_creases.Add(tempbool);
+            _harden_creases.Add(keepCreasesStiff);
 
 
             MeshOptionsInfo MeshOpt = new MeshOptionsInfo
