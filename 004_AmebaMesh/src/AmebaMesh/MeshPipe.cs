@@ -43,21 +43,21 @@ namespace AmebaMesh
             List<Curve> curves = new List<Curve>();
             List<Polyline> polylines = new List<Polyline>();
             int div = 4;
-            double distance = 1.0;
-            bool mode = false;
+            double radius = 1.0;
+            bool selfInter = false;
             bool end = true;
             // If no curves arrive, nothing is read and no output is set.
             if (DA.GetDataList(0, curves))
             {
                 // The inputs are read in the order 3, 1, 4. Each read leaves its local default in
                 // place when the input has no data.
-                DA.GetData(3, ref mode);
+                DA.GetData(3, ref selfInter);
                 DA.GetData(1, ref div);
                 DA.GetData(4, ref end);
 
                 // Pipes are built only when a radius is supplied. Since the input has a default,
                 // this fails only on empty or invalid data.
-                if (DA.GetData(2, ref distance))
+                if (DA.GetData(2, ref radius))
                 {
                     //检查curve是否为polyline 暂不支持曲线
                     foreach (Curve curve in curves)
@@ -76,18 +76,16 @@ namespace AmebaMesh
                     }
 
 
-                    List<Grasshopper.Kernel.Types.GH_Mesh> tem = new List<Grasshopper.Kernel.Types.GH_Mesh>();
+                    List<Grasshopper.Kernel.Types.GH_Mesh> meshes = new List<Grasshopper.Kernel.Types.GH_Mesh>();
                     // The meshes are wrapped as GH_Mesh one by one, so each pipe becomes its own
                     // list item in the output.
-                    foreach (Mesh mesh in AmebaMesh_F.FreeFunction.GetPiped(polylines, div, distance,mode,end))
+                    foreach (Mesh mesh in AmebaMesh_F.FreeFunction.GetPiped(polylines, div, radius,selfInter,end))
                     {
-                        Mesh pipeMesh = mesh;
-                        Grasshopper.Kernel.Types.GH_Mesh ghMesh = new Grasshopper.Kernel.Types.GH_Mesh(pipeMesh);
-                        tem.Add(ghMesh);
+                        meshes.Add(new Grasshopper.Kernel.Types.GH_Mesh(mesh));
                     }
 
 
-                    DA.SetDataList(0, tem);
+                    DA.SetDataList(0, meshes);
 
                 }
 
