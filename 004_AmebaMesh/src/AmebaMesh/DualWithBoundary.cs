@@ -35,7 +35,7 @@ namespace AmebaMesh
             if (!AmebaAssembly.Verify(this)) return;
            
             // The debug flag keeps this default false unless the mesh passes the manifold check.
-            bool mode = false;
+            bool debug = false;
 
             Mesh mesh = new Mesh();
             
@@ -51,7 +51,7 @@ namespace AmebaMesh
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "此Mesh存在非流形边!");
             }
             else
-            DA.GetData(1, ref mode);
+            DA.GetData(1, ref debug);
             
 
             // The function is found by name through reflection. Renaming the type or method
@@ -59,7 +59,7 @@ namespace AmebaMesh
             var result = Assembly.Load(GlobalVariable.MeshAssembly.Assembly)
             .GetType(
                 "AmebaMesh_F.FreeFunction.Dual")
-            .GetMethod("Dual").Invoke(null, new object[] { mesh,mode});
+            .GetMethod("Dual").Invoke(null, new object[] { mesh,debug});
 
             // An error message is added but execution goes on. The null result then reaches
             // SetDataList.
