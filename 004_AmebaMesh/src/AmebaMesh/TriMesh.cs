@@ -144,8 +144,8 @@ namespace AmebaMesh
                 // The remesh helpers are reached by reflection; GetType returns null if the type
                 // name does not match, and the GetMethod calls would then throw.
                 Type t = Assembly.Load(GlobalVariable.MeshAssembly.Assembly).GetType("Dicing.InstantMeshes.InstantMeshes");
-                var method1 = t.GetMethod("CMD_Invoke");
-                var method2 = t.GetMethod("Open_InstantMesh");
+                var cmdInvoke = t.GetMethod("CMD_Invoke");
+                var openInstantMesh = t.GetMethod("Open_InstantMesh");
 
                 // Welding at 0.01 merges vertices closer than that before export, so duplicate
                 // seam vertices do not reach the remesher as separate nodes.
@@ -165,14 +165,14 @@ namespace AmebaMesh
                 // its result and messages to the UI thread, whose new solve outputs the result.
                 _run = System.Threading.Tasks.Task.Run(() =>
                 {
-                    string faceCount2 = null;
+                    string boundaryFlag = null;
                     if (isboundaries)
                     {
                         // "B" in place of a face count string asks CMD_Invoke to keep the open
                         // boundaries; null leaves them free.
-                        faceCount2 = "B";
+                        boundaryFlag = "B";
                     }
-                    string cmd1 = (string)method1.Invoke(null, new object[] { inputMesh, faceCount, faceCount2, creaseAngle, parameterR, parameterP, InstantMeshesPath, objPath, outputPath });
+                    string command = (string)cmdInvoke.Invoke(null, new object[] { inputMesh, faceCount, boundaryFlag, creaseAngle, parameterR, parameterP, InstantMeshesPath, objPath, outputPath });
 
                     // If the executable is missing the task exits with a warning.
                     if (File.Exists(InstantMeshesPath))
@@ -190,7 +190,7 @@ namespace AmebaMesh
                         proc.BeginErrorReadLine();
                         // "& exit" closes the shell once the command ends, so ReadToEnd below can
                         // reach end of stream and does not block for ever.
-                        proc.StandardInput.WriteLine(cmd1 + " & exit");
+                        proc.StandardInput.WriteLine(command + " & exit");
                         proc.StandardInput.AutoFlush = true;
                         // Draining stdout before WaitForExit keeps a full output pipe from
                         // stalling the child process.
@@ -209,7 +209,7 @@ namespace AmebaMesh
                     }
 
                     // Solve中に右クリックからStopを押されたかどうか
-                    if (!this.Stop) mm = (Mesh)method2.Invoke(null, new object[] { outputPath });
+                    if (!this.Stop) mm = (Mesh)openInstantMesh.Invoke(null, new object[] { outputPath });
                     else
                     {
                         // The run ends without output; Stop is cleared.
@@ -231,7 +231,6 @@ namespace AmebaMesh
                         // Each remeshed vertex is moved to its closest point on the welded input;
                         // face indices are copied unchanged, so vertex order must match mm.
                         var mNew = new Mesh();
-                        var pt = new List<Point3d>();
 
                         for (int i = 0; i < mm.Vertices.Count; i++)
 
