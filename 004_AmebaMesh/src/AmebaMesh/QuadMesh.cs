@@ -65,17 +65,17 @@ namespace AmebaMesh
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
             Menu_AppendSeparator(menu);
-            Menu_AppendItem(menu, "Run", new EventHandler(BackGround));
-            Menu_AppendItem(menu, "Abort", new EventHandler(Killprocess));
+            Menu_AppendItem(menu, "Run", new EventHandler(Menu_RunClicked));
+            Menu_AppendItem(menu, "Abort", new EventHandler(Menu_AbortClicked));
             base.AppendAdditionalMenuItems(menu);
         }
-        private void BackGround(Object o, EventArgs ac)
+        private void Menu_RunClicked(Object o, EventArgs ac)
         {
             Solve = true;
             ExpireSolution(true);
         }
 
-        private void Killprocess(Object o, EventArgs ac)
+        private void Menu_AbortClicked(Object o, EventArgs ac)
         {
             Stop = true;
             KillProcess();
@@ -105,7 +105,7 @@ namespace AmebaMesh
             // Nothing is computed or output unless verification passes.
             if (!Grasshopper.Kernel.AmebaAssembly.Verify(this)) return;
 
-            byte[] location = NorraDex.GlobalVariable.MeshAssembly.Assembly;
+            byte[] meshAssembly = NorraDex.GlobalVariable.MeshAssembly.Assembly;
             Mesh inputMesh = new Mesh();
             int faceCount = 0;
             double creaseAngle = 0;
@@ -138,9 +138,9 @@ namespace AmebaMesh
             {
 
                 //get method info
-                Type ty = System.Reflection.Assembly.Load(location).GetType("AmebaMesh.QuadMesh");
-                System.Reflection.MethodInfo method1 = ty.GetMethod("readMesh");
-                System.Reflection.MethodInfo method2 = ty.GetMethod("WriteMesh");
+                Type type = System.Reflection.Assembly.Load(meshAssembly).GetType("AmebaMesh.QuadMesh");
+                System.Reflection.MethodInfo readMesh = type.GetMethod("readMesh");
+                System.Reflection.MethodInfo writeMesh = type.GetMethod("WriteMesh");
 
                 // Welds with a 0.01 tolerance before export, so vertices closer than that are
                 // merged in the mesh that is remeshed and later used for pull back.
@@ -151,7 +151,7 @@ namespace AmebaMesh
                 // Runs on a worker thread so the canvas stays responsive while the external
                 // program works; it hands its result and messages to the UI thread, whose new
                 // solve outputs the result.
-                void f1()
+                void RunRemesher()
                 {
                     try
                     {
@@ -166,7 +166,7 @@ namespace AmebaMesh
                         string programPath = Path.Combine(Grasshopper.Folders.DefaultAssemblyFolder, "QuadMesh_F", "QuadMesh.exe");
                         string libraryPath = Path.Combine(Grasshopper.Folders.DefaultAssemblyFolder, "QuadMesh_F", "QuadMesh_Lib.dll");
                         //get the arguments
-                        string ar = (string)method1.Invoke(null, new object[] { inputMesh, faceCount, bList, creaseAngle, parameterR, parameterP, algorithm, programPath, libraryPath, path_Input, path_Output });
+                        string command = (string)readMesh.Invoke(null, new object[] { inputMesh, faceCount, bList, creaseAngle, parameterR, parameterP, algorithm, programPath, libraryPath, path_Input, path_Output });
 
                         if (File.Exists(programPath) && File.Exists(libraryPath))
                         {
@@ -191,7 +191,7 @@ namespace AmebaMesh
                                 // Standard input is closed after the command, so cmd exits once the
                                 // remesher finishes (or is aborted) and ReadToEnd and WaitForExit
                                 // return.
-                                p.StandardInput.WriteLine(ar + @" -exit");
+                                p.StandardInput.WriteLine(command + @" -exit");
 
                                 p.StandardInput.Close();
 
@@ -216,7 +216,7 @@ namespace AmebaMesh
                         // and the run ends without setting output.
                         if (!Stop)
                         {
-                            mm = (Mesh)method2.Invoke(null, new object[] { path_Output });
+                            mm = (Mesh)writeMesh.Invoke(null, new object[] { path_Output });
                         }
                         else
                         {
@@ -303,7 +303,7 @@ namespace AmebaMesh
                 Solve = false;
                 Stop = false;
                 this.Message = "Calculating";
-                _run = Task.Run(f1);
+                _run = Task.Run(RunRemesher);
                 return;
             }
             // Reached both when Run was not requested and when the face count is too high, so the
