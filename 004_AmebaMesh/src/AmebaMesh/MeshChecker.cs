@@ -41,16 +41,15 @@ namespace AmebaMesh
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "此Mesh非三维连续实体");
             }
-            Mesh newMesh = new Mesh();
             // Welding at 0.01 happens before the manifold check, so the check and every output use
             // the welded mesh.
-            newMesh = AmebaMesh_F.FreeFunction.WeldClass.Weld(mesh, 0.01);
+            Mesh newMesh = AmebaMesh_F.FreeFunction.WeldClass.Weld(mesh, 0.01);
             List<Line> linelist = new List<Line>();
             List<string> info = new List<string>();
             // A value of 0 means manifold. The branches for 1 and for any other value do the same
             // work.
-            int b = AmebaMesh_F.MeshClass.isNonManifold(newMesh);
-            if (b == 0)
+            int nonManifoldCount = AmebaMesh_F.MeshClass.isNonManifold(newMesh);
+            if (nonManifoldCount == 0)
             {
                 info.Add("Mesh 为流形Mesh");
                 info.Add("Mesh 法向已经统一");
@@ -58,7 +57,7 @@ namespace AmebaMesh
                 // left as they come from the weld.
                 newMesh.UnifyNormals();
             }
-            else if (b == 1)
+            else if (nonManifoldCount == 1)
             {
                 List<int> indexlist = AmebaMesh_F.MeshClass.NonManifoldEdges(newMesh);
                 foreach (int edgeIndex in indexlist)
