@@ -37,9 +37,9 @@ namespace Ameba
 
             // Each naked-edge polyline is one run of border edges, and only closed runs can bound
             // a planar face.
-            Polyline[] V = mesh.GetNakedEdges() ?? new Polyline[0];
+            Polyline[] nakedEdges = mesh.GetNakedEdges() ?? new Polyline[0];
 
-            foreach(var polyline in V)
+            foreach(var polyline in nakedEdges)
             {
                 if(polyline.IsClosed)
                 {
@@ -63,8 +63,8 @@ namespace Ameba
 
             // The 0.01 value is the tolerance for treating each smoothed border as planar; curves
             // outside it produce no surface.
-            var B = Brep.CreatePlanarBreps(nurbsCurves, 0.01);
-            DA.SetDataList(0, B);
+            var breps = Brep.CreatePlanarBreps(nurbsCurves, 0.01);
+            DA.SetDataList(0, breps);
         }
 
         protected override System.Drawing.Bitmap Icon => AmebaMesh.Properties.Resources.Rebuildi2d;
