@@ -32,15 +32,14 @@ namespace AmebaMesh.MeshEditor
         {
             Mesh mesh = new Mesh();
             int index = 0;
-            var ind1 = new List<int>();
             // The GetData results are not checked, so a missing mesh leaves the empty mesh and a
             // missing index leaves face 0; both are still passed on.
             DA.GetData("Mesh", ref mesh);
             DA.GetData("Index", ref index);
             // Any out-of-range index is handled, or not, by FreeFunction.AdjancentFaces; no bounds
             // check happens here.
-            ind1 = FreeFunction.AdjancentFaces(mesh, index);
-            DA.SetDataList("Index", ind1);
+            List<int> adjacentFaces = FreeFunction.AdjancentFaces(mesh, index);
+            DA.SetDataList("Index", adjacentFaces);
         }
 
         protected override System.Drawing.Bitmap Icon => Properties.Resources.AdjancentFaces;

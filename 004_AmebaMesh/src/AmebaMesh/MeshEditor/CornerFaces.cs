@@ -44,15 +44,14 @@ namespace AmebaMesh.MeshEditor
         {
             // Defaults stand when an input is missing, because the GetData return values are
             // ignored; radRing then stays 0 and an empty new Mesh is passed on.
-            Mesh M = new Mesh(); int radRing = 0; bool fill = false; List<int> list = new List<int>();
-            DA.GetData("mesh", ref M);
+            Mesh mesh = new Mesh(); int radRing = 0; bool fill = false;
+            DA.GetData("mesh", ref mesh);
             DA.GetData("radRing", ref radRing);
             DA.GetData("fill", ref fill);
-            // The list created above is replaced here, so its initial allocation is never used.
-            list = AmebaMesh_F.FreeFunction.CornerFaces(M, radRing, fill);
+            List<int> cornerFaces = AmebaMesh_F.FreeFunction.CornerFaces(mesh, radRing, fill);
             // Output is matched by name, so it must stay identical to the name registered in
             // RegisterOutputParams.
-            DA.SetDataList("CornerFaces", list);
+            DA.SetDataList("CornerFaces", cornerFaces);
         }
 
 
