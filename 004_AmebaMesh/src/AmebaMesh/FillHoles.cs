@@ -81,8 +81,7 @@ namespace AmebaMesh
             {
                 for (int i = 0; i < closedPl.Count; i++)
                 {
-                    Mesh mClose = new Mesh();
-                    mClose = Mesh.CreateFromClosedPolyline(closedPl[i]);
+                    Mesh mClose = Mesh.CreateFromClosedPolyline(closedPl[i]);
                     // Pairs of cap triangles are merged into quads where possible.
                     mClose.Faces.ConvertTrianglesToQuads(1.0, 0.0);
                     inputCapM.Append(mClose);
@@ -95,11 +94,10 @@ namespace AmebaMesh
                 mPl = input.ToPlanktonMesh();
 
                 // make a/several closed polyline of 1 hole.
-                List<Point3d> soboundaries = new List<Point3d>();
+                List<Point3d> centers = new List<Point3d>();
                 foreach (Polyline pl in openPl)
                 {
-                    Point3d soboundary = pl.CenterPoint();
-                    soboundaries.Add(soboundary);
+                    centers.Add(pl.CenterPoint());
                 }
 
                 // Each boundary vertex gives one fan triangle per open loop that contains both ends
@@ -124,14 +122,14 @@ namespace AmebaMesh
 
                         for (int j = 0; j < openPl.Count; j++)
                         {
-                            Point3d soboundary = openPl[j].ClosestPoint(p1);
-                            Point3d soboundary2 = openPl[j].ClosestPoint(p2);
-                            double distance = soboundary.DistanceTo(p1);
-                            double distance2 = soboundary2.DistanceTo(p2);
+                            Point3d closest = openPl[j].ClosestPoint(p1);
+                            Point3d closest2 = openPl[j].ClosestPoint(p2);
+                            double distance = closest.DistanceTo(p1);
+                            double distance2 = closest2.DistanceTo(p2);
 
                             if (distance < 0.01 && distance2 < 0.01)
                             {
-                                newP.Vertices.Add(soboundaries[j]);
+                                newP.Vertices.Add(centers[j]);
                                 // Each match appends its loop's centre and joins the edge to it.
                                 newP.Faces.AddFace(0, newP.Vertices.Count - 1, 1);
                             }
