@@ -44,7 +44,7 @@ namespace AmebaMesh
             // Nothing is read or output unless the assembly check passes.
             if (!AmebaAssembly.Verify(this)) { return; }
 
-            int i = 0;
+            int iterations = 0;
             Rhino.Geometry.Mesh mesh = new Rhino.Geometry.Mesh();
             AmebaMesh_F.MeshOptionsInfo Options = new AmebaMesh_F.MeshOptionsInfo();
 
@@ -82,14 +82,14 @@ namespace AmebaMesh
 
             MethodInfo CatmullClarkMethod_With_Options = type.GetMethod("CatmullClark_With_Options");
 
-            if (!DA.GetData(1, ref i)) { return; }
+            if (!DA.GetData(1, ref iterations)) { return; }
 
             if (!DA.GetData(2, ref Options))
             {
 
                 // With zero or a negative iteration count the loop never runs and the input mesh
                 // is output unchanged.
-                for (int iteration = 0; iteration < i; iteration++)
+                for (int iteration = 0; iteration < iterations; iteration++)
                 {
 
                     mesh = (Rhino.Geometry.Mesh)CatmullClarkMethod.Invoke(null, new object[] { planktonMesh });
@@ -99,7 +99,7 @@ namespace AmebaMesh
             else
             {
 
-                for (int iteration = 0; iteration < i; iteration++)
+                for (int iteration = 0; iteration < iterations; iteration++)
                 {
 
                     mesh = (Rhino.Geometry.Mesh)CatmullClarkMethod_With_Options.Invoke(null, new object[] { planktonMesh,Options });
