@@ -59,37 +59,36 @@ namespace NorraDex.Attribute
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void RenderCapsule(Graphics e, GraphicsPath f, RectangleF o, Color s, Color t, Color x, Color asWithoutPopout, Color by)
+		private void RenderCapsule(Graphics graphics, GraphicsPath path, RectangleF box, Color gripColour, Color selectedColour, Color unselectedColour, Color arrowColour, Color textColour)
 		{
-			Font bz = labelFont;
 			GraphicsPath capsule = new GraphicsPath();
-			capsule.AddPath(f, connect: true);
+			capsule.AddPath(path, connect: true);
 			// Grip circle is outlined here and its ellipse added to the fill path.
-			RectangleF rectF = DrawGripCircle(e, base.OutputGrip, s);
+			RectangleF rectF = DrawGripCircle(graphics, base.OutputGrip, gripColour);
 			capsule.AddEllipse(rectF);
-			Brush brush = new SolidBrush(base.Selected ? t : x);
-			e.FillPath(brush, capsule);
+			Brush brush = new SolidBrush(base.Selected ? selectedColour : unselectedColour);
+			graphics.FillPath(brush, capsule);
 			brush.Dispose();
 			capsule.Dispose();
 			Pen p = new Pen(Color.FromArgb(120, 120, 120));
-			int stringWidth = GH_FontServer.StringWidth(base.Owner.NickName, bz);
+			int stringWidth = GH_FontServer.StringWidth(base.Owner.NickName, labelFont);
 			// Separator sits 3 units right of the nickname's measured width.
-			PointF startPoint = new PointF(o.Location.X + 3f + (float)stringWidth, o.Location.Y);
-			PointF endPoint = new PointF(o.Location.X + 3f + (float)stringWidth, o.Location.Y + o.Height);
-			e.DrawLine(p, startPoint, endPoint);
+			PointF startPoint = new PointF(box.Location.X + 3f + (float)stringWidth, box.Location.Y);
+			PointF endPoint = new PointF(box.Location.X + 3f + (float)stringWidth, box.Location.Y + box.Height);
+			graphics.DrawLine(p, startPoint, endPoint);
 			p.Color = Color.FromArgb(90, 90, 90);
-			e.DrawPath(p, f);
+			graphics.DrawPath(p, path);
 			p.Dispose();
 			// Needs a selected item; the value text and arrow are placed from its right box.
 			RectangleF boxRight = base.Owner.FirstSelectedItem.BoxRight;
-			Brush brush2 = new SolidBrush(by);
+			Brush textBrush = new SolidBrush(textColour);
 			// Value text ends at the box's left edge. Height divided by 4 is integer division, so
 			// a height of 13 gives an offset of 3.
-			PointF pointF = new PointF(boxRight.Location.X - (float)GH_FontServer.StringWidth(base.Owner.FirstSelectedItem.Name, bz), startPoint.Y + (float)(bz.Height / 4));
-			e.DrawString(base.Owner.FirstSelectedItem.Name, bz, brush2, pointF);
-			PointF stringPoint = new PointF(o.Location.X + 3f, o.Location.Y + (float)(bz.Height / 4));
-			e.DrawString(base.Owner.NickName, bz, brush2, stringPoint);
-			brush2.Dispose();
+			PointF pointF = new PointF(boxRight.Location.X - (float)GH_FontServer.StringWidth(base.Owner.FirstSelectedItem.Name, labelFont), startPoint.Y + (float)(labelFont.Height / 4));
+			graphics.DrawString(base.Owner.FirstSelectedItem.Name, labelFont, textBrush, pointF);
+			PointF stringPoint = new PointF(box.Location.X + 3f, box.Location.Y + (float)(labelFont.Height / 4));
+			graphics.DrawString(base.Owner.NickName, labelFont, textBrush, stringPoint);
+			textBrush.Dispose();
 			// Downward arrow inset 5 from the box's top corners, its tip 5 above the bottom.
 			PointF[] trianlePoints = new PointF[3]
 			{
@@ -97,9 +96,9 @@ namespace NorraDex.Attribute
 				new PointF(boxRight.Left + boxRight.Width - 5f, boxRight.Top + 5f),
 				new PointF(boxRight.Left + boxRight.Width / 2f, boxRight.Bottom - 5f)
 			};
-			Brush brush3 = new SolidBrush(asWithoutPopout);
-			e.FillPolygon(brush3, trianlePoints);
-			brush3.Dispose();
+			Brush arrowBrush = new SolidBrush(arrowColour);
+			graphics.FillPolygon(arrowBrush, trianlePoints);
+			arrowBrush.Dispose();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
