@@ -47,18 +47,18 @@ namespace NorraDex.Attribute
         {
             // The height gives each row of pills 20 units, with a 24 minimum even with no params;
             // the width is fixed at 24. Three inputs and two outputs give a 24 x 60 box.
-            int num = System.Math.Max(owner.Params.Input.Count, owner.Params.Output.Count) * 20;
-            num = System.Math.Max(num, 24);
-            int num2 = 24;
+            int height = System.Math.Max(owner.Params.Input.Count, owner.Params.Output.Count) * 20;
+            height = System.Math.Max(height, 24);
+            int width = 24;
             //the magic number here is the length of box
             if (!GH_Attributes<IGH_Component>.IsIconMode(owner.IconDisplayMode))
             {
                 // The name is drawn vertically, so the box must be at least as tall as the name
                 // width in transFont plus 6.
-                num = System.Math.Max(num, GH_Convert.ToSize(GH_FontServer.MeasureString(owner.NickName, transFont)).Width + 6);
+                height = System.Math.Max(height, GH_Convert.ToSize(GH_FontServer.MeasureString(owner.NickName, transFont)).Width + 6);
             }
             // The box is centred on the pivot and rounded to whole units.
-            return GH_Convert.ToRectangle(new RectangleF(owner.Attributes.Pivot.X - 0.5f * (float)num2, owner.Attributes.Pivot.Y - 0.5f * (float)num, (float)num2, (float)num));
+            return GH_Convert.ToRectangle(new RectangleF(owner.Attributes.Pivot.X - 0.5f * (float)width, owner.Attributes.Pivot.Y - 0.5f * (float)height, (float)width, (float)height));
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static RectangleF LayoutBounds(IGH_Component owner, RectangleF bounds)
@@ -80,16 +80,16 @@ namespace NorraDex.Attribute
             {
                 return;
             }
-            int num = 0;
+            int inputTextLength = 0;
             foreach (IGH_Param param in owner.Params.Input)
             {
-                num = System.Math.Max(num, GH_FontServer.StringWidth(param.NickName, ComponentParameterFont));
+                inputTextLength = System.Math.Max(inputTextLength, GH_FontServer.StringWidth(param.NickName, ComponentParameterFont));
             }
             //magic number, 6 = length of the input box for text
             //12 = width minimum to draw box and input params
-            num = System.Math.Max(num + 6, 12);
+            inputTextLength = System.Math.Max(inputTextLength + 6, 12);
             // how much input parameters vertically
-            float num2 = componentBox.Height / (float)owner.Params.Input.Count;
+            float verticalSpaceBetweenInput = componentBox.Height / (float)owner.Params.Input.Count;
             // loop through all input parameters and set their proper position around the component
             for (int i = 0; i <= owner.Params.Input.Count - 1; i++)
             {
@@ -103,15 +103,15 @@ namespace NorraDex.Attribute
                 // Each input gets an equal slice of the box height, for example a 60 tall box with
                 // 3 inputs gives rows 20 tall at Y, Y+20 and Y+40. The pill ends 3 units short of
                 // the box edge.
-                float num3 = componentBox.X - (float)num;
-                float num4 = componentBox.Y + (float)i * num2;
-                float num6 = num2;
+                float X = componentBox.X - (float)inputTextLength;
+                float Y = componentBox.Y + (float)i * verticalSpaceBetweenInput;
+                float height = verticalSpaceBetweenInput;
                 // Location of the pill left hand side 
-                PointF location = new RectangleF(num3, num4, (float)((int)num - 3), num6).Location;
+                PointF location = new RectangleF(X, Y, (float)((int)inputTextLength - 3), height).Location;
                 //draw input pill, it's not actually location, just an offset
-                param.Attributes.Bounds = new RectangleF(location.X - blankSpaces, location.Y, (float)((int)num - 3) + blankSpaces, num6);
-                // The pivot is the centre of the num-wide slot, not of the widened Bounds.
-                param.Attributes.Pivot = new PointF(num3 + (float)num * 0.5f, num4 + num2 * 0.5f);
+                param.Attributes.Bounds = new RectangleF(location.X - blankSpaces, location.Y, (float)((int)inputTextLength - 3) + blankSpaces, height);
+                // The pivot is the centre of the inputTextLength-wide slot, not of the widened Bounds.
+                param.Attributes.Pivot = new PointF(X + (float)inputTextLength * 0.5f, Y + verticalSpaceBetweenInput * 0.5f);
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -208,31 +208,31 @@ namespace NorraDex.Attribute
                 Color.FromArgb(80, 0, 0, 0), Color.FromArgb(90, 90, 90), Color.FromArgb(90, 90, 90), Color.FromArgb(90, 90, 90),
                 Brushes.Gray, Brushes.Gray);
                 //locked icon 24*24
-                Bitmap image2 = base.Owner.Icon_24x24_Locked;
-                graphics.DrawImage(image2, new PointF(Pivot.X - image2.Width / 2, Pivot.Y - image2.Height / 2));
-                Brush brush2;
-                brush2 = new SolidBrush(Color.FromArgb(60, 90, 90, 90));
+                Bitmap image = base.Owner.Icon_24x24_Locked;
+                graphics.DrawImage(image, new PointF(Pivot.X - image.Width / 2, Pivot.Y - image.Height / 2));
+                Brush brush;
+                brush = new SolidBrush(Color.FromArgb(60, 90, 90, 90));
                 // This grey fill is drawn after the locked icon so it dims the icon together with
                 // the body.
-                graphics.FillPath(brush2, graphicsPath);
-                brush2.Dispose();
+                graphics.FillPath(brush, graphicsPath);
+                brush.Dispose();
             }
             if (base.Owner.Hidden)
             {
                 //draw a slash on the component if parameter Hidden was set true
-                PointF point2 = new PointF(m_innerBounds.X, m_innerBounds.Top + m_innerBounds.Height / 4f);
-                PointF point3 = new PointF(m_innerBounds.X + m_innerBounds.Width, m_innerBounds.Top + m_innerBounds.Height / 4f);
-                PointF point4 = new PointF(m_innerBounds.X, m_innerBounds.Top + m_innerBounds.Height * 5f / 12f);
-                PointF point5 = new PointF(m_innerBounds.X + m_innerBounds.Width, m_innerBounds.Top + m_innerBounds.Height * 5f / 12f);
-                PointF point6 = new PointF(m_innerBounds.X, m_innerBounds.Top + m_innerBounds.Height * 7f / 12f);
-                PointF point7 = new PointF(m_innerBounds.X + m_innerBounds.Width, m_innerBounds.Top + m_innerBounds.Height * 7f / 12f);
-                PointF point8 = new PointF(m_innerBounds.X, m_innerBounds.Top + m_innerBounds.Height * 3f / 4f);
-                PointF point9 = new PointF(m_innerBounds.X + m_innerBounds.Width, m_innerBounds.Top + m_innerBounds.Height * 3f / 4f);
+                PointF left1 = new PointF(m_innerBounds.X, m_innerBounds.Top + m_innerBounds.Height / 4f);
+                PointF right1 = new PointF(m_innerBounds.X + m_innerBounds.Width, m_innerBounds.Top + m_innerBounds.Height / 4f);
+                PointF left2 = new PointF(m_innerBounds.X, m_innerBounds.Top + m_innerBounds.Height * 5f / 12f);
+                PointF right2 = new PointF(m_innerBounds.X + m_innerBounds.Width, m_innerBounds.Top + m_innerBounds.Height * 5f / 12f);
+                PointF left3 = new PointF(m_innerBounds.X, m_innerBounds.Top + m_innerBounds.Height * 7f / 12f);
+                PointF right3 = new PointF(m_innerBounds.X + m_innerBounds.Width, m_innerBounds.Top + m_innerBounds.Height * 7f / 12f);
+                PointF left4 = new PointF(m_innerBounds.X, m_innerBounds.Top + m_innerBounds.Height * 3f / 4f);
+                PointF right4 = new PointF(m_innerBounds.X + m_innerBounds.Width, m_innerBounds.Top + m_innerBounds.Height * 3f / 4f);
                 Pen pen = new Pen(Color.FromArgb(120, 0, 0, 0));
-                graphics.DrawLine(pen, point2, point3);
-                graphics.DrawLine(pen, point4, point5);
-                graphics.DrawLine(pen, point6, point7);
-                graphics.DrawLine(pen, point8, point9);
+                graphics.DrawLine(pen, left1, right1);
+                graphics.DrawLine(pen, left2, right2);
+                graphics.DrawLine(pen, left3, right3);
+                graphics.DrawLine(pen, left4, right4);
                 pen.Dispose();
             }
             graphicsPath.Dispose();
@@ -264,27 +264,27 @@ namespace NorraDex.Attribute
             graphicsPath.AddPath(componentPath, connect: true);
             foreach (IGH_Param input in base.Owner.Params.Input)
             {
-                RectangleF empty = RectangleF.Empty;
+                RectangleF portBounds = RectangleF.Empty;
                 // The first colour marks a required input with no source and no data; every other
                 // input, and every output below, uses portIn_Fatal.
                 if (input.SourceCount == 0 && !input.Optional && input.VolatileDataCount == 0)
                 {
-                    empty = OnPortBounds(graphics, 1f, input.Attributes.InputGrip, portIn_Normal);
-                    empty.Inflate(0.5f, 0.5f);
+                    portBounds = OnPortBounds(graphics, 1f, input.Attributes.InputGrip, portIn_Normal);
+                    portBounds.Inflate(0.5f, 0.5f);
                 }
                 else
                 {
-                    empty = OnPortBounds(graphics, 1f, input.Attributes.InputGrip, portIn_Fatal);
-                    empty.Inflate(0.5f, 0.5f);
+                    portBounds = OnPortBounds(graphics, 1f, input.Attributes.InputGrip, portIn_Fatal);
+                    portBounds.Inflate(0.5f, 0.5f);
                 }
-                graphicsPath.AddEllipse(empty);
+                graphicsPath.AddEllipse(portBounds);
             }
             foreach (IGH_Param output in base.Owner.Params.Output)
             {
-                RectangleF empty2 = RectangleF.Empty;
-                empty2 = OnPortBounds(graphics, 1f, output.Attributes.OutputGrip, portIn_Fatal);
-                empty2.Inflate(0.5f, 0.5f);
-                graphicsPath.AddEllipse(empty2);
+                RectangleF portBounds = RectangleF.Empty;
+                portBounds = OnPortBounds(graphics, 1f, output.Attributes.OutputGrip, portIn_Fatal);
+                portBounds.Inflate(0.5f, 0.5f);
+                graphicsPath.AddEllipse(portBounds);
             }
             if (Selected)
             {
@@ -294,9 +294,9 @@ namespace NorraDex.Attribute
             }
             else
             {
-                SolidBrush solidBrush2 = new SolidBrush(boltUnSelect);
-                graphics.FillPath(solidBrush2, graphicsPath);
-                solidBrush2.Dispose();
+                SolidBrush solidBrush = new SolidBrush(boltUnSelect);
+                graphics.FillPath(solidBrush, graphicsPath);
+                solidBrush.Dispose();
             }
             graphicsPath.Dispose();
             // An error outranks a warning; any other level gets the normal border.
@@ -308,47 +308,47 @@ namespace NorraDex.Attribute
             }
             else if (base.Owner.RuntimeMessageLevel == GH_RuntimeMessageLevel.Warning)
             {
-                Pen pen2 = new Pen(msgWarning);
-                graphics.DrawPath(pen2, componentPath);
-                pen2.Dispose();
+                Pen pen = new Pen(msgWarning);
+                graphics.DrawPath(pen, componentPath);
+                pen.Dispose();
             }
             else
             {
                 //normal situtation print msgNormal
-                Pen pen3 = new Pen(msgNormal);
-                graphics.DrawPath(pen3, componentPath);
-                pen3.Dispose();
+                Pen pen = new Pen(msgNormal);
+                graphics.DrawPath(pen, componentPath);
+                pen.Dispose();
             }
             Font fontToUse = ComponentParameterFont;
             float textHorizontalMargins = 5f;
-            foreach (IGH_Param input2 in base.Owner.Params.Input)
+            foreach (IGH_Param input in base.Owner.Params.Input)
             {
                 StringFormat format = new StringFormat
                 {
                     Alignment = StringAlignment.Near,
                     LineAlignment = StringAlignment.Center
                 };
-                RectangleF bounds = input2.Attributes.Bounds;
+                RectangleF bounds = input.Attributes.Bounds;
                 // Input text is near-aligned, so it starts 5 units inside the left edge while the
                 // right edge stays put.
                 bounds.Width -= textHorizontalMargins;
                 bounds.X += textHorizontalMargins;
-                graphics.DrawString(input2.NickName, fontToUse, textBrush, bounds, format);
+                graphics.DrawString(input.NickName, fontToUse, textBrush, bounds, format);
                 format.Dispose();
             }
-            foreach (IGH_Param output2 in base.Owner.Params.Output)
+            foreach (IGH_Param output in base.Owner.Params.Output)
             {
-                StringFormat format2 = new StringFormat
+                StringFormat format = new StringFormat
                 {
                     Alignment = StringAlignment.Far,
                     LineAlignment = StringAlignment.Center
                 };
-                RectangleF bounds2 = output2.Attributes.Bounds;
+                RectangleF bounds = output.Attributes.Bounds;
                 // Output text is far-aligned, so only the width shrinks and the text ends 5 units
                 // short of the right edge.
-                bounds2.Width -= textHorizontalMargins;
-                graphics.DrawString(output2.NickName, fontToUse, textBrush, bounds2, format2);
-                format2.Dispose();
+                bounds.Width -= textHorizontalMargins;
+                graphics.DrawString(output.NickName, fontToUse, textBrush, bounds, format);
+                format.Dispose();
             }
             string GH_MessageText = base.Owner.Message;
             // With no message set, nothing is drawn above the component.
