@@ -58,7 +58,7 @@ namespace NorraDex.Attribute
                 height = System.Math.Max(height, GH_Convert.ToSize(GH_FontServer.MeasureString(owner.NickName, transFont)).Width + 6);
             }
             // The box is centred on the pivot and rounded to whole units.
-            return GH_Convert.ToRectangle(new RectangleF(owner.Attributes.Pivot.X - 0.5f * (float)width, owner.Attributes.Pivot.Y - 0.5f * (float)height, (float)width, (float)height));
+            return GH_Convert.ToRectangle(new RectangleF(owner.Attributes.Pivot.X - 0.5f * width, owner.Attributes.Pivot.Y - 0.5f * height, width, height));
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static RectangleF LayoutBounds(IGH_Component owner, RectangleF bounds)
@@ -89,7 +89,7 @@ namespace NorraDex.Attribute
             //12 = width minimum to draw box and input params
             inputTextLength = System.Math.Max(inputTextLength + 6, 12);
             // how much input parameters vertically
-            float verticalSpaceBetweenInput = componentBox.Height / (float)owner.Params.Input.Count;
+            float verticalSpaceBetweenInput = componentBox.Height / owner.Params.Input.Count;
             // loop through all input parameters and set their proper position around the component
             for (int i = 0; i <= owner.Params.Input.Count - 1; i++)
             {
@@ -103,15 +103,15 @@ namespace NorraDex.Attribute
                 // Each input gets an equal slice of the box height, for example a 60 tall box with
                 // 3 inputs gives rows 20 tall at Y, Y+20 and Y+40. The pill ends 3 units short of
                 // the box edge.
-                float X = componentBox.X - (float)inputTextLength;
-                float Y = componentBox.Y + (float)i * verticalSpaceBetweenInput;
+                float X = componentBox.X - inputTextLength;
+                float Y = componentBox.Y + i * verticalSpaceBetweenInput;
                 float height = verticalSpaceBetweenInput;
                 // Location of the pill left hand side 
-                PointF location = new RectangleF(X, Y, (float)((int)inputTextLength - 3), height).Location;
+                PointF location = new RectangleF(X, Y, inputTextLength - 3, height).Location;
                 //draw input pill, it's not actually location, just an offset
-                param.Attributes.Bounds = new RectangleF(location.X - blankSpaces, location.Y, (float)((int)inputTextLength - 3) + blankSpaces, height);
+                param.Attributes.Bounds = new RectangleF(location.X - blankSpaces, location.Y, inputTextLength - 3 + blankSpaces, height);
                 // The pivot is the centre of the inputTextLength-wide slot, not of the widened Bounds.
-                param.Attributes.Pivot = new PointF(X + (float)inputTextLength * 0.5f, Y + verticalSpaceBetweenInput * 0.5f);
+                param.Attributes.Pivot = new PointF(X + inputTextLength * 0.5f, Y + verticalSpaceBetweenInput * 0.5f);
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -131,7 +131,7 @@ namespace NorraDex.Attribute
             //12 = width minimum to draw box and input params
             outputTextLength = System.Math.Max(outputTextLength + 6, 12);
             // how much input parameters vertically
-            float verticalSpaceBetweenOutput = componentBox.Height / (float)owner.Params.Output.Count;
+            float verticalSpaceBetweenOutput = componentBox.Height / owner.Params.Output.Count;
             // loop through all input parameters and set their proper position around the component
             for (int indexOutput = 0; indexOutput <= owner.Params.Output.Count - 1; indexOutput++)
             {
@@ -150,7 +150,7 @@ namespace NorraDex.Attribute
                 PointF location = new RectangleF(X, Y, Z, param_z).Location;
                 //draw input pill, it's not actually location, just an offset
                 outputParams.Attributes.Bounds = new RectangleF(location, new SizeF(Z + blankSpaces, param_z));
-                outputParams.Attributes.Pivot = new PointF(X + (float)outputTextLength * 0.5f, Y + verticalSpaceBetweenOutput * 0.5f);
+                outputParams.Attributes.Pivot = new PointF(X + outputTextLength * 0.5f, Y + verticalSpaceBetweenOutput * 0.5f);
             }
         }
 
@@ -176,7 +176,7 @@ namespace NorraDex.Attribute
                 {
                     //unlocked figure 64*64
                     Bitmap image = (base.Owner as Ameba_Component).Icon_64x64 ?? base.Owner.Icon_24x24;
-                    graphics.DrawImage(image, new RectangleF(new PointF(Pivot.X - 12f, Pivot.Y - 12f), (SizeF)new Size(24, 24)));
+                    graphics.DrawImage(image, new RectangleF(new PointF(Pivot.X - 12f, Pivot.Y - 12f), new Size(24, 24)));
                 }
                 else
                 {
@@ -357,7 +357,7 @@ namespace NorraDex.Attribute
                 Font fontToUse_message = ComponentMessageFont;
                 // The message sits above Bounds, one font height per line. Two lines with a font
                 // height of 8 lift it 16 units.
-                float messageTextHeight = (float)(GH_MessageText.Split('\n').Length * fontToUse_message.Height);
+                float messageTextHeight = GH_MessageText.Split('\n').Length * fontToUse_message.Height;
                 PointF pointF = new PointF(Bounds.Location.X, Bounds.Location.Y - messageTextHeight);
                 graphics.DrawString(GH_MessageText, fontToUse_message, messageBrush, pointF);
             }

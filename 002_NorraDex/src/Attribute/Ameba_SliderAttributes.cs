@@ -46,7 +46,7 @@ namespace NorraDex.Attribute
 			nameBounds = GH_Convert.ToRectangle(recFull);
 			// Slider area starts where the name cell ends and runs to the rounded right edge of
 			// the whole bounds.
-			sliderBounds = RectangleF.FromLTRB(nameBounds.Right, nameBounds.Top, (float)Convert.ToInt32(base.Bounds.Right), nameBounds.Bottom);
+			sliderBounds = RectangleF.FromLTRB(nameBounds.Right, nameBounds.Top, Convert.ToInt32(base.Bounds.Right), nameBounds.Bottom);
 			base.Owner.Slider.DrawControlBorder = false;
 			base.Owner.Slider.DrawControlShadows = false;
 			base.Owner.Slider.DrawControlBackground = false;
@@ -126,7 +126,7 @@ namespace NorraDex.Attribute
 			int radius = 4;
 			Pen pen = new Pen(colour, 1.5f);
 			// An 8 by 8 square centred on the grip point, for radius 4.
-			RectangleF rectangle = new RectangleF(center.X - radius, center.Y - radius, (float)(2 * radius), (float)(2 * radius));
+			RectangleF rectangle = new RectangleF(center.X - radius, center.Y - radius, 2 * radius, 2 * radius);
 			graphics.DrawEllipse(pen, rectangle);
 			pen.Dispose();
 			return rectangle;

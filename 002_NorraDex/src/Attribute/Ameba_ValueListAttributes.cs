@@ -73,8 +73,8 @@ namespace NorraDex.Attribute
 			Pen p = new Pen(Color.FromArgb(120, 120, 120));
 			int stringWidth = GH_FontServer.StringWidth(base.Owner.NickName, labelFont);
 			// Separator sits 3 units right of the nickname's measured width.
-			PointF startPoint = new PointF(box.Location.X + 3f + (float)stringWidth, box.Location.Y);
-			PointF endPoint = new PointF(box.Location.X + 3f + (float)stringWidth, box.Location.Y + box.Height);
+			PointF startPoint = new PointF(box.Location.X + 3f + stringWidth, box.Location.Y);
+			PointF endPoint = new PointF(box.Location.X + 3f + stringWidth, box.Location.Y + box.Height);
 			graphics.DrawLine(p, startPoint, endPoint);
 			p.Color = Color.FromArgb(90, 90, 90);
 			graphics.DrawPath(p, path);
@@ -84,9 +84,9 @@ namespace NorraDex.Attribute
 			Brush textBrush = new SolidBrush(textColour);
 			// Value text ends at the box's left edge. Height divided by 4 is integer division, so
 			// a height of 13 gives an offset of 3.
-			PointF pointF = new PointF(boxRight.Location.X - (float)GH_FontServer.StringWidth(base.Owner.FirstSelectedItem.Name, labelFont), startPoint.Y + (float)(labelFont.Height / 4));
+			PointF pointF = new PointF(boxRight.Location.X - GH_FontServer.StringWidth(base.Owner.FirstSelectedItem.Name, labelFont), startPoint.Y + labelFont.Height / 4);
 			graphics.DrawString(base.Owner.FirstSelectedItem.Name, labelFont, textBrush, pointF);
-			PointF stringPoint = new PointF(box.Location.X + 3f, box.Location.Y + (float)(labelFont.Height / 4));
+			PointF stringPoint = new PointF(box.Location.X + 3f, box.Location.Y + labelFont.Height / 4);
 			graphics.DrawString(base.Owner.NickName, labelFont, textBrush, stringPoint);
 			textBrush.Dispose();
 			// Downward arrow inset 5 from the box's top corners, its tip 5 above the bottom.
@@ -106,7 +106,7 @@ namespace NorraDex.Attribute
 		{
 			int radius = 4;
 			Pen pen = new Pen(colour, 1.5f);
-			RectangleF rectangle = new RectangleF(center.X - radius, center.Y - radius, (float)(2 * radius), (float)(2 * radius));
+			RectangleF rectangle = new RectangleF(center.X - radius, center.Y - radius, 2 * radius, 2 * radius);
 			graphics.DrawEllipse(pen, rectangle);
 			pen.Dispose();
 			return rectangle;
