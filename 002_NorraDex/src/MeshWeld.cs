@@ -75,17 +75,17 @@ namespace NorraDex
                 {
                     for (int j = 0; j < mesh.Vertices.Count; j++)
                     {
-                        Point3f point2 = mesh.Vertices[j];
-                        IndexedPoint found2 = spatialOctree.FindVertex(point2);
-                        if (found2 == null)
+                        Point3f point = mesh.Vertices[j];
+                        IndexedPoint found = spatialOctree.FindVertex(point);
+                        if (found == null)
                         {
-                            welded.Vertices.Add(point2);
-                            spatialOctree.Insert(new IndexedPoint(nextIndex, point2.X, point2.Y, point2.Z));
+                            welded.Vertices.Add(point);
+                            spatialOctree.Insert(new IndexedPoint(nextIndex, point.X, point.Y, point.Z));
                             vertexMap[j] = nextIndex++;
                         }
                         else
                         {
-                            vertexMap[j] = found2.Index;
+                            vertexMap[j] = found.Index;
                         }
                     }
                 }
@@ -96,17 +96,17 @@ namespace NorraDex
                     MeshFace face = mesh.Faces.GetFace(k);
                     if (face.IsValid())
                     {
-                        int index = vertexMap[face.A];
-                        int index2 = vertexMap[face.B];
-                        int index3 = vertexMap[face.C];
+                        int a = vertexMap[face.A];
+                        int b = vertexMap[face.B];
+                        int c = vertexMap[face.C];
                         // D is read only for quads. A triangle's D repeats C.
                         if (face.IsTriangle)
                         {
-                            welded.Faces.AddFace(index, index2, index3);
+                            welded.Faces.AddFace(a, b, c);
                             continue;
                         }
-                        int index4 = vertexMap[face.D];
-                        welded.Faces.AddFace(index, index2, index3, index4);
+                        int d = vertexMap[face.D];
+                        welded.Faces.AddFace(a, b, c, d);
                     }
                 }
                 // After welding, Compact drops any welded vertex that no face references.
