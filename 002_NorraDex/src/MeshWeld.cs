@@ -286,14 +286,14 @@ namespace NorraDex
                                     {
                                         root = new OctreeNode(root.minX, root.maxX + size, root.minY - size, root.maxY, root.minZ, root.maxZ + size, this)
                                         {
-                                            ChildHighXHighYLowZ = root
+                                            ChildLowXHighYLowZ = root
                                         };
                                     }
                                     else
                                     {
                                         root = new OctreeNode(root.minX - size, root.maxX, root.minY - size, root.maxY, root.minZ, root.maxZ + size, this)
                                         {
-                                            ChildLowXHighYLowZ = root
+                                            ChildHighXHighYLowZ = root
                                         };
                                     }
                                 }
@@ -335,14 +335,14 @@ namespace NorraDex
                                 {
                                     root = new OctreeNode(root.minX, root.maxX + size, root.minY - size, root.maxY, root.minZ, root.maxZ + size, this)
                                     {
-                                        ChildHighXHighYLowZ = root
+                                        ChildLowXHighYLowZ = root
                                     };
                                 }
                                 else
                                 {
                                     root = new OctreeNode(root.minX - size, root.maxX, root.minY - size, root.maxY, root.minZ, root.maxZ + size, this)
                                     {
-                                        ChildLowXHighYLowZ = root
+                                        ChildHighXHighYLowZ = root
                                     };
                                 }
                             }
@@ -367,14 +367,14 @@ namespace NorraDex
                             {
                                 root = new OctreeNode(root.minX, root.maxX + size, root.minY - size, root.maxY, root.minZ - size, root.maxZ, this)
                                 {
-                                    ChildHighXHighYHighZ = root
+                                    ChildLowXHighYHighZ = root
                                 };
                             }
                             else
                             {
                                 root = new OctreeNode(root.minX - size, root.maxX, root.minY - size, root.maxY, root.minZ - size, root.maxZ, this)
                                 {
-                                    ChildLowXHighYHighZ = root
+                                    ChildHighXHighYHighZ = root
                                 };
                             }
                             // The new root must route by octant rather than store points itself,
@@ -426,7 +426,7 @@ namespace NorraDex
                 /// <summary>
                 /// Slot mapping shared by Add, Distribute, Find, Remove and the root growth in
                 /// Insert: ChildLowXLowY* holds low X and low Y, ChildHighXLowY* holds high X and
-                /// low Y, ChildHighXHighY* holds low X and high Y, and ChildLowXHighY* holds high X
+                /// low Y, ChildLowXHighY* holds low X and high Y, and ChildHighXHighY* holds high X
                 /// and high Y. Z low or high follows the suffix. Changing one of these methods
                 /// alone would send points and searches to different octants.
                 /// </summary>
@@ -434,17 +434,17 @@ namespace NorraDex
 
                 internal OctreeNode ChildHighXLowYLowZ;
 
-                internal OctreeNode ChildHighXHighYLowZ;
-
                 internal OctreeNode ChildLowXHighYLowZ;
+
+                internal OctreeNode ChildHighXHighYLowZ;
 
                 internal OctreeNode ChildLowXLowYHighZ;
 
                 internal OctreeNode ChildHighXLowYHighZ;
 
-                internal OctreeNode ChildHighXHighYHighZ;
-
                 internal OctreeNode ChildLowXHighYHighZ;
+
+                internal OctreeNode ChildHighXHighYHighZ;
 
                 internal double minX;
 
@@ -476,12 +476,12 @@ namespace NorraDex
                     this.owner = owner;
                     ChildLowXLowYLowZ = null;
                     ChildHighXLowYLowZ = null;
-                    ChildHighXHighYLowZ = null;
                     ChildLowXHighYLowZ = null;
+                    ChildHighXHighYLowZ = null;
                     ChildLowXLowYHighZ = null;
                     ChildHighXLowYHighZ = null;
-                    ChildHighXHighYHighZ = null;
                     ChildLowXHighYHighZ = null;
+                    ChildHighXHighYHighZ = null;
                     this.minX = minX;
                     this.maxX = maxX;
                     this.minY = minY;
@@ -571,9 +571,9 @@ namespace NorraDex
                             {
                                 if (x <= midX || x - midX <= owner.tolerance)
                                 {
-                                    if (ChildHighXHighYLowZ != null)
+                                    if (ChildLowXHighYLowZ != null)
                                     {
-                                        found = ChildHighXHighYLowZ.Find(x, y, z);
+                                        found = ChildLowXHighYLowZ.Find(x, y, z);
                                         if (found != null)
                                         {
                                             return found;
@@ -582,9 +582,9 @@ namespace NorraDex
                                 }
                                 if (x > midX || midX - x <= owner.tolerance)
                                 {
-                                    if (ChildLowXHighYLowZ != null)
+                                    if (ChildHighXHighYLowZ != null)
                                     {
-                                        found = ChildLowXHighYLowZ.Find(x, y, z);
+                                        found = ChildHighXHighYLowZ.Find(x, y, z);
                                         if (found != null)
                                         {
                                             return found;
@@ -624,9 +624,9 @@ namespace NorraDex
                             {
                                 if (x <= midX || x - midX <= owner.tolerance)
                                 {
-                                    if (ChildHighXHighYHighZ != null)
+                                    if (ChildLowXHighYHighZ != null)
                                     {
-                                        found = ChildHighXHighYHighZ.Find(x, y, z);
+                                        found = ChildLowXHighYHighZ.Find(x, y, z);
                                         if (found != null)
                                         {
                                             return found;
@@ -635,9 +635,9 @@ namespace NorraDex
                                 }
                                 if (x > midX || midX - x <= owner.tolerance)
                                 {
-                                    if (ChildLowXHighYHighZ != null)
+                                    if (ChildHighXHighYHighZ != null)
                                     {
-                                        return ChildLowXHighYHighZ.Find(x, y, z);
+                                        return ChildHighXHighYHighZ.Find(x, y, z);
                                     }
                                 }
                             }
@@ -704,18 +704,18 @@ namespace NorraDex
                             }
                             if (point.X <= midX)
                             {
-                                if (ChildHighXHighYLowZ == null)
+                                if (ChildLowXHighYLowZ == null)
                                 {
-                                    ChildHighXHighYLowZ = new OctreeNode(minX, midX, midY, maxY, minZ, midZ, owner);
+                                    ChildLowXHighYLowZ = new OctreeNode(minX, midX, midY, maxY, minZ, midZ, owner);
                                 }
-                                ChildHighXHighYLowZ.Add(point);
+                                ChildLowXHighYLowZ.Add(point);
                                 return;
                             }
-                            if (ChildLowXHighYLowZ == null)
+                            if (ChildHighXHighYLowZ == null)
                             {
-                                ChildLowXHighYLowZ = new OctreeNode(midX, maxX, midY, maxY, minZ, midZ, owner);
+                                ChildHighXHighYLowZ = new OctreeNode(midX, maxX, midY, maxY, minZ, midZ, owner);
                             }
-                            ChildLowXHighYLowZ.Add(point);
+                            ChildHighXHighYLowZ.Add(point);
                             return;
                         }
                         if (point.Y <= midY)
@@ -738,18 +738,18 @@ namespace NorraDex
                         }
                         if (point.X <= midX)
                         {
-                            if (ChildHighXHighYHighZ == null)
+                            if (ChildLowXHighYHighZ == null)
                             {
-                                ChildHighXHighYHighZ = new OctreeNode(minX, midX, midY, maxY, midZ, maxZ, owner);
+                                ChildLowXHighYHighZ = new OctreeNode(minX, midX, midY, maxY, midZ, maxZ, owner);
                             }
-                            ChildHighXHighYHighZ.Add(point);
+                            ChildLowXHighYHighZ.Add(point);
                             return;
                         }
-                        if (ChildLowXHighYHighZ == null)
+                        if (ChildHighXHighYHighZ == null)
                         {
-                            ChildLowXHighYHighZ = new OctreeNode(midX, maxX, midY, maxY, midZ, maxZ, owner);
+                            ChildHighXHighYHighZ = new OctreeNode(midX, maxX, midY, maxY, midZ, maxZ, owner);
                         }
-                        ChildLowXHighYHighZ.Add(point);
+                        ChildHighXHighYHighZ.Add(point);
                         return;
                     }
                     // Only this leaf is checked for the same Index. Re-adding a point with a known
@@ -814,14 +814,14 @@ namespace NorraDex
                             {
                                 if (x <= midX || x - midX <= owner.tolerance)
                                 {
-                                    if (ChildHighXHighYLowZ != null && ChildHighXHighYLowZ.Remove(index, x, y, z))
+                                    if (ChildLowXHighYLowZ != null && ChildLowXHighYLowZ.Remove(index, x, y, z))
                                     {
                                         return true;
                                     }
                                 }
                                 if (x > midX || midX - x <= owner.tolerance)
                                 {
-                                    if (ChildLowXHighYLowZ != null && ChildLowXHighYLowZ.Remove(index, x, y, z))
+                                    if (ChildHighXHighYLowZ != null && ChildHighXHighYLowZ.Remove(index, x, y, z))
                                     {
                                         return true;
                                     }
@@ -851,16 +851,16 @@ namespace NorraDex
                             {
                                 if (x <= midX || x - midX <= owner.tolerance)
                                 {
-                                    if (ChildHighXHighYHighZ != null && ChildHighXHighYHighZ.Remove(index, x, y, z))
+                                    if (ChildLowXHighYHighZ != null && ChildLowXHighYHighZ.Remove(index, x, y, z))
                                     {
                                         return true;
                                     }
                                 }
                                 if (x > midX || midX - x <= owner.tolerance)
                                 {
-                                    if (ChildLowXHighYHighZ != null)
+                                    if (ChildHighXHighYHighZ != null)
                                     {
-                                        return ChildLowXHighYHighZ.Remove(index, x, y, z);
+                                        return ChildHighXHighYHighZ.Remove(index, x, y, z);
                                     }
                                 }
                             }
@@ -886,12 +886,12 @@ namespace NorraDex
                 {
                     ChildLowXLowYLowZ = null;
                     ChildHighXLowYLowZ = null;
-                    ChildHighXHighYLowZ = null;
                     ChildLowXHighYLowZ = null;
+                    ChildHighXHighYLowZ = null;
                     ChildLowXLowYHighZ = null;
                     ChildHighXLowYHighZ = null;
-                    ChildHighXHighYHighZ = null;
                     ChildLowXHighYHighZ = null;
+                    ChildHighXHighYHighZ = null;
                     // A list that fits within capacity, or whose points all coincide, makes
                     // this node a leaf holding those points.
                     if (list.Count <= owner.leafCapacity || list.TrueForAll(p => p.X == list[0].X && p.Y == list[0].Y && p.Z == list[0].Z))
@@ -975,13 +975,13 @@ namespace NorraDex
                     }
                     if (lowXHighYLowZ.Count > 0)
                     {
-                        ChildHighXHighYLowZ = new OctreeNode(minX, midX, midY, maxY, minZ, midZ, owner);
-                        ChildHighXHighYLowZ.Distribute(lowXHighYLowZ);
+                        ChildLowXHighYLowZ = new OctreeNode(minX, midX, midY, maxY, minZ, midZ, owner);
+                        ChildLowXHighYLowZ.Distribute(lowXHighYLowZ);
                     }
                     if (highXHighYLowZ.Count > 0)
                     {
-                        ChildLowXHighYLowZ = new OctreeNode(midX, maxX, midY, maxY, minZ, midZ, owner);
-                        ChildLowXHighYLowZ.Distribute(highXHighYLowZ);
+                        ChildHighXHighYLowZ = new OctreeNode(midX, maxX, midY, maxY, minZ, midZ, owner);
+                        ChildHighXHighYLowZ.Distribute(highXHighYLowZ);
                     }
                     if (lowXLowYHighZ.Count > 0)
                     {
@@ -995,13 +995,13 @@ namespace NorraDex
                     }
                     if (lowXHighYHighZ.Count > 0)
                     {
-                        ChildHighXHighYHighZ = new OctreeNode(minX, midX, midY, maxY, midZ, maxZ, owner);
-                        ChildHighXHighYHighZ.Distribute(lowXHighYHighZ);
+                        ChildLowXHighYHighZ = new OctreeNode(minX, midX, midY, maxY, midZ, maxZ, owner);
+                        ChildLowXHighYHighZ.Distribute(lowXHighYHighZ);
                     }
                     if (highXHighYHighZ.Count > 0)
                     {
-                        ChildLowXHighYHighZ = new OctreeNode(midX, maxX, midY, maxY, midZ, maxZ, owner);
-                        ChildLowXHighYHighZ.Distribute(highXHighYHighZ);
+                        ChildHighXHighYHighZ = new OctreeNode(midX, maxX, midY, maxY, midZ, maxZ, owner);
+                        ChildHighXHighYHighZ.Distribute(highXHighYHighZ);
                     }
                 }
 
