@@ -26,20 +26,20 @@ namespace NorraDex
         protected Load3D(string name, string category)
             : base(name, "Load3D", "Loads on the nodes of a 3D mesh", category, "03 Load")
         {
-            myBitmap = "NorraDex.Load3D.html";
-            myBitmap1 = "NorraDex.Load3D.html";
+            helpPathZh = "NorraDex.Load3D.html";
+            helpPathEn = "NorraDex.Load3D.html";
         }
 
         private bool showPoints = false;
-        private List<LoadItem> showMeshes = new List<LoadItem>();
-        private List<Point3d> getGuidPoints = new List<Point3d>();
+        private List<LoadItem> loadItems = new List<LoadItem>();
+        private List<Point3d> loadedPoints = new List<Point3d>();
         private BoundingBox arrowBox = BoundingBox.Empty;
 
-        private double iniH = 0;
+        private double tolerance = 0;
 
-        private readonly string myBitmap;
+        private readonly string helpPathZh;
 
-        private readonly string myBitmap1;
+        private readonly string helpPathEn;
 
         #region 函数部分
 
@@ -65,7 +65,7 @@ namespace NorraDex
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
             Menu_AppendSeparator(menu);
-            Menu_AppendItem(menu, showPoints ? Resources.Hide : Resources.Show, Clicked1, showPoints ? IconResources.GetBitmap7584() : IconResources.GetBitmap7682());
+            Menu_AppendItem(menu, showPoints ? Resources.Hide : Resources.Show, ToggleShowPoints, showPoints ? IconResources.GetBitmap7584() : IconResources.GetBitmap7682());
             base.AppendAdditionalMenuItems(menu);
         }
 
@@ -73,7 +73,7 @@ namespace NorraDex
         /// Toggles the display of matched node points and records an undo step. Expiring the
         /// solution re-runs the component so the menu label and the preview follow the new state.
         /// </summary>
-        private void Clicked1(object sender, EventArgs e)
+        private void ToggleShowPoints(object sender, EventArgs e)
         {
             RecordUndoEvent(Resources.Show);
             if (showPoints)
@@ -92,8 +92,8 @@ namespace NorraDex
         {
             // Cleared first so that a solve that returns early does not leave arrows or points
             // from the previous run in the preview.
-            showMeshes.Clear();
-            getGuidPoints.Clear();
+            loadItems.Clear();
+            loadedPoints.Clear();
             Message = null;
             List<IGH_GeometricGoo> input = new List<IGH_GeometricGoo>();
             List<double> inputFx = new List<double>();
@@ -116,13 +116,13 @@ namespace NorraDex
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, Resources.CheckAnalysis3D);
                 return;
             }
-            if (!DA.GetData(4, ref iniH))
+            if (!DA.GetData(4, ref tolerance))
             {
-                iniH = GlobalVariable.Value;
+                tolerance = GlobalVariable.Value;
             }
             // A zero tolerance stops the solve. DrawViewportWires also checks this field and draws
             // no arrows while it is zero.
-            if (iniH == 0)
+            if (tolerance == 0)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, Resources.InvalidSearchTolerance);
                 return;
@@ -138,11 +138,11 @@ namespace NorraDex
                 Surface surface = null;
                 // Shorter force lists repeat their last value. With two Fx values and four
                 // geometries, item 0 uses Fx[0] and items 1 to 3 use Fx[1].
-                var Fvalue = inputFx[i >= inputFx.Count - 1 ? inputFx.Count - 1 : i];
-                var Mvalue = inputFy[i >= inputFy.Count - 1 ? inputFy.Count - 1 : i];
-                var Avalue = inputFz[i >= inputFz.Count - 1 ? inputFz.Count - 1 : i];
+                var fx = inputFx[i >= inputFx.Count - 1 ? inputFx.Count - 1 : i];
+                var fy = inputFy[i >= inputFy.Count - 1 ? inputFy.Count - 1 : i];
+                var fz = inputFz[i >= inputFz.Count - 1 ? inputFz.Count - 1 : i];
 
-                var showMesh = new LoadItem { Fx = Fvalue, Fy = Mvalue, Fz = Avalue };
+                var loadItem = new LoadItem { Fx = fx, Fy = fy, Fz = fz };
                 var getPoint = Point3d.Unset;
                 var getCurve = (Curve)null;
                 var getBrep = (Brep)null;
@@ -169,16 +169,16 @@ namespace NorraDex
                     sb.Append(string.Format("{0},", gvp[tempPoint]));
 
                     // The input point is stored for display, not the node it was matched to.
-                    getGuidPoints.Add(getPoint);
+                    loadedPoints.Add(getPoint);
                     if (sb.Length == 0)
                     {
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, Resources.NoMeshPoints);
                         return;
                     }
-                    getLoads.Add(new LoadType(string.Format(Resources.PointType, sb, Fvalue, Mvalue, Avalue)));
-                    showMesh.SetGeoType(DisplayGeoType.Point);
-                    showMesh.SetPoints(new Point3d[] { getPoint });
-                    showMeshes.Add(showMesh);
+                    getLoads.Add(new LoadType(string.Format(Resources.PointType, sb, fx, fy, fz)));
+                    loadItem.SetGeoType(DisplayGeoType.Point);
+                    loadItem.SetPoints(new Point3d[] { getPoint });
+                    loadItems.Add(loadItem);
                     typepoint++;
                 }
                 else if (GH_Convert.ToCurve(input[i], ref getCurve, GH_Conversion.Both) || isLine)
@@ -192,11 +192,11 @@ namespace NorraDex
                     foreach (var p in gvpList)
                     {
                         // ClosestPoint with a maximum distance returns true only when the node
-                        // lies within iniH of the curve.
-                        if (getCurve.ClosestPoint(p, out double t, iniH))
+                        // lies within tolerance of the curve.
+                        if (getCurve.ClosestPoint(p, out double t, tolerance))
                         {
                             sb.Append(string.Format("{0},", gvp[p]));
-                            getGuidPoints.Add(p);
+                            loadedPoints.Add(p);
                             count++;
                         }
                     }
@@ -210,13 +210,13 @@ namespace NorraDex
 
                     // The value is taken per unit length and spread evenly over the matched nodes.
                     // For example, Fz = -2 on a curve of length 10 with 4 nodes gives -5 per node.
-                    getLoads.Add(new LoadType(string.Format(Resources.PointType, sb, Fvalue * getCurve.GetLength() / count, Mvalue * getCurve.GetLength() / count, Avalue * getCurve.GetLength() / count)));
+                    getLoads.Add(new LoadType(string.Format(Resources.PointType, sb, fx * getCurve.GetLength() / count, fy * getCurve.GetLength() / count, fz * getCurve.GetLength() / count)));
                     {
                         // For an open curve this gives 5 arrow positions, both ends included.
                         getCurve.DivideByCount(4, true, out Point3d[] extraPoints);
-                        showMesh.SetPoints(extraPoints);
-                        showMesh.SetGeoType(DisplayGeoType.Curve);
-                        showMeshes.Add(showMesh);
+                        loadItem.SetPoints(extraPoints);
+                        loadItem.SetGeoType(DisplayGeoType.Curve);
+                        loadItems.Add(loadItem);
                         typecurve++;
                     }
                 }
@@ -231,10 +231,10 @@ namespace NorraDex
                     {
                         // Surface.ClosestPoint takes no distance limit, so the tolerance is
                         // checked here against the projected point.
-                        if (surface.ClosestPoint(p, out double u, out double v) && p.DistanceTo(surface.PointAt(u, v)) <= iniH)
+                        if (surface.ClosestPoint(p, out double u, out double v) && p.DistanceTo(surface.PointAt(u, v)) <= tolerance)
                         {
                             sb.Append(string.Format("{0},", gvp[p]));
-                            getGuidPoints.Add(p);
+                            loadedPoints.Add(p);
                             count++;
                         }
                     }
@@ -245,7 +245,7 @@ namespace NorraDex
                     }
                     // The value is taken per unit area. For example, Fz = -3 on an area of 6 with
                     // 9 nodes gives -2 per node.
-                    getLoads.Add(new LoadType(string.Format(Resources.PointType, sb, Fvalue * areaTask.Result / count, Mvalue * areaTask.Result / count, Avalue * areaTask.Result / count)));
+                    getLoads.Add(new LoadType(string.Format(Resources.PointType, sb, fx * areaTask.Result / count, fy * areaTask.Result / count, fz * areaTask.Result / count)));
                     {
                         var dom1 = surface.Domain(0);
                         var dom2 = surface.Domain(1);
@@ -263,9 +263,9 @@ namespace NorraDex
                             }
                         }
 
-                        showMesh.SetPoints(pointsList.ToArray());
-                        showMesh.SetGeoType(DisplayGeoType.Surface);
-                        showMeshes.Add(showMesh);
+                        loadItem.SetPoints(pointsList.ToArray());
+                        loadItem.SetGeoType(DisplayGeoType.Surface);
+                        loadItems.Add(loadItem);
                         typesurface++;
                     }
                 }
@@ -282,7 +282,7 @@ namespace NorraDex
                             if (getBrep.IsPointInside(p, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, false))
                             {
                                 sb.Append(string.Format("{0},", gvp[p]));
-                                getGuidPoints.Add(p);
+                                loadedPoints.Add(p);
                             }
                         }
                         if (sb.Length == 0)
@@ -293,10 +293,10 @@ namespace NorraDex
 
                         // For solids, as for points, each matched node receives the input values
                         // unscaled.
-                        getLoads.Add(new LoadType(string.Format(Resources.PointType, sb, Fvalue, Mvalue, Avalue)));
-                        showMesh.SetGeoType(DisplayGeoType.Brep);
-                        showMesh.SetBrep(getBrep);
-                        showMeshes.Add(showMesh);
+                        getLoads.Add(new LoadType(string.Format(Resources.PointType, sb, fx, fy, fz)));
+                        loadItem.SetGeoType(DisplayGeoType.Brep);
+                        loadItem.SetBrep(getBrep);
+                        loadItems.Add(loadItem);
                         typebrep++;
                     }
                 }
@@ -345,14 +345,14 @@ namespace NorraDex
             if (Params.Input[0].VolatileDataCount == 0) return;
             if (showPoints)
             {
-                args.Display.DrawPoints(getGuidPoints, PointStyle.Simple, 4, Color.OrangeRed);
+                args.Display.DrawPoints(loadedPoints, PointStyle.Simple, 4, Color.OrangeRed);
             }
             // Arrows have a fixed length of 5% of the mesh size and show only direction, not
             // magnitude. For example, a size of 200 gives arrows 10 units long.
             double size = AmebaMesh.BrepSize;
-            foreach (var p in showMeshes)
+            foreach (var p in loadItems)
             {
-                if (iniH == 0) continue;
+                if (tolerance == 0) continue;
                 if (p.Fx != 0 || p.Fy != 0 || p.Fz != 0)
                 {
                     var Fxv = Vector3d.XAxis * p.Fx;
@@ -448,9 +448,9 @@ namespace NorraDex
         protected override Bitmap Icon => IconResources.Load3D;
         public override Bitmap Icon_64x64 => IconResources.GetBitmap7788();
 
-        protected override string HelpPath_zh => myBitmap;
+        protected override string HelpPath_zh => helpPathZh;
 
-        protected override string HelpPath_en => myBitmap1;
+        protected override string HelpPath_en => helpPathEn;
         #endregion
 
     }
