@@ -113,8 +113,8 @@ namespace NorraDex
             // "M" and factor 2 give "…analyze_data\M\part1__OUT___S_MISES___S_MISES_.xmlM_2.txt".
             // The factor is formatted with the current culture.
             string path = @"analyze_data\" + odbData.Modelname;
-            string path1 = odbData.Filepath + path + @"\output.msh";
-            string path2 = odbData.Filepath + path + @"\part1__OUT___S_MISES___S_MISES_.xml" + odbData.Modelname + String.Format("_{0}.txt", factor);
+            string meshPath = odbData.Filepath + path + @"\output.msh";
+            string resultPath = odbData.Filepath + path + @"\part1__OUT___S_MISES___S_MISES_.xml" + odbData.Modelname + String.Format("_{0}.txt", factor);
 
             // An exact zero factor skips all file reading and passes GlobalVariable.ExternalMesh
             // through. Results stays unset in that case.
@@ -125,15 +125,15 @@ namespace NorraDex
             else
             {
                 // A missing result file throws here, and nothing in this method catches it.
-                using (StreamReader sr = new StreamReader(path2))
+                using (StreamReader sr = new StreamReader(resultPath))
                 {
                     List<bool> valid_list = new List<bool>();
-                    List<double> calValues1 = new List<double>();
-                    List<double> calValues2 = new List<double>();
-                    List<double> calValues3 = new List<double>();
-                    List<double> calValues4 = new List<double>();
-                    List<double> calValues5 = new List<double>();
-                    List<double> calValues6 = new List<double>();
+                    List<double> misesValues = new List<double>();
+                    List<double> principalValues = new List<double>();
+                    List<double> displacementValues = new List<double>();
+                    List<double> uxValues = new List<double>();
+                    List<double> uyValues = new List<double>();
+                    List<double> uzValues = new List<double>();
                     string data = null;
                     while (!sr.EndOfStream)
                     {
@@ -167,7 +167,7 @@ namespace NorraDex
                         // None reads no value rows and clears the legend.
                         case CalColorType.None://没有结果情况
                             Message = "Structure Elements, No Result";
-                            ModelMesh = cMeshDisplay_None(path1, valid_list);
+                            ModelMesh = cMeshDisplay_None(meshPath, valid_list);
                             sr.Close();
                             sr.Dispose();
                             break;
@@ -185,42 +185,42 @@ namespace NorraDex
                                         break;
                                     }
                                     string[] subValues = data.Split(',');
-                                    double calValue1;
+                                    double misesValue;
                                     // TryParse reads the invariant decimal point.
-                                    if (double.TryParse(subValues[0], NumberStyles.Float, CultureInfo.InvariantCulture, out calValue1))
+                                    if (double.TryParse(subValues[0], NumberStyles.Float, CultureInfo.InvariantCulture, out misesValue))
                                     {
-                                        calValues1.Add(calValue1);
+                                        misesValues.Add(misesValue);
                                     }
-                                    double calValue2;
-                                    if (double.TryParse(subValues[1], NumberStyles.Float, CultureInfo.InvariantCulture, out calValue2))
+                                    double principalValue;
+                                    if (double.TryParse(subValues[1], NumberStyles.Float, CultureInfo.InvariantCulture, out principalValue))
                                     {
-                                        calValues2.Add(calValue2);
+                                        principalValues.Add(principalValue);
                                     }
                                     // Rows with only two columns carry no displacement. Adding
                                     // zeros keeps ux, uy and uz aligned with the node rows.
                                     if (subValues.Length > 2)
                                     {
-                                        double calValue4;
-                                        if (double.TryParse(subValues[2], NumberStyles.Float, CultureInfo.InvariantCulture, out calValue4))
+                                        double uxValue;
+                                        if (double.TryParse(subValues[2], NumberStyles.Float, CultureInfo.InvariantCulture, out uxValue))
                                         {
-                                            calValues4.Add(calValue4);
+                                            uxValues.Add(uxValue);
                                         }
-                                        double calValue5;
-                                        if (double.TryParse(subValues[3], NumberStyles.Float, CultureInfo.InvariantCulture, out calValue5))
+                                        double uyValue;
+                                        if (double.TryParse(subValues[3], NumberStyles.Float, CultureInfo.InvariantCulture, out uyValue))
                                         {
-                                            calValues5.Add(calValue5);
+                                            uyValues.Add(uyValue);
                                         }
-                                        double calValue6;
-                                        if (double.TryParse(subValues[4], NumberStyles.Float, CultureInfo.InvariantCulture, out calValue6))
+                                        double uzValue;
+                                        if (double.TryParse(subValues[4], NumberStyles.Float, CultureInfo.InvariantCulture, out uzValue))
                                         {
-                                            calValues6.Add(calValue6);
+                                            uzValues.Add(uzValue);
                                         }
                                     }
                                     else
                                     {
-                                        calValues4.Add(0);
-                                        calValues5.Add(0);
-                                        calValues6.Add(0);
+                                        uxValues.Add(0);
+                                        uyValues.Add(0);
+                                        uzValues.Add(0);
                                     }
                                 }
                             }
@@ -230,33 +230,33 @@ namespace NorraDex
                             {
                                 case CalColorType.Mises:
                                     Message = "Structure Elements, Display_Mises";
-                                    ModelMesh = cMeshDisplay_Mises(path1, valid_list, this.colortype, ref calValues1);
-                                    DA.SetDataList(1, calValues1);
+                                    ModelMesh = cMeshDisplay_Mises(meshPath, valid_list, this.colortype, ref misesValues);
+                                    DA.SetDataList(1, misesValues);
                                     break;
                                 case CalColorType.Principal:
                                     Message = "Structure Elements, Display_Principal";
-                                    ModelMesh = cMeshDisplay_Mises(path1, valid_list, this.colortype, ref calValues2);
-                                    DA.SetDataList(1, calValues2);
+                                    ModelMesh = cMeshDisplay_Mises(meshPath, valid_list, this.colortype, ref principalValues);
+                                    DA.SetDataList(1, principalValues);
                                     break;
                                 case CalColorType.Displacement_Ux:
                                     Message = "Structure Elements, Display_Ux";
-                                    ModelMesh = cMeshDisplay_Displacement(path1, valid_list, this.colortype, calValues4, calValues5, calValues6, ref calValues3, amplification);
-                                    DA.SetDataList(1, calValues3);
+                                    ModelMesh = cMeshDisplay_Displacement(meshPath, valid_list, this.colortype, uxValues, uyValues, uzValues, ref displacementValues, amplification);
+                                    DA.SetDataList(1, displacementValues);
                                     break;
                                 case CalColorType.Displacement_Uy:
                                     Message = "Structure Elements, Display_Uy";
-                                    ModelMesh = cMeshDisplay_Displacement(path1, valid_list, this.colortype, calValues4, calValues5, calValues6, ref calValues3, amplification);
-                                    DA.SetDataList(1, calValues3);
+                                    ModelMesh = cMeshDisplay_Displacement(meshPath, valid_list, this.colortype, uxValues, uyValues, uzValues, ref displacementValues, amplification);
+                                    DA.SetDataList(1, displacementValues);
                                     break;
                                 case CalColorType.Displacement_Uz:
                                     Message = "Structure Elements, Display_Uz";
-                                    ModelMesh = cMeshDisplay_Displacement(path1, valid_list, this.colortype, calValues4, calValues5, calValues6, ref calValues3, amplification);
-                                    DA.SetDataList(1, calValues3);
+                                    ModelMesh = cMeshDisplay_Displacement(meshPath, valid_list, this.colortype, uxValues, uyValues, uzValues, ref displacementValues, amplification);
+                                    DA.SetDataList(1, displacementValues);
                                     break;
                                 case CalColorType.Displacement_Uxyz:
                                     Message = "Structure Elements, Display_Uxyz";
-                                    ModelMesh = cMeshDisplay_Displacement(path1, valid_list, this.colortype, calValues4, calValues5, calValues6, ref calValues3, amplification);
-                                    DA.SetDataList(1, calValues3);
+                                    ModelMesh = cMeshDisplay_Displacement(meshPath, valid_list, this.colortype, uxValues, uyValues, uzValues, ref displacementValues, amplification);
+                                    DA.SetDataList(1, displacementValues);
                                     break;
                             }
                             break;
@@ -297,17 +297,17 @@ namespace NorraDex
         private readonly string url_En = @"https://help.example/en/display-mode";
         protected override string HelpPath_en => url_En;
         /// <summary>
-        /// Reads the mesh file without filtering by element flags. Number receives the NodeNumber
+        /// Reads the mesh file without filtering by element flags. dimension receives the NodeNumber
         /// attribute (Entity in mesh.xml as Createxml writes it): 2 gives planar triangles, 3 gives tetrahedra reduced to their surface, and
-        /// any other value leaves the mesh empty. Dict1 maps each distinct node position to the
-        /// file index of its first occurrence. Dict2 maps each element centroid to the index of the
+        /// any other value leaves the mesh empty. verticesIndex maps each distinct node position to the
+        /// file index of its first occurrence. elementCenters maps each element centroid to the index of the
         /// first element with that centroid.
         /// </summary>
-        internal static Mesh LoadMeshAndFaceCenters(string Path, out int Number, out Dictionary<Point3d, int> Dict1, out Dictionary<Point3d, int> Dict2)
+        internal static Mesh LoadMeshAndFaceCenters(string Path, out int dimension, out Dictionary<Point3d, int> verticesIndex, out Dictionary<Point3d, int> elementCenters)
         {
-            Number = 0;
-            Dict2 = new Dictionary<Point3d, int>();
-            Dict1 = new Dictionary<Point3d, int>();
+            dimension = 0;
+            elementCenters = new Dictionary<Point3d, int>();
+            verticesIndex = new Dictionary<Point3d, int>();
             Mesh Mesh = new Rhino.Geometry.Mesh();
             Dictionary<string, List<MeshFace>> Dict = new Dictionary<string, List<MeshFace>>();
 
@@ -317,13 +317,13 @@ namespace NorraDex
                 {
                     if (xmlReader.NodeType == XmlNodeType.Element && (xmlReader.Name == "anbaqus" || xmlReader.Name == "mesh"))
                     {
-                        Number = int.Parse(Attr(xmlReader, "NodeNumber", "Entity"));
+                        dimension = int.Parse(Attr(xmlReader, "NodeNumber", "Entity"));
                         break;
                     }
                 }
-                int num1 = 0;
-                int num2 = 0;
-                if (Number == 2)
+                int elementIndex = 0;
+                int nodeIndex = 0;
+                if (dimension == 2)
                 {
                     while (xmlReader.Read())
                     {
@@ -341,11 +341,11 @@ namespace NorraDex
                             // digit count as distinct. Every node is added, so elements find their
                             // nodes by file index even when a position repeats.
                             Mesh.Vertices.Add(p);
-                            if (Dict1.Keys.Contains(p) == false)
+                            if (verticesIndex.Keys.Contains(p) == false)
                             {
-                                Dict1.Add(p, num2);
+                                verticesIndex.Add(p, nodeIndex);
                             }
-                            num2++;
+                            nodeIndex++;
                         }
                         //Faces
                         else if (xmlReader.Name == "element" || xmlReader.Name == "triangle")
@@ -362,15 +362,15 @@ namespace NorraDex
                             Rhino.Geometry.Point3d pc = (Point3d)Mesh.Vertices[C];
                             // Example: corners (0,0,0), (3,0,0) and (0,3,0) give centroid (1,1,0).
                             Point3d point = new Point3d((pa.X + pb.X + pc.X) / 3, (pa.Y + pb.Y + pc.Y) / 3, (pa.Z + pb.Z + pc.Z) / 3);
-                            if (Dict2.Keys.Contains(point) == false)
+                            if (elementCenters.Keys.Contains(point) == false)
                             {
-                                Dict2.Add(point, num1);
+                                elementCenters.Add(point, elementIndex);
                             }
-                            num1++;
+                            elementIndex++;
                         }
                     }
                 }
-                else if (Number == 3)
+                else if (dimension == 3)
                 {
                     while (xmlReader.Read())
                     {
@@ -382,11 +382,11 @@ namespace NorraDex
                             double z = double.Parse(Attr(xmlReader, "z", "Z"), CultureInfo.InvariantCulture);
                             Point3d p = new Point3d(x, y, z);
                             Mesh.Vertices.Add(p);
-                            if (Dict1.Keys.Contains(p) == false)
+                            if (verticesIndex.Keys.Contains(p) == false)
                             {
-                                Dict1.Add(p, num2);
+                                verticesIndex.Add(p, nodeIndex);
                             }
-                            num2++;
+                            nodeIndex++;
                         }
                         //Faces
                         else if (xmlReader.Name == "element" || xmlReader.Name == "tetrahedron")
@@ -402,11 +402,11 @@ namespace NorraDex
                             Rhino.Geometry.Point3d pd = (Point3d)Mesh.Vertices[D];
 
                             Point3d point = new Point3d((pa.X + pb.X + pc.X + pd.X) / 4, (pa.Y + pb.Y + pc.Y + pd.Y) / 4, (pa.Z + pb.Z + pc.Z + pd.Z) / 4);
-                            if (Dict2.Keys.Contains(point) == false)
+                            if (elementCenters.Keys.Contains(point) == false)
                             {
-                                Dict2.Add(point, num1);
+                                elementCenters.Add(point, elementIndex);
                             }
-                            num1++;
+                            elementIndex++;
                             //Create Tetrahedron
                             MeshFace[] meshFaces = new MeshFace[4] { new MeshFace(A, C, B), new MeshFace(A, B, D), new MeshFace(A, D, C), new MeshFace(B, C, D) };
 
@@ -492,21 +492,21 @@ namespace NorraDex
         }
 
         //导入MeshXML，仅保留valid_list为true的单元
-        private static Mesh cMeshDisplay_None(string path1, IList<bool> valid_list)
+        private static Mesh cMeshDisplay_None(string path, IList<bool> valid_list)
         {
             // Builds the visible-element mesh without colours. Culling drops nodes that only
             // hidden elements use. Clearing the legend lists hides the legend.
             Mesh ModelMesh = new Mesh();
-            int Number_1 = 0;
+            int Number = 0;
             Dictionary<string, List<MeshFace>> Dict = new Dictionary<string, List<MeshFace>>();
-            using (XmlReader xmlReader = XmlReader.Create(path1))
+            using (XmlReader xmlReader = XmlReader.Create(path))
             {
                 //找到元素
                 while (xmlReader.Read())
                 {
                     if (xmlReader.NodeType == XmlNodeType.Element && xmlReader.Name == "anbaqus")
                     {
-                        Number_1 = int.Parse(xmlReader.GetAttribute("NodeNumber"));
+                        Number = int.Parse(xmlReader.GetAttribute("NodeNumber"));
                         break;
                     }
                 }
@@ -514,7 +514,7 @@ namespace NorraDex
                 int ModelVertexNum = 0;
                 // Every node is added as a vertex, so the face indices n1 to n3 refer directly to
                 // node order in the file.
-                if (Number_1 == 2)
+                if (Number == 2)
                 {
                     //2D Facets
                     while (xmlReader.Read())
@@ -547,7 +547,7 @@ namespace NorraDex
                     }
                 }
                 //开始3D
-                else if (Number_1 == 3)
+                else if (Number == 3)
                 {
                     //3D Tet
                     while (xmlReader.Read())
