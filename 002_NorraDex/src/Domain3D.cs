@@ -110,7 +110,7 @@ namespace NorraDex
             // Keys are element centre points and values are the element numbers reported in the
             // log, so a found point is looked up again to get its number.
             Dictionary<Point3d, int> point = GlobalVariable.ElementArea;
-            var pointListfrouea = point.Keys.ToList();
+            var centers = point.Keys.ToList();
 
             for (int i = 0; i < BREPS.Count; i++)
             {
@@ -124,20 +124,20 @@ namespace NorraDex
                     // Initial capacity only; the builder grows as numbers are appended.
                     StringBuilder found = new StringBuilder(5);
 
-                    for (int b = 0; b < pointListfrouea.Count; b++)
+                    for (int b = 0; b < centers.Count; b++)
                     {
                         double dU1, dV1;
 
-                        if (SFC.ClosestPoint(pointListfrouea[b], out dU1, out dV1))
+                        if (SFC.ClosestPoint(centers[b], out dU1, out dV1))
                         {
                             // Strict comparison: with RoofFactor 0 or negative no point can pass,
                             // so surfaces find nothing and raise the warning.
-                            if (pointListfrouea[b].DistanceTo(SFC.PointAt(dU1, dV1)) < RoofFactor)
+                            if (centers[b].DistanceTo(SFC.PointAt(dU1, dV1)) < RoofFactor)
                             {
                                 // Each number is followed by " , ", so the list ends with a
                                 // trailing separator, e.g. "Element No: [3 , 7 , ]".
-                                found.Append(string.Format("{0} , ", point[pointListfrouea[b]]));
-                                ptList.Add(pointListfrouea[b]);
+                                found.Append(string.Format("{0} , ", point[centers[b]]));
+                                ptList.Add(centers[b]);
                             }
                         }
                     }
@@ -156,14 +156,14 @@ namespace NorraDex
                 else if (BREPS[i].IsSolid)
                 {
                     StringBuilder found = new StringBuilder(5);
-                    for (int b = 0; b < pointListfrouea.Count; b++)
+                    for (int b = 0; b < centers.Count; b++)
                     {
                         // Uses the active document's tolerance; strictlyIn false lets points on
                         // the boundary count as inside.
-                        if (BREPS[i].IsPointInside(pointListfrouea[b], RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, false))
+                        if (BREPS[i].IsPointInside(centers[b], RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, false))
                         {
-                            found.Append(string.Format("{0} , ", point[pointListfrouea[b]]));
-                            ptList.Add(pointListfrouea[b]);
+                            found.Append(string.Format("{0} , ", point[centers[b]]));
+                            ptList.Add(centers[b]);
                         }
                     }
 

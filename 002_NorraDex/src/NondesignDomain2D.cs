@@ -108,7 +108,7 @@ namespace NorraDex {
                         return;
                     }
 
-                    StringBuilder res7 = new StringBuilder(5);
+                    StringBuilder sb = new StringBuilder(5);
                     for (int i = 0; i < centers.Count; i++) {
                         double t;
                         // If no closest point is found, that centre is skipped.
@@ -116,7 +116,7 @@ namespace NorraDex {
                             // The test is inclusive, so a centre exactly at the distance is
                             // selected.
                             if (centers[i].DistanceTo(temCurve.PointAt(t)) <= distance) {
-                                res7.Append(string.Format(k6LGVL1Uk6(798), elements[centers[i]]));
+                                sb.Append(string.Format(k6LGVL1Uk6(798), elements[centers[i]]));
                                 selectedPoints.Add(centers[i]);
                             }
                         }
@@ -124,14 +124,14 @@ namespace NorraDex {
 
                     // If one item matches no element, the whole solve stops with an error and no
                     // output is set, not even for earlier items.
-                    if (res7.Length == 0) {
+                    if (sb.Length == 0) {
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Error, k6LGVL1Uk6(810));
                         return;
                     }
 
                     // Each geometry item produces one output string that joins the numbers of all
                     // its elements.
-                    res.Add(string.Format(k6LGVL1Uk6(1610), res7));
+                    res.Add(string.Format(k6LGVL1Uk6(1610), sb));
                     c++;
                     continue;
                 }

@@ -186,11 +186,11 @@ namespace NorraDex
       Rhino.Input.RhinoGet.GetMultipleObjects("Select Surface", true, Rhino.DocObjects.ObjectType.Surface, out Rhino.DocObjects.ObjRef[] obj_refs);
       if (obj_refs != null)
       {
-        foreach (var item2 in obj_refs)
+        foreach (var objRef in obj_refs)
         {
           // Copies only the picked face's underlying surface, untrimmed, so the stored value does
           // not follow later edits to the Rhino object.
-          GH_Surface surface = new GH_Surface(new Rhino.DocObjects.ObjRef(item2.ObjectId).Brep().Faces[item2.Face().FaceIndex].DuplicateSurface());
+          GH_Surface surface = new GH_Surface(new Rhino.DocObjects.ObjRef(objRef.ObjectId).Brep().Faces[objRef.Face().FaceIndex].DuplicateSurface());
           // Every surface goes into the single branch {0}, in the order the user picked them.
           this.surfaces.Append(surface, new GH_Path(0));
         }
