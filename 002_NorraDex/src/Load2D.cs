@@ -111,9 +111,8 @@ namespace NorraDex
                     StringBuilder info = new StringBuilder ( 5 ) ;
                     Point3d point_near_singnal = new Point3d ( ) ;
                     double min_distance = Double.MaxValue ;
-                    foreach ( var keyValuePair in vertices )
+                    foreach ( var point_to_compare in vertices )
                     {
-                        var point_to_compare = keyValuePair;
                         double distance = point_to_compare.DistanceTo ( point ) ;
                         if ( distance < min_distance )
                         {
@@ -144,16 +143,16 @@ namespace NorraDex
                     StringBuilder info = new StringBuilder ( 5 ) ;
 
 
-                    foreach ( var curve_to_compare in vertices )
+                    foreach ( var point_to_compare in vertices )
                     {
                         // ClosestPoint with a maximum distance returns false when the curve is
                         // farther than epsilon from the vertex, so only vertices within epsilon of
                         // the curve are loaded.
-                        bool flag = curve.ClosestPoint ( curve_to_compare , out double t , epsilon ) ;
+                        bool flag = curve.ClosestPoint ( point_to_compare , out double t , epsilon ) ;
                         if ( flag )
                         {
-                            info.Append ( $"pt{pointIndices[curve_to_compare]} " ) ;
-                            matchedPoints.Add(curve_to_compare);
+                            info.Append ( $"pt{pointIndices[point_to_compare]} " ) ;
+                            matchedPoints.Add(point_to_compare);
                             curves_exist++ ;
                         }
                     }
@@ -388,17 +387,17 @@ namespace NorraDex
             {
                 return points;
             }
-            public void SetPoints( Point3d[] _DisplayTyper)
+            public void SetPoints( Point3d[] value)
             {
-                points  = _DisplayTyper ;
+                points  = value ;
             }
             public Brep GetBrep()
             {
                 return brep;
             }
-            public void SetBrep(Brep _DisplayTyper )
+            public void SetBrep(Brep value )
             {
-                brep  = _DisplayTyper ;
+                brep  = value ;
             }
             public double ForceX
             {

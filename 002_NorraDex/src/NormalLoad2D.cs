@@ -279,8 +279,8 @@ namespace NorraDex
                                         foreach (var point in points)
                                         {
                                             var v = point - c.Center;
-                                            var flag = entry.StartValue > 0 ? scale : -scale;
-                                            var l = new Line(point, v, flag);
+                                            var length = entry.StartValue > 0 ? scale : -scale;
+                                            var l = new Line(point, v, length);
                                             // Flipping moves the arrowhead onto the circle; for a
                                             // positive start force the tail lies outside the
                                             // circle.

@@ -269,25 +269,25 @@ namespace NorraDex
                             if (previewEntries[m].GetCurve().IsCircle() || previewEntries[m].GetCurve().IsLinear())
                             {
 
-                                List<Point3d> InnerInnerPoint = ValteVanculate.DivFromCurveLengthOutT(previewEntries[m].GetCurve(), true, out double[] tList);
+                                List<Point3d> divisionPoints = ValteVanculate.DivFromCurveLengthOutT(previewEntries[m].GetCurve(), true, out double[] tList);
 
 
                                 // Arrow length depends on the force and on the spacing between
                                 // division points. For a curve of length 10 split into 5 points,
                                 // the spacing is 2.
-                                double centerSize = ValteVanculate.ChangeSize(previewEntries[m].Magnitude, previewEntries[m].GetCurve().GetLength() / InnerInnerPoint.Count);
+                                double centerSize = ValteVanculate.ChangeSize(previewEntries[m].Magnitude, previewEntries[m].GetCurve().GetLength() / divisionPoints.Count);
                                 if (showPoints)
                                 {
                                     args.Display.DrawPoints(loadedPoints, Rhino.Display.PointStyle.Simple, 3, Color.SteelBlue);
                                 }
 
 
-                                for (int i = 0; i < InnerInnerPoint.Count; i++)
+                                for (int i = 0; i < divisionPoints.Count; i++)
                                 {
                                     // The plane's Z axis is the curve tangent, so the arrow runs
                                     // along the curve. Flipping the line puts the arrowhead on the
                                     // division point.
-                                    Plane plane = new Plane(InnerInnerPoint[i], previewEntries[m].GetCurve().TangentAt(tList[i]));
+                                    Plane plane = new Plane(divisionPoints[i], previewEntries[m].GetCurve().TangentAt(tList[i]));
                                     Line line = new Line(plane.Origin, plane.ZAxis, centerSize);
                                     line.Flip();
                                     if (this.Attributes.Selected)
