@@ -111,7 +111,7 @@ namespace NorraDex
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void CreateMesh(double meshsize, double size, GeometryBase geometryBase, string filepath, string modelname, int dimensionality, ref bool flag)
         {
-            var ghmsh = this as AmebaMesh;
+            var ghmsh = this;
             // Layout is <filepath>\Quametro\<modelname>\ with mesh.xml, the .stp and .msh files,
             // and two subfolders. The folders are created on every solve, armed or not.
             string fullprojectpath = Path.Combine(filepath, Path.Combine("Quametro", modelname));
@@ -566,7 +566,7 @@ namespace NorraDex
 
                 XmlElement[] ChildnodeXmlElement = new XmlElement[verticesCount];
                 Point3d[] pts = new Point3d[verticesCount];
-                int electrode = 0;
+                int nonZeroZCount = 0;
                 for (int i = 0; i < verticesCount; i++)
                 {
                     // Node lines are "id x y z" separated by single spaces. The id is ignored, and
@@ -581,7 +581,7 @@ namespace NorraDex
                     // string "0", such as "0.0", counts as non-zero and makes the mesh 3D.
                     if (nodestr[3] != "0")
                     {
-                        electrode += 1;
+                        nonZeroZCount += 1;
                     }
                     xmlnodes.AppendChild(xmlnode);
                     ChildnodeXmlElement[i] = xmlnode;
@@ -589,7 +589,7 @@ namespace NorraDex
                 }
 
                 // A 2D mesh drops the Z attribute from every node.
-                if (electrode == 0)
+                if (nonZeroZCount == 0)
                 {
                     for (int i = 0; i < ChildnodeXmlElement.Length; i++)
                     {
