@@ -102,7 +102,7 @@ namespace NorraDex
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, NorraDex.Message.ElementCenterPtarehasnotbeencreated);
                 return;
             }
-            else if (GlobalVariable.Dim != 3)
+            else if (GlobalVariable.Dim != Dimension.Three)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, NorraDex.Message.ElementCenterPtArrayIsnot3D);
                 return;

@@ -111,7 +111,7 @@ namespace NorraDex
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, Resources.AnalysisNot);
                 return;
             }
-            if (GlobalVariable.Dim != 3)
+            if (GlobalVariable.Dim != Dimension.Three)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, Resources.CheckAnalysis3D);
                 return;

@@ -84,7 +84,7 @@ namespace NorraDex {
             }
             // Only a three-dimensional analysis is accepted. If the dimension is zero, an error is
             // raised instead of a warning.
-            if (GlobalVariable.Dim != 3) {
+            if (GlobalVariable.Dim != Dimension.Three) {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, k6LGVL1Uk6(4228));
                 return;
             }
