@@ -46,7 +46,7 @@ namespace NorraDex
             GH_DocumentObject.Menu_AppendItem(menu, "生成网格", new EventHandler(CreateNetMeshMenu), IconResources.Mesh);
             GH_DocumentObject.Menu_AppendItem(menu, "显示网格", new EventHandler(DisplayMenu), IconResources.Mesh);
             GH_DocumentObject.Menu_AppendItem(menu, "清空显示", new EventHandler(NoDispalyMenu), IconResources.Mesh);
-            GH_DocumentObject.Menu_AppendItem(menu, "终止网格计算", new EventHandler(Terminate), IconResources.GetBitmap8818());
+            GH_DocumentObject.Menu_AppendItem(menu, "终止网格计算", new EventHandler(Terminate), IconResources.GetTerminateBitmap());
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void NoDispalyMenu(object sender, EventArgs e)

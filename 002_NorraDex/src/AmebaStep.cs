@@ -60,7 +60,7 @@ namespace NorraDex
             GH_DocumentObject.Menu_AppendSeparator(menu);
             Menu_AppendRuntimeMessages(menu);
             GH_DocumentObject.Menu_AppendSeparator(menu);
-            GH_DocumentObject.Menu_AppendItem(menu, "Docs & Help", OnLinkClicked, IconResources.GetBitmap7670());
+            GH_DocumentObject.Menu_AppendItem(menu, "Docs & Help", OnLinkClicked, IconResources.GetHelpBitmap());
             return true;
         }
         private static void OnLinkClicked(object sender, EventArgs e)

@@ -58,7 +58,7 @@ namespace NorraDex
             Menu_AppendRuntimeMessages(menu);
             Menu_AppendSeparator(menu);
 
-            Menu_AppendItem(menu, "Help Document", WebHelp, IconResources.GetBitmap7670());
+            Menu_AppendItem(menu, "Help Document", WebHelp, IconResources.GetHelpBitmap());
 
             return true;
         }

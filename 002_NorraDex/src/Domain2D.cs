@@ -189,7 +189,7 @@ namespace NorraDex
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
             Menu_AppendSeparator(menu);
-            Menu_AppendItem(menu, _display ? "Display useless point data" : "Display useful point data", Display, _display ? IconResources.GetBitmap7584() : IconResources.GetBitmap7682());
+            Menu_AppendItem(menu, _display ? "Display useless point data" : "Display useful point data", Display, _display ? IconResources.GetToggleOnBitmap() : IconResources.GetToggleOffBitmap());
             base.AppendAdditionalMenuItems(menu);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -64,7 +64,7 @@ namespace NorraDex
         [MethodImpl(MethodImplOptions.NoInlining)]public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
             Menu_AppendSeparator(menu);
-            Menu_AppendItem(menu, active ? NorraDex.Message.BM032 : NorraDex.Message.BM031, eActive, active ? IconResources.GetBitmap7584() : IconResources.GetBitmap7682());
+            Menu_AppendItem(menu, active ? NorraDex.Message.BM032 : NorraDex.Message.BM031, eActive, active ? IconResources.GetToggleOnBitmap() : IconResources.GetToggleOffBitmap());
             base.AppendAdditionalMenuItems(menu);
         }
 

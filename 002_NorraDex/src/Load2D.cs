@@ -278,7 +278,7 @@ namespace NorraDex
 
             // The label and icon show the action the click will perform, based on the current
             // state.
-            Menu_AppendItem ( menu , showArrow ? "Hide the arrow" : "Show the arrow" , ToggleArrow , showArrow ? SolverIcons.IconResources.GetBitmap7584 ( ) : SolverIcons.IconResources.GetBitmap7682 ( ) ) ;
+            Menu_AppendItem ( menu , showArrow ? "Hide the arrow" : "Show the arrow" , ToggleArrow , showArrow ? SolverIcons.IconResources.GetToggleOnBitmap ( ) : SolverIcons.IconResources.GetToggleOffBitmap ( ) ) ;
 
             base.AppendAdditionalMenuItems ( menu ) ;
         }

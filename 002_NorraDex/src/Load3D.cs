@@ -65,7 +65,7 @@ namespace NorraDex
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
             Menu_AppendSeparator(menu);
-            Menu_AppendItem(menu, showPoints ? Resources.Hide : Resources.Show, ToggleShowPoints, showPoints ? IconResources.GetBitmap7584() : IconResources.GetBitmap7682());
+            Menu_AppendItem(menu, showPoints ? Resources.Hide : Resources.Show, ToggleShowPoints, showPoints ? IconResources.GetToggleOnBitmap() : IconResources.GetToggleOffBitmap());
             base.AppendAdditionalMenuItems(menu);
         }
 

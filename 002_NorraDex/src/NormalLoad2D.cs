@@ -224,7 +224,7 @@ namespace NorraDex
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
             Menu_AppendSeparator(menu);
-            Menu_AppendItem(menu, priType ? "梁格" : "板面", Click, priType ? IconResources.GetBitmap7584() : IconResources.GetBitmap7682());
+            Menu_AppendItem(menu, priType ? "梁格" : "板面", Click, priType ? IconResources.GetToggleOnBitmap() : IconResources.GetToggleOffBitmap());
             base.AppendAdditionalMenuItems(menu);
         }
 

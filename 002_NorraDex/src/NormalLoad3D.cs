@@ -42,7 +42,7 @@ namespace NorraDex
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
             GH_DocumentObject.Menu_AppendSeparator(menu);
-            GH_DocumentObject.Menu_AppendItem(menu, visibility ? "Hide Points" : "Show Points", Item_Click, visibility ? IconResources.GetBitmap7584() : IconResources.GetBitmap7682());
+            GH_DocumentObject.Menu_AppendItem(menu, visibility ? "Hide Points" : "Show Points", Item_Click, visibility ? IconResources.GetToggleOnBitmap() : IconResources.GetToggleOffBitmap());
             base.AppendAdditionalMenuItems(menu);
         }
         private void Item_Click(object sender, EventArgs e)

@@ -307,7 +307,7 @@ namespace NorraDex
         {
             Menu_AppendSeparator(menu);
             //点显示
-            Menu_AppendItem(menu, ShowPoints ? "关闭节点识别显示" : "开启节点识别显示", ToggleShowPoints, ShowPoints ? SolverIcons.IconResources.GetBitmap7584() : SolverIcons.IconResources.GetBitmap7682());
+            Menu_AppendItem(menu, ShowPoints ? "关闭节点识别显示" : "开启节点识别显示", ToggleShowPoints, ShowPoints ? SolverIcons.IconResources.GetToggleOnBitmap() : SolverIcons.IconResources.GetToggleOffBitmap());
             base.AppendAdditionalMenuItems(menu);
         }
 

@@ -99,7 +99,7 @@ namespace NorraDex
             // 在材料域显示绘制选项
             Menu_AppendSeparator(menu);
             // Both the label and the icon depend on the current state of DrawInOriginal.
-            Menu_AppendItem(menu, DrawInOriginal ? Resources.MenuDisplayInDisplacement : Resources.MenuDisplayInMaterialDomain, ChangeDrawInOriginal, DrawInOriginal ? IconResources.GetBitmap7584() : IconResources.GetBitmap7682());
+            Menu_AppendItem(menu, DrawInOriginal ? Resources.MenuDisplayInDisplacement : Resources.MenuDisplayInMaterialDomain, ChangeDrawInOriginal, DrawInOriginal ? IconResources.GetToggleOnBitmap() : IconResources.GetToggleOffBitmap());
             base.AppendAdditionalMenuItems(menu);
         }
 

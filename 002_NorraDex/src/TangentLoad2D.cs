@@ -59,7 +59,7 @@ namespace NorraDex
         {
             Menu_AppendSeparator(menu);
 
-            Menu_AppendItem(menu, showPoints ? Strings.StringTable.Jmt5To9Ky0(1122) : Strings.StringTable.Jmt5To9Ky0(1090), Menu_DirLabel, showPoints ? SolverIcons.IconResources.GetBitmap7584() : SolverIcons.IconResources.GetBitmap7682());
+            Menu_AppendItem(menu, showPoints ? Strings.StringTable.Jmt5To9Ky0(1122) : Strings.StringTable.Jmt5To9Ky0(1090), Menu_DirLabel, showPoints ? SolverIcons.IconResources.GetToggleOnBitmap() : SolverIcons.IconResources.GetToggleOffBitmap());
 
             base.AppendAdditionalMenuItems(menu);
         }

@@ -37,7 +37,7 @@ namespace NorraDex.Attribute
 			Menu_AppendSeparator(menu);
 			AppendAdditionalMenuItems(menu);
 			Menu_AppendSeparator(menu);
-			Menu_AppendItem(menu, Strings.StringTable.GetString(14108), OnHelpClicked, SolverIcons.IconResources.GetBitmap7670());
+			Menu_AppendItem(menu, Strings.StringTable.GetString(14108), OnHelpClicked, SolverIcons.IconResources.GetHelpBitmap());
 			return true;
 		}
 

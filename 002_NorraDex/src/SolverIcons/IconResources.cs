@@ -28,10 +28,10 @@ namespace SolverIcons
         public static Bitmap ZEMAU7MdN0() => blank;
 
         public static Bitmap GetBitmap7544() => blank;
-        public static Bitmap GetBitmap7584() => blank;
+        public static Bitmap GetToggleOnBitmap() => blank;
         public static Bitmap GetBitmap7614() => blank;
-        public static Bitmap GetBitmap7670() => blank;
-        public static Bitmap GetBitmap7682() => blank;
+        public static Bitmap GetHelpBitmap() => blank;
+        public static Bitmap GetToggleOffBitmap() => blank;
         public static Bitmap GetBitmap7722() => blank;
         public static Bitmap GetBitmap7788() => blank;
         public static Bitmap GetBitmap7836() => blank;
@@ -54,7 +54,7 @@ namespace SolverIcons
         public static Bitmap GetBitmap8562() => blank;
         public static Bitmap GetBitmap8696() => blank;
         public static Bitmap GetBitmap8760() => blank;
-        public static Bitmap GetBitmap8818() => blank;
+        public static Bitmap GetTerminateBitmap() => blank;
         public static Bitmap GetBitmap8838() => blank;
         public static Bitmap GetBitmap8872() => blank;
         public static Bitmap GetBitmap8906() => blank;
