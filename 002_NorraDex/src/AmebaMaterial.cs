@@ -118,7 +118,7 @@ namespace NorraDex
 
         protected override Bitmap Icon => IconResources.Material;
 
-        public override Bitmap Icon_64x64 => IconResources.GetBitmap7882();
+        public override Bitmap Icon_64x64 => IconResources.GetAmebaMaterialBitmap64();
 
         protected override string HelpPath_zh => helpZH;
 

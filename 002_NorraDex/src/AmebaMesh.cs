@@ -496,7 +496,7 @@ namespace NorraDex
 
         public override GH_Exposure Exposure { [MethodImpl(MethodImplOptions.NoInlining)] get => GH_Exposure.primary; }
         protected override System.Drawing.Bitmap Icon { [MethodImpl(MethodImplOptions.NoInlining)] get => IconResources.Mesh; }
-        public override System.Drawing.Bitmap Icon_64x64 { [MethodImpl(MethodImplOptions.NoInlining)] get => IconResources.GetBitmap7926(); }
+        public override System.Drawing.Bitmap Icon_64x64 { [MethodImpl(MethodImplOptions.NoInlining)] get => IconResources.GetAmebaMeshBitmap64(); }
 
         protected override string HelpPath_zh { [MethodImpl(MethodImplOptions.NoInlining)] get => help_zh; }
         protected override string HelpPath_en { [MethodImpl(MethodImplOptions.NoInlining)] get => help_en; }

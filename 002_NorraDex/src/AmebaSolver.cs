@@ -81,12 +81,12 @@ namespace NorraDex
 
         protected override Bitmap Icon
         {
-            get { return SolverIcons.IconResources.GetBitmap8760(); }
+            get { return SolverIcons.IconResources.GetAmebaSolverBitmap(); }
         }
 
         public override Bitmap Icon_64x64
         {
-            get { return SolverIcons.IconResources.GetBitmap8696(); }
+            get { return SolverIcons.IconResources.GetAmebaSolverBitmap64(); }
         }
 
         public override GH_Exposure Exposure

@@ -85,7 +85,7 @@ namespace NorraDex
 
         public override GH_Exposure Exposure => GH_Exposure.secondary;
         protected override System.Drawing.Bitmap Icon => IconResources.GetCurvesDomainBitmap();
-        public override System.Drawing.Bitmap Icon_64x64 => IconResources.GetBitmap7544();
+        public override System.Drawing.Bitmap Icon_64x64 => IconResources.GetCurvesDomainBitmap64();
 
 
         // The Exposure property controls where in the panel a component icon 

@@ -30,7 +30,7 @@ namespace NorraDex
 
         public override GH_Exposure Exposure => GH_Exposure.hidden;
 
-        protected override System.Drawing.Bitmap Icon => IconResources.GetBitmap8906();
+        protected override System.Drawing.Bitmap Icon => IconResources.GetDisplacementBitmap();
 
         protected override GH_GetterResult Prompt_Plural(ref List<DisplacementType> values) => GH_GetterResult.accept;
 

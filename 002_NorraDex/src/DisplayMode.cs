@@ -291,7 +291,7 @@ namespace NorraDex
             this.ExpireSolution(true);
         }
         protected override Bitmap Icon { get { return SolverIcons.IconResources.Display; } }
-        public override Bitmap Icon_64x64 => SolverIcons.IconResources.GetBitmap7614();
+        public override Bitmap Icon_64x64 => SolverIcons.IconResources.GetDisplayModeBitmap64();
         private readonly string url_Zh = @"https://help.example/zh/display-mode";
         protected override string HelpPath_zh => url_Zh;
         private readonly string url_En = @"https://help.example/en/display-mode";

@@ -239,12 +239,12 @@ namespace NorraDex
         #region Icon
         protected override Bitmap Icon
         {
-            [MethodImpl(MethodImplOptions.NoInlining)] get { return IconResources.GetBitmap7998(); }
+            [MethodImpl(MethodImplOptions.NoInlining)] get { return IconResources.GetDomain2DBitmap(); }
         }
 
         public override Bitmap Icon_64x64
         {
-            [MethodImpl(MethodImplOptions.NoInlining)] get { return IconResources.GetBitmap8036(); }
+            [MethodImpl(MethodImplOptions.NoInlining)] get { return IconResources.GetDomain2DBitmap64(); }
         }
         #endregion
     }

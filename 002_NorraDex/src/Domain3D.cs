@@ -203,8 +203,8 @@ namespace NorraDex
         /// </summary>
         #region object properties and info
         public override GH_Exposure Exposure => GH_Exposure.secondary;
-        protected override System.Drawing.Bitmap Icon { [MethodImpl(MethodImplOptions.NoInlining)] get => IconResources.GetBitmap8086(); }
-        public override Bitmap Icon_64x64 { [MethodImpl(MethodImplOptions.NoInlining)] get => IconResources.GetBitmap8124(); }
+        protected override System.Drawing.Bitmap Icon { [MethodImpl(MethodImplOptions.NoInlining)] get => IconResources.GetDomain3DBitmap(); }
+        public override Bitmap Icon_64x64 { [MethodImpl(MethodImplOptions.NoInlining)] get => IconResources.GetDomain3DBitmap64(); }
         protected override string HelpPath_zh { [MethodImpl(MethodImplOptions.NoInlining)] get => helpPathZh; }
         protected override string HelpPath_en { [MethodImpl(MethodImplOptions.NoInlining)] get => helpPathEn; }
         #endregion

@@ -84,7 +84,7 @@ namespace NorraDex
     
         public override GH_Exposure Exposure => GH_Exposure.secondary;
         protected override System.Drawing.Bitmap Icon => IconResources.LinesDomain;
-        public override System.Drawing.Bitmap Icon_64x64 => IconResources.GetBitmap7722();
+        public override System.Drawing.Bitmap Icon_64x64 => IconResources.GetLinesDomainBitmap64();
 
 
         // The Exposure property controls where in the panel a component icon 

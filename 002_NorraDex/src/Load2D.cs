@@ -356,7 +356,7 @@ namespace NorraDex
 
         public override GH_Exposure Exposure => GH_Exposure.primary ;
         protected override Bitmap Icon => SolverIcons.IconResources.ZEMAU7MdN0 ( ) ;
-        public override Bitmap Icon_64x64 => SolverIcons.IconResources.GetBitmap7760 ( ) ;
+        public override Bitmap Icon_64x64 => SolverIcons.IconResources.GetLoad2DBitmap64 ( ) ;
         protected override string HelpPath_zh => @"https://help.example/wiki/load-2d-zh" ;
         protected override string HelpPath_en => @"https://help.example/wiki/load-2d-en" ;
 

@@ -446,7 +446,7 @@ namespace NorraDex
         public override GH_Exposure Exposure => GH_Exposure.primary;
 
         protected override Bitmap Icon => IconResources.Load3D;
-        public override Bitmap Icon_64x64 => IconResources.GetBitmap7788();
+        public override Bitmap Icon_64x64 => IconResources.GetLoad3DBitmap64();
 
         protected override string HelpPath_zh => helpPathZh;
 

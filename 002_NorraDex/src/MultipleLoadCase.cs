@@ -142,6 +142,6 @@ namespace NorraDex
         {
         }
         protected override Bitmap Icon => SolverIcons.IconResources.MultipleLoadCase;
-        public override Bitmap Icon_64x64 => SolverIcons.IconResources.GetBitmap7950();
+        public override Bitmap Icon_64x64 => SolverIcons.IconResources.GetMultipleLoadCaseBitmap64();
     }
 }

@@ -218,9 +218,9 @@ namespace NorraDex
 
         public override GH_Exposure Exposure => GH_Exposure.primary;
 
-        protected override Bitmap Icon => IconResources.GetBitmap8174();
+        protected override Bitmap Icon => IconResources.GetNormalLoad2DBitmap();
 
-        public override Bitmap Icon_64x64 =>  IconResources.GetBitmap8202();
+        public override Bitmap Icon_64x64 =>  IconResources.GetNormalLoad2DBitmap64();
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
             Menu_AppendSeparator(menu);

@@ -146,7 +146,7 @@ namespace NorraDex
             DA.SetDataList(0, loads);
         }
         protected override Bitmap Icon => IconResources.NormalLoad3D;
-        public override Bitmap Icon_64x64 => IconResources.GetBitmap8242();
+        public override Bitmap Icon_64x64 => IconResources.GetNormalLoad3DBitmap64();
         public override GH_Exposure Exposure => GH_Exposure.primary;
         protected override string HelpPath_zh => "https://docs.example/Ameba/Tutorial/Load/%E8%B4%9F%E8%BD%BD%20Value.md";
         protected override string HelpPath_en => null;

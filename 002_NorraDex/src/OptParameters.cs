@@ -79,9 +79,9 @@ namespace NorraDex
 
         public override GH_Exposure Exposure => GH_Exposure.secondary;
 
-        protected override System.Drawing.Bitmap Icon => IconResources.GetBitmap8282();
+        protected override System.Drawing.Bitmap Icon => IconResources.GetOptParametersBitmap();
 
-        public override System.Drawing.Bitmap Icon_64x64 => IconResources.GetBitmap8304();
+        public override System.Drawing.Bitmap Icon_64x64 => IconResources.GetOptParametersBitmap64();
 
         protected override string HelpPath_zh => helpZH;
 

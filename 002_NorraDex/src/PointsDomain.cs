@@ -84,7 +84,7 @@ namespace NorraDex
 
         public override GH_Exposure Exposure => GH_Exposure.primary;
         protected override System.Drawing.Bitmap Icon => IconResources.PointsDomain;
-        public override System.Drawing.Bitmap Icon_64x64 => IconResources.GetBitmap8366();
+        public override System.Drawing.Bitmap Icon_64x64 => IconResources.GetPointsDomainBitmap64();
 
 
         #region Paths

@@ -241,7 +241,7 @@ namespace NorraDex
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return SolverIcons.IconResources.GetBitmap8406();
+                return SolverIcons.IconResources.GetPreProcessingBitmap();
             }
         }
 
@@ -250,7 +250,7 @@ namespace NorraDex
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return SolverIcons.IconResources.GetBitmap8436();
+                return SolverIcons.IconResources.GetPreProcessingBitmap64();
             }
         }
 

@@ -83,14 +83,14 @@ namespace NorraDex
         {
             get
             {
-                return SolverIcons.IconResources.GetBitmap8532();
+                return SolverIcons.IconResources.GetRenderDisplayBitmap();
             }
         }
         public override Bitmap Icon_64x64
         {
             get
             {
-                return SolverIcons.IconResources.GetBitmap8562();
+                return SolverIcons.IconResources.GetRenderDisplayBitmap64();
             }
         }
 

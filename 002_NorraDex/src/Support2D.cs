@@ -333,7 +333,7 @@ namespace NorraDex
 
         protected override Bitmap Icon => icon;
 
-        public override Bitmap Icon_64x64 => SolverIcons.IconResources.GetBitmap8838();
+        public override Bitmap Icon_64x64 => SolverIcons.IconResources.GetSupport2DBitmap64();
 
         protected override string HelpPath_zh => helpPathZh;
         protected override string HelpPath_en => helpPathEn;

@@ -45,7 +45,7 @@ namespace NorraDex
         /// <summary>组件图标</summary>
         protected override Bitmap Icon => IconResources.Support3D;
         /// <summary>组件大图标</summary>
-        public override Bitmap Icon_64x64 => IconResources.GetBitmap8872();
+        public override Bitmap Icon_64x64 => IconResources.GetSupport3DBitmap64();
 
         /// <summary>
         /// 注册并初始化输入变量

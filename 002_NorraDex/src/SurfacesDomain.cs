@@ -149,7 +149,7 @@ namespace NorraDex
     public override Bitmap Icon_64x64
     {
       [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-      get { return SolverIcons.IconResources.GetBitmap9060(); }
+      get { return SolverIcons.IconResources.GetSurfacesDomainBitmap64(); }
     }
     #endregion
 

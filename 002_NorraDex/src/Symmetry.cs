@@ -128,7 +128,7 @@ namespace NorraDex
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return SolverIcons.IconResources.GetBitmap9124();
+                return SolverIcons.IconResources.GetSymmetryBitmap64();
             }
         }
 

@@ -230,10 +230,10 @@ namespace NorraDex
         {
             get
             {
-                return SolverIcons.IconResources.GetBitmap9156();
+                return SolverIcons.IconResources.GetTangentLoad2DBitmap();
             }
         }
-        public override System.Drawing.Bitmap Icon_64x64 { get { return SolverIcons.IconResources.GetBitmap9186(); } }
+        public override System.Drawing.Bitmap Icon_64x64 { get { return SolverIcons.IconResources.GetTangentLoad2DBitmap64(); } }
 
         protected override string HelpPath_zh
         {
