@@ -357,9 +357,9 @@ namespace NorraDex
                             // In 2D every element becomes a face, with no surface filtering.
                             Mesh.Faces.AddFace(A, B, C);
 
-                            Rhino.Geometry.Point3d pa = (Point3d)Mesh.Vertices[A];
-                            Rhino.Geometry.Point3d pb = (Point3d)Mesh.Vertices[B];
-                            Rhino.Geometry.Point3d pc = (Point3d)Mesh.Vertices[C];
+                            Rhino.Geometry.Point3d pa = Mesh.Vertices[A];
+                            Rhino.Geometry.Point3d pb = Mesh.Vertices[B];
+                            Rhino.Geometry.Point3d pc = Mesh.Vertices[C];
                             // Example: corners (0,0,0), (3,0,0) and (0,3,0) give centroid (1,1,0).
                             Point3d point = new Point3d((pa.X + pb.X + pc.X) / 3, (pa.Y + pb.Y + pc.Y) / 3, (pa.Z + pb.Z + pc.Z) / 3);
                             if (elementCenters.Keys.Contains(point) == false)
@@ -396,10 +396,10 @@ namespace NorraDex
                             int C = int.Parse(Attr(xmlReader, "n3", "V2"));
                             int D = int.Parse(Attr(xmlReader, "n4", "V3"));
 
-                            Rhino.Geometry.Point3d pa = (Point3d)Mesh.Vertices[A];
-                            Rhino.Geometry.Point3d pb = (Point3d)Mesh.Vertices[B];
-                            Rhino.Geometry.Point3d pc = (Point3d)Mesh.Vertices[C];
-                            Rhino.Geometry.Point3d pd = (Point3d)Mesh.Vertices[D];
+                            Rhino.Geometry.Point3d pa = Mesh.Vertices[A];
+                            Rhino.Geometry.Point3d pb = Mesh.Vertices[B];
+                            Rhino.Geometry.Point3d pc = Mesh.Vertices[C];
+                            Rhino.Geometry.Point3d pd = Mesh.Vertices[D];
 
                             Point3d point = new Point3d((pa.X + pb.X + pc.X + pd.X) / 4, (pa.Y + pb.Y + pc.Y + pd.Y) / 4, (pa.Z + pb.Z + pc.Z + pd.Z) / 4);
                             if (elementCenters.Keys.Contains(point) == false)
