@@ -72,22 +72,22 @@ namespace NorraDex
                 case Materials.Steel:
                     E = 206000;
                     v = 0.3;
-                    AddRuntimeMessage(global::Grasshopper.Kernel.GH_RuntimeMessageLevel.Remark, String.Format("E: {0}, v: {1}", E, v));
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Remark, String.Format("E: {0}, v: {1}", E, v));
                     break;
                 case Materials.Aluminum:
                     E = 75000;
                     v = 0.33;
-                    AddRuntimeMessage(global::Grasshopper.Kernel.GH_RuntimeMessageLevel.Remark, String.Format("E: {0}, v: {1}", E, v));
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Remark, String.Format("E: {0}, v: {1}", E, v));
                     break;
                 case Materials.Nylon:
                     E = 2910;
                     v = 0.41;
-                    AddRuntimeMessage(global::Grasshopper.Kernel.GH_RuntimeMessageLevel.Remark, String.Format("E: {0}, v: {1}", E, v));
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Remark, String.Format("E: {0}, v: {1}", E, v));
                     break;
                 case Materials.ABS:
                     E = 2000;
                     v = 0.35;
-                    AddRuntimeMessage(global::Grasshopper.Kernel.GH_RuntimeMessageLevel.Remark, String.Format("E: {0}, v: {1}", E, v));
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Remark, String.Format("E: {0}, v: {1}", E, v));
                     break;
                 case Materials.User:
                     // Inputs are added on the first solve in User mode. In that pass they hold no
