@@ -383,7 +383,7 @@ namespace NorraDex
             }
             if (!DA.GetData(1, ref modelName)) { return; }
             // A return value of true means the name was rejected.
-            if (CheckModelNameValid(modelName))
+            if (IsModelNameInvalid(modelName))
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "模型名不可包含符号");
                 return;
@@ -514,7 +514,7 @@ namespace NorraDex
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static bool CheckModelNameValid(string name)
+        private static bool IsModelNameInvalid(string name)
         {
             // The name passes only when the concatenated matches reproduce it exactly, meaning
             // every character falls inside the pattern's class.
