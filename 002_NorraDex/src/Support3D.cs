@@ -35,7 +35,7 @@ namespace NorraDex
         /// <summary>初始化用的支撑原始数据</summary>
         private List<SupportDisplayItem> SupportRawData = new List<SupportDisplayItem>();
         /// <summary>最小投影背景距离判断条件</summary>
-        private double Layer;
+        private double minDistance;
         /// <summary>中文帮助文档路径</summary>
         private readonly string HelpPathZh = "";
         /// <summary>英文帮助文档路径</summary>
@@ -57,21 +57,21 @@ namespace NorraDex
             pManager.AddGeometryParameter("Geometry", "Geom", "Support geometry can select Point,Curve,Surface,Solid", GH_ParamAccess.list);
 
             // x方向位移条件（支持单体）
-            var optionMenu0 = new DisplacementParameter();
+            var uxParam = new DisplacementParameter();
             // Persistent data gives each displacement input a value when nothing is wired, so the
             // GetDataList calls below succeed.
-            optionMenu0.SetPersistentData(new DisplacementType());
-            pManager.AddParameter(optionMenu0, "Ux", "Ux", "X displacement", GH_ParamAccess.list);
+            uxParam.SetPersistentData(new DisplacementType());
+            pManager.AddParameter(uxParam, "Ux", "Ux", "X displacement", GH_ParamAccess.list);
 
             // y方向位移条件（支持单体）
-            var optionMenu1 = new DisplacementParameter();
-            optionMenu1.SetPersistentData(new DisplacementType());
-            pManager.AddParameter(optionMenu1, "Uy", "Uy", "Y displacement", GH_ParamAccess.list);
+            var uyParam = new DisplacementParameter();
+            uyParam.SetPersistentData(new DisplacementType());
+            pManager.AddParameter(uyParam, "Uy", "Uy", "Y displacement", GH_ParamAccess.list);
 
             // z方向位移条件（支持单体）
-            var optionMenu2 = new DisplacementParameter();
-            optionMenu2.SetPersistentData(new DisplacementType());
-            pManager.AddParameter(optionMenu2, "Uz", "Uz", "Z displacement", GH_ParamAccess.list);
+            var uzParam = new DisplacementParameter();
+            uzParam.SetPersistentData(new DisplacementType());
+            pManager.AddParameter(uzParam, "Uz", "Uz", "Z displacement", GH_ParamAccess.list);
 
             // 添加输入参数：最小投影背景距离
             pManager.AddNumberParameter("Min Distance", "Dis", "If you use the curve or surface or solid as supports,you can set the minimum distance when projecting onto the background vertices", GH_ParamAccess.item);
@@ -87,8 +87,8 @@ namespace NorraDex
         protected override void RegisterOutputParams(GH_OutputParamManager pManager)
         {
             // 支撑边界条件
-            var optionMenu0 = new SupportsParameter();
-            pManager.AddParameter(optionMenu0, "Supports", "Supports", "The loading condition", GH_ParamAccess.list);
+            var supportsParam = new SupportsParameter();
+            pManager.AddParameter(supportsParam, "Supports", "Supports", "The loading condition", GH_ParamAccess.list);
         }
 
         /// <summary>
@@ -158,14 +158,14 @@ namespace NorraDex
             }
 
             // 最小投影背景距离
-            if (!DA.GetData(4, ref Layer))
+            if (!DA.GetData(4, ref minDistance))
             {
                 // With Min Distance unwired, the global default distance is used.
-                Layer = GlobalVariable.Value;
+                minDistance = GlobalVariable.Value;
             }
             // Curve.ClosestPoint treats a maximum distance of zero as no limit, so a zero here
             // would make every vertex match a curve support; the solve stops instead.
-            if (Layer == 0)
+            if (minDistance == 0)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Please set min distacne is not 0");
                 return;
@@ -254,9 +254,9 @@ namespace NorraDex
                     StringBuilder indexText = new StringBuilder(5);
                     foreach (Point3d result in verticesList)
                     {
-                        // Layer is the maximum search distance, so this returns true only for
-                        // vertices within Layer of the curve.
-                        if (crv.ClosestPoint(result, out double cp, Layer))
+                        // minDistance is the maximum search distance, so this returns true only for
+                        // vertices within minDistance of the curve.
+                        if (crv.ClosestPoint(result, out double cp, minDistance))
                         {
                             indexText.Append(string.Format("{0},\r\n", vertices[result]));
                             DrawPositionPoints.Add(result);
@@ -288,9 +288,9 @@ namespace NorraDex
                     {
                         if (srf.ClosestPoint(result, out double u, out double v))
                         {
-                            // Surface ClosestPoint has no distance limit, so the Layer test is
+                            // Surface ClosestPoint has no distance limit, so the minDistance test is
                             // applied separately to the distance from the foot point.
-                            if (result.DistanceTo(srf.PointAt(u, v)) <= Layer)
+                            if (result.DistanceTo(srf.PointAt(u, v)) <= minDistance)
                             {
                                 indexText.Append(string.Format("{0},\r\n", vertices[result]));
                                 DrawPositionPoints.Add(result);
