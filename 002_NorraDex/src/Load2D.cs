@@ -328,24 +328,24 @@ namespace NorraDex
                                 // The line runs from the centroid along minus the force. After the
                                 // flip it ends at the centroid, so the arrow head touches the load
                                 // point and points along the force.
-                                Line arrow_matrix = new Line ( AreaMassProperties.Compute(brep).Centroid , -sum_of_forces ) ;
-                                arrow_matrix.Flip () ;
+                                Line arrow_line = new Line ( AreaMassProperties.Compute(brep).Centroid , -sum_of_forces ) ;
+                                arrow_line.Flip () ;
                                 Color wire_color = Attributes.Selected ? args.WireColour_Selected : Color.SteelBlue ;
-                                Color matrix_color = Attributes.Selected ? args.WireColour_Selected : Color.FromArgb ( 50 , 50 , 50 ) ;
-                                args.Display.DrawLineArrow ( arrow_matrix , matrix_color , 2 , arrow_matrix.Length * 0.2 ) ;
+                                Color arrow_color = Attributes.Selected ? args.WireColour_Selected : Color.FromArgb ( 50 , 50 , 50 ) ;
+                                args.Display.DrawLineArrow ( arrow_line , arrow_color , 2 , arrow_line.Length * 0.2 ) ;
                                 args.Display.DrawBrepWires( brep , wire_color ) ;
                             }
                             else 
                             {
                                 foreach ( Point3d point in item.GetPoints( ) )       // 为曲线上，面上每一个点绘制力
                                 {
-                                    Line arrow_matrix = new Line ( point , -sum_of_forces ) ;                   // 创建一条短线
-                                    arrow_matrix.Flip ( ) ;
+                                    Line arrow_line = new Line ( point , -sum_of_forces ) ;                   // 创建一条短线
+                                    arrow_line.Flip ( ) ;
                                     // The clipping box is grown so arrows that stick out past the
                                     // geometry are not cut off in the viewport.
-                                    arrowBox.Union(arrow_matrix.BoundingBox);
-                                    Color matrix_color = Attributes.Selected ? args.WireColour_Selected : Color.FromArgb ( 50 , 50 , 50 ) ;
-                                    args.Display.DrawLineArrow ( arrow_matrix , matrix_color , 2 , arrow_matrix.Length * 0.2 ) ;
+                                    arrowBox.Union(arrow_line.BoundingBox);
+                                    Color arrow_color = Attributes.Selected ? args.WireColour_Selected : Color.FromArgb ( 50 , 50 , 50 ) ;
+                                    args.Display.DrawLineArrow ( arrow_line , arrow_color , 2 , arrow_line.Length * 0.2 ) ;
                                 }
                             }
                         }
