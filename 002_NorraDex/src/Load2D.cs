@@ -183,7 +183,7 @@ namespace NorraDex
                     {
                         // The area is computed on a worker task while the containment loop runs,
                         // and it is waited on only after a match is confirmed.
-                        Task < double > t3 = Task.Run ( ( ) => AreaMassProperties.Compute ( curve ).Area ) ;
+                        Task < double > areaTask = Task.Run ( ( ) => AreaMassProperties.Compute ( curve ).Area ) ;
                         StringBuilder info = new StringBuilder ( 5 ) ;
                         int count = 0 ;
                         foreach ( var point_to_compare in vertices )
@@ -203,11 +203,11 @@ namespace NorraDex
                             return ;
                         }
 
-                        t3.Wait ( ) ;
+                        areaTask.Wait ( ) ;
                         // The area force is the force per area times the area, split over the
                         // interior vertices. For example, Fy -2 over area 6 with 3 vertices inside
                         // gives -4 each.
-                        Ld.Add ( new LoadType ( $"{info} Fx {fx * t3.Result / count } Fy {fy * t3.Result / count }" ) ) ;
+                        Ld.Add ( new LoadType ( $"{info} Fx {fx * areaTask.Result / count } Fy {fy * areaTask.Result / count }" ) ) ;
 
                         Brep curveBrep = null ;
                         // The entry is kept for drawing only if a Brep can be made. The text load
@@ -224,7 +224,7 @@ namespace NorraDex
                 }
                 else if ( GH_Convert.ToGHSurface ( geometry_list[ i ] , GH_Conversion.Both , ref surface ) )
                 {
-                    Task<double> t3 = Task.Run ( ( ) => AreaMassProperties.Compute ( surface.Value ).Area ) ;
+                    Task<double> areaTask = Task.Run ( ( ) => AreaMassProperties.Compute ( surface.Value ).Area ) ;
                     StringBuilder info = new StringBuilder ( 5 ) ;
                     int count = 0 ;
                     foreach ( var point_on_brep in vertices ) 
@@ -245,8 +245,8 @@ namespace NorraDex
                         return ;
                     }
 
-                    t3.Wait ( ) ;
-                    Ld.Add ( new LoadType ( $"{info} Fx {fx*t3.Result/count} Fy {fy*t3.Result/count}" ) ) ;
+                    areaTask.Wait ( ) ;
+                    Ld.Add ( new LoadType ( $"{info} Fx {fx*areaTask.Result/count} Fy {fy*areaTask.Result/count}" ) ) ;
 
                     Brep brep = null ;
                     if ( GH_Convert.ToBrep ( geometry_list[ i ] , ref brep , GH_Conversion.Both ) )

@@ -89,10 +89,10 @@ namespace NorraDex.Attribute
 				// edge.
 				dummy.Width += 10f;
 				Pen pen = new Pen(Color.FromArgb(50, 50, 50));
-				Pen pen2 = new Pen(Color.FromArgb(120, 120, 120));
+				Pen separatorPen = new Pen(Color.FromArgb(120, 120, 120));
 				PointF startPoint = new PointF(nameBounds.X + 3f + nameBounds.Width, nameBounds.Location.Y);
 				PointF endPoint = new PointF(nameBounds.X + 3f + nameBounds.Width, nameBounds.Location.Y + nameBounds.Height);
-				graphics.DrawLine(pen2, startPoint, endPoint);
+				graphics.DrawLine(separatorPen, startPoint, endPoint);
 				GraphicsPath capsule = GH_CapsuleRenderEngine.CreateRoundedRectangle(dummy, 4f);
 				// Grip ellipse joins the capsule path, so both are filled in one pass.
 				path.AddPath(capsule, connect: true);
@@ -103,13 +103,13 @@ namespace NorraDex.Attribute
 				graphics.DrawString(displayName, labelFont, Brushes.Black, new PointF(nameBounds.Location.X + 5f, nameBounds.Location.Y + 3f));
 				if (base.Owner.Locked)
 				{
-					Brush brush2 = new SolidBrush(Color.FromArgb(80, 90, 90, 90));
-					graphics.FillPath(brush2, capsule);
-					brush2.Dispose();
+					Brush lockedBrush = new SolidBrush(Color.FromArgb(80, 90, 90, 90));
+					graphics.FillPath(lockedBrush, capsule);
+					lockedBrush.Dispose();
 				}
 				brush.Dispose();
 				pen.Dispose();
-				pen2.Dispose();
+				separatorPen.Dispose();
 				capsule.Dispose();
 				path.Dispose();
 				// Slider control is drawn only while GH_Canvas.ZoomFadeLow is above zero.
