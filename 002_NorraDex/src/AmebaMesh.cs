@@ -46,7 +46,7 @@ namespace NorraDex
             GH_DocumentObject.Menu_AppendItem(menu, "生成网格", new EventHandler(CreateNetMeshMenu), IconResources.Mesh);
             GH_DocumentObject.Menu_AppendItem(menu, "显示网格", new EventHandler(DisplayMenu), IconResources.Mesh);
             GH_DocumentObject.Menu_AppendItem(menu, "清空显示", new EventHandler(NoDispalyMenu), IconResources.Mesh);
-            GH_DocumentObject.Menu_AppendItem(menu, "终止网格计算", new EventHandler(Terminate), IconResources.GetBitmap8818());
+            GH_DocumentObject.Menu_AppendItem(menu, "终止网格计算", new EventHandler(Terminate), IconResources.GetTerminateBitmap());
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void NoDispalyMenu(object sender, EventArgs e)
@@ -111,7 +111,7 @@ namespace NorraDex
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void CreateMesh(double meshsize, double size, GeometryBase geometryBase, string filepath, string modelname, int dimensionality, ref bool flag)
         {
-            var ghmsh = this as AmebaMesh;
+            var ghmsh = this;
             // Layout is <filepath>\Quametro\<modelname>\ with mesh.xml, the .stp and .msh files,
             // and two subfolders. The folders are created on every solve, armed or not.
             string fullprojectpath = Path.Combine(filepath, Path.Combine("Quametro", modelname));
@@ -383,7 +383,7 @@ namespace NorraDex
             }
             if (!DA.GetData(1, ref modelName)) { return; }
             // A return value of true means the name was rejected.
-            if (CheckModelNameValid(modelName))
+            if (IsModelNameInvalid(modelName))
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "模型名不可包含符号");
                 return;
@@ -496,7 +496,7 @@ namespace NorraDex
 
         public override GH_Exposure Exposure { [MethodImpl(MethodImplOptions.NoInlining)] get => GH_Exposure.primary; }
         protected override System.Drawing.Bitmap Icon { [MethodImpl(MethodImplOptions.NoInlining)] get => IconResources.Mesh; }
-        public override System.Drawing.Bitmap Icon_64x64 { [MethodImpl(MethodImplOptions.NoInlining)] get => IconResources.GetBitmap7926(); }
+        public override System.Drawing.Bitmap Icon_64x64 { [MethodImpl(MethodImplOptions.NoInlining)] get => IconResources.GetAmebaMeshBitmap64(); }
 
         protected override string HelpPath_zh { [MethodImpl(MethodImplOptions.NoInlining)] get => help_zh; }
         protected override string HelpPath_en { [MethodImpl(MethodImplOptions.NoInlining)] get => help_en; }
@@ -514,7 +514,7 @@ namespace NorraDex
             }
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static bool CheckModelNameValid(string name)
+        private static bool IsModelNameInvalid(string name)
         {
             // The name passes only when the concatenated matches reproduce it exactly, meaning
             // every character falls inside the pattern's class.
@@ -566,7 +566,7 @@ namespace NorraDex
 
                 XmlElement[] ChildnodeXmlElement = new XmlElement[verticesCount];
                 Point3d[] pts = new Point3d[verticesCount];
-                int electrode = 0;
+                int nonZeroZCount = 0;
                 for (int i = 0; i < verticesCount; i++)
                 {
                     // Node lines are "id x y z" separated by single spaces. The id is ignored, and
@@ -581,7 +581,7 @@ namespace NorraDex
                     // string "0", such as "0.0", counts as non-zero and makes the mesh 3D.
                     if (nodestr[3] != "0")
                     {
-                        electrode += 1;
+                        nonZeroZCount += 1;
                     }
                     xmlnodes.AppendChild(xmlnode);
                     ChildnodeXmlElement[i] = xmlnode;
@@ -589,7 +589,7 @@ namespace NorraDex
                 }
 
                 // A 2D mesh drops the Z attribute from every node.
-                if (electrode == 0)
+                if (nonZeroZCount == 0)
                 {
                     for (int i = 0; i < ChildnodeXmlElement.Length; i++)
                     {

@@ -111,9 +111,8 @@ namespace NorraDex
                     StringBuilder info = new StringBuilder ( 5 ) ;
                     Point3d point_near_singnal = new Point3d ( ) ;
                     double min_distance = Double.MaxValue ;
-                    foreach ( var keyValuePair in vertices )
+                    foreach ( var point_to_compare in vertices )
                     {
-                        var point_to_compare = keyValuePair;
                         double distance = point_to_compare.DistanceTo ( point ) ;
                         if ( distance < min_distance )
                         {
@@ -144,16 +143,16 @@ namespace NorraDex
                     StringBuilder info = new StringBuilder ( 5 ) ;
 
 
-                    foreach ( var curve_to_compare in vertices )
+                    foreach ( var point_to_compare in vertices )
                     {
                         // ClosestPoint with a maximum distance returns false when the curve is
                         // farther than epsilon from the vertex, so only vertices within epsilon of
                         // the curve are loaded.
-                        bool flag = curve.ClosestPoint ( curve_to_compare , out double t , epsilon ) ;
+                        bool flag = curve.ClosestPoint ( point_to_compare , out double t , epsilon ) ;
                         if ( flag )
                         {
-                            info.Append ( $"pt{pointIndices[curve_to_compare]} " ) ;
-                            matchedPoints.Add(curve_to_compare);
+                            info.Append ( $"pt{pointIndices[point_to_compare]} " ) ;
+                            matchedPoints.Add(point_to_compare);
                             curves_exist++ ;
                         }
                     }
@@ -184,7 +183,7 @@ namespace NorraDex
                     {
                         // The area is computed on a worker task while the containment loop runs,
                         // and it is waited on only after a match is confirmed.
-                        Task < double > t3 = Task.Run ( ( ) => AreaMassProperties.Compute ( curve ).Area ) ;
+                        Task < double > areaTask = Task.Run ( ( ) => AreaMassProperties.Compute ( curve ).Area ) ;
                         StringBuilder info = new StringBuilder ( 5 ) ;
                         int count = 0 ;
                         foreach ( var point_to_compare in vertices )
@@ -204,11 +203,11 @@ namespace NorraDex
                             return ;
                         }
 
-                        t3.Wait ( ) ;
+                        areaTask.Wait ( ) ;
                         // The area force is the force per area times the area, split over the
                         // interior vertices. For example, Fy -2 over area 6 with 3 vertices inside
                         // gives -4 each.
-                        Ld.Add ( new LoadType ( $"{info} Fx {fx * t3.Result / count } Fy {fy * t3.Result / count }" ) ) ;
+                        Ld.Add ( new LoadType ( $"{info} Fx {fx * areaTask.Result / count } Fy {fy * areaTask.Result / count }" ) ) ;
 
                         Brep curveBrep = null ;
                         // The entry is kept for drawing only if a Brep can be made. The text load
@@ -225,7 +224,7 @@ namespace NorraDex
                 }
                 else if ( GH_Convert.ToGHSurface ( geometry_list[ i ] , GH_Conversion.Both , ref surface ) )
                 {
-                    Task<double> t3 = Task.Run ( ( ) => AreaMassProperties.Compute ( surface.Value ).Area ) ;
+                    Task<double> areaTask = Task.Run ( ( ) => AreaMassProperties.Compute ( surface.Value ).Area ) ;
                     StringBuilder info = new StringBuilder ( 5 ) ;
                     int count = 0 ;
                     foreach ( var point_on_brep in vertices ) 
@@ -246,8 +245,8 @@ namespace NorraDex
                         return ;
                     }
 
-                    t3.Wait ( ) ;
-                    Ld.Add ( new LoadType ( $"{info} Fx {fx*t3.Result/count} Fy {fy*t3.Result/count}" ) ) ;
+                    areaTask.Wait ( ) ;
+                    Ld.Add ( new LoadType ( $"{info} Fx {fx*areaTask.Result/count} Fy {fy*areaTask.Result/count}" ) ) ;
 
                     Brep brep = null ;
                     if ( GH_Convert.ToBrep ( geometry_list[ i ] , ref brep , GH_Conversion.Both ) )
@@ -279,7 +278,7 @@ namespace NorraDex
 
             // The label and icon show the action the click will perform, based on the current
             // state.
-            Menu_AppendItem ( menu , showArrow ? "Hide the arrow" : "Show the arrow" , ToggleArrow , showArrow ? SolverIcons.IconResources.GetBitmap7584 ( ) : SolverIcons.IconResources.GetBitmap7682 ( ) ) ;
+            Menu_AppendItem ( menu , showArrow ? "Hide the arrow" : "Show the arrow" , ToggleArrow , showArrow ? SolverIcons.IconResources.GetToggleOnBitmap ( ) : SolverIcons.IconResources.GetToggleOffBitmap ( ) ) ;
 
             base.AppendAdditionalMenuItems ( menu ) ;
         }
@@ -329,24 +328,24 @@ namespace NorraDex
                                 // The line runs from the centroid along minus the force. After the
                                 // flip it ends at the centroid, so the arrow head touches the load
                                 // point and points along the force.
-                                Line arrow_matrix = new Line ( AreaMassProperties.Compute(brep).Centroid , -sum_of_forces ) ;
-                                arrow_matrix.Flip () ;
+                                Line arrow_line = new Line ( AreaMassProperties.Compute(brep).Centroid , -sum_of_forces ) ;
+                                arrow_line.Flip () ;
                                 Color wire_color = Attributes.Selected ? args.WireColour_Selected : Color.SteelBlue ;
-                                Color matrix_color = Attributes.Selected ? args.WireColour_Selected : Color.FromArgb ( 50 , 50 , 50 ) ;
-                                args.Display.DrawLineArrow ( arrow_matrix , matrix_color , 2 , arrow_matrix.Length * 0.2 ) ;
+                                Color arrow_color = Attributes.Selected ? args.WireColour_Selected : Color.FromArgb ( 50 , 50 , 50 ) ;
+                                args.Display.DrawLineArrow ( arrow_line , arrow_color , 2 , arrow_line.Length * 0.2 ) ;
                                 args.Display.DrawBrepWires( brep , wire_color ) ;
                             }
                             else 
                             {
                                 foreach ( Point3d point in item.GetPoints( ) )       // 为曲线上，面上每一个点绘制力
                                 {
-                                    Line arrow_matrix = new Line ( point , -sum_of_forces ) ;                   // 创建一条短线
-                                    arrow_matrix.Flip ( ) ;
+                                    Line arrow_line = new Line ( point , -sum_of_forces ) ;                   // 创建一条短线
+                                    arrow_line.Flip ( ) ;
                                     // The clipping box is grown so arrows that stick out past the
                                     // geometry are not cut off in the viewport.
-                                    arrowBox.Union(arrow_matrix.BoundingBox);
-                                    Color matrix_color = Attributes.Selected ? args.WireColour_Selected : Color.FromArgb ( 50 , 50 , 50 ) ;
-                                    args.Display.DrawLineArrow ( arrow_matrix , matrix_color , 2 , arrow_matrix.Length * 0.2 ) ;
+                                    arrowBox.Union(arrow_line.BoundingBox);
+                                    Color arrow_color = Attributes.Selected ? args.WireColour_Selected : Color.FromArgb ( 50 , 50 , 50 ) ;
+                                    args.Display.DrawLineArrow ( arrow_line , arrow_color , 2 , arrow_line.Length * 0.2 ) ;
                                 }
                             }
                         }
@@ -357,7 +356,7 @@ namespace NorraDex
 
         public override GH_Exposure Exposure => GH_Exposure.primary ;
         protected override Bitmap Icon => SolverIcons.IconResources.ZEMAU7MdN0 ( ) ;
-        public override Bitmap Icon_64x64 => SolverIcons.IconResources.GetBitmap7760 ( ) ;
+        public override Bitmap Icon_64x64 => SolverIcons.IconResources.GetLoad2DBitmap64 ( ) ;
         protected override string HelpPath_zh => @"https://help.example/wiki/load-2d-zh" ;
         protected override string HelpPath_en => @"https://help.example/wiki/load-2d-en" ;
 
@@ -388,17 +387,17 @@ namespace NorraDex
             {
                 return points;
             }
-            public void SetPoints( Point3d[] _DisplayTyper)
+            public void SetPoints( Point3d[] value)
             {
-                points  = _DisplayTyper ;
+                points  = value ;
             }
             public Brep GetBrep()
             {
                 return brep;
             }
-            public void SetBrep(Brep _DisplayTyper )
+            public void SetBrep(Brep value )
             {
-                brep  = _DisplayTyper ;
+                brep  = value ;
             }
             public double ForceX
             {

@@ -218,13 +218,13 @@ namespace NorraDex
 
         public override GH_Exposure Exposure => GH_Exposure.primary;
 
-        protected override Bitmap Icon => IconResources.GetBitmap8174();
+        protected override Bitmap Icon => IconResources.GetNormalLoad2DBitmap();
 
-        public override Bitmap Icon_64x64 =>  IconResources.GetBitmap8202();
+        public override Bitmap Icon_64x64 =>  IconResources.GetNormalLoad2DBitmap64();
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
             Menu_AppendSeparator(menu);
-            Menu_AppendItem(menu, priType ? "梁格" : "板面", Click, priType ? IconResources.GetBitmap7584() : IconResources.GetBitmap7682());
+            Menu_AppendItem(menu, priType ? "梁格" : "板面", Click, priType ? IconResources.GetToggleOnBitmap() : IconResources.GetToggleOffBitmap());
             base.AppendAdditionalMenuItems(menu);
         }
 
@@ -279,8 +279,8 @@ namespace NorraDex
                                         foreach (var point in points)
                                         {
                                             var v = point - c.Center;
-                                            var flag = entry.StartValue > 0 ? scale : -scale;
-                                            var l = new Line(point, v, flag);
+                                            var length = entry.StartValue > 0 ? scale : -scale;
+                                            var l = new Line(point, v, length);
                                             // Flipping moves the arrowhead onto the circle; for a
                                             // positive start force the tail lies outside the
                                             // circle.

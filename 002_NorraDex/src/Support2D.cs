@@ -307,7 +307,7 @@ namespace NorraDex
         {
             Menu_AppendSeparator(menu);
             //点显示
-            Menu_AppendItem(menu, ShowPoints ? "关闭节点识别显示" : "开启节点识别显示", ToggleShowPoints, ShowPoints ? SolverIcons.IconResources.GetBitmap7584() : SolverIcons.IconResources.GetBitmap7682());
+            Menu_AppendItem(menu, ShowPoints ? "关闭节点识别显示" : "开启节点识别显示", ToggleShowPoints, ShowPoints ? SolverIcons.IconResources.GetToggleOnBitmap() : SolverIcons.IconResources.GetToggleOffBitmap());
             base.AppendAdditionalMenuItems(menu);
         }
 
@@ -333,7 +333,7 @@ namespace NorraDex
 
         protected override Bitmap Icon => icon;
 
-        public override Bitmap Icon_64x64 => SolverIcons.IconResources.GetBitmap8838();
+        public override Bitmap Icon_64x64 => SolverIcons.IconResources.GetSupport2DBitmap64();
 
         protected override string HelpPath_zh => helpPathZh;
         protected override string HelpPath_en => helpPathEn;

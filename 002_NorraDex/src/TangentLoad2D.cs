@@ -59,7 +59,7 @@ namespace NorraDex
         {
             Menu_AppendSeparator(menu);
 
-            Menu_AppendItem(menu, showPoints ? Strings.StringTable.Jmt5To9Ky0(1122) : Strings.StringTable.Jmt5To9Ky0(1090), Menu_DirLabel, showPoints ? SolverIcons.IconResources.GetBitmap7584() : SolverIcons.IconResources.GetBitmap7682());
+            Menu_AppendItem(menu, showPoints ? Strings.StringTable.Jmt5To9Ky0(1122) : Strings.StringTable.Jmt5To9Ky0(1090), Menu_DirLabel, showPoints ? SolverIcons.IconResources.GetToggleOnBitmap() : SolverIcons.IconResources.GetToggleOffBitmap());
 
             base.AppendAdditionalMenuItems(menu);
         }
@@ -230,10 +230,10 @@ namespace NorraDex
         {
             get
             {
-                return SolverIcons.IconResources.GetBitmap9156();
+                return SolverIcons.IconResources.GetTangentLoad2DBitmap();
             }
         }
-        public override System.Drawing.Bitmap Icon_64x64 { get { return SolverIcons.IconResources.GetBitmap9186(); } }
+        public override System.Drawing.Bitmap Icon_64x64 { get { return SolverIcons.IconResources.GetTangentLoad2DBitmap64(); } }
 
         protected override string HelpPath_zh
         {
@@ -269,25 +269,25 @@ namespace NorraDex
                             if (previewEntries[m].GetCurve().IsCircle() || previewEntries[m].GetCurve().IsLinear())
                             {
 
-                                List<Point3d> InnerInnerPoint = ValteVanculate.DivFromCurveLengthOutT(previewEntries[m].GetCurve(), true, out double[] tList);
+                                List<Point3d> divisionPoints = ValteVanculate.DivFromCurveLengthOutT(previewEntries[m].GetCurve(), true, out double[] tList);
 
 
                                 // Arrow length depends on the force and on the spacing between
                                 // division points. For a curve of length 10 split into 5 points,
                                 // the spacing is 2.
-                                double centerSize = ValteVanculate.ChangeSize(previewEntries[m].Magnitude, previewEntries[m].GetCurve().GetLength() / InnerInnerPoint.Count);
+                                double centerSize = ValteVanculate.ChangeSize(previewEntries[m].Magnitude, previewEntries[m].GetCurve().GetLength() / divisionPoints.Count);
                                 if (showPoints)
                                 {
                                     args.Display.DrawPoints(loadedPoints, Rhino.Display.PointStyle.Simple, 3, Color.SteelBlue);
                                 }
 
 
-                                for (int i = 0; i < InnerInnerPoint.Count; i++)
+                                for (int i = 0; i < divisionPoints.Count; i++)
                                 {
                                     // The plane's Z axis is the curve tangent, so the arrow runs
                                     // along the curve. Flipping the line puts the arrowhead on the
                                     // division point.
-                                    Plane plane = new Plane(InnerInnerPoint[i], previewEntries[m].GetCurve().TangentAt(tList[i]));
+                                    Plane plane = new Plane(divisionPoints[i], previewEntries[m].GetCurve().TangentAt(tList[i]));
                                     Line line = new Line(plane.Origin, plane.ZAxis, centerSize);
                                     line.Flip();
                                     if (this.Attributes.Selected)

@@ -46,7 +46,7 @@ namespace NorraDex.Attribute
 			nameBounds = GH_Convert.ToRectangle(recFull);
 			// Slider area starts where the name cell ends and runs to the rounded right edge of
 			// the whole bounds.
-			sliderBounds = RectangleF.FromLTRB(nameBounds.Right, nameBounds.Top, (float)Convert.ToInt32(base.Bounds.Right), nameBounds.Bottom);
+			sliderBounds = RectangleF.FromLTRB(nameBounds.Right, nameBounds.Top, Convert.ToInt32(base.Bounds.Right), nameBounds.Bottom);
 			base.Owner.Slider.DrawControlBorder = false;
 			base.Owner.Slider.DrawControlShadows = false;
 			base.Owner.Slider.DrawControlBackground = false;
@@ -89,10 +89,10 @@ namespace NorraDex.Attribute
 				// edge.
 				dummy.Width += 10f;
 				Pen pen = new Pen(Color.FromArgb(50, 50, 50));
-				Pen pen2 = new Pen(Color.FromArgb(120, 120, 120));
+				Pen separatorPen = new Pen(Color.FromArgb(120, 120, 120));
 				PointF startPoint = new PointF(nameBounds.X + 3f + nameBounds.Width, nameBounds.Location.Y);
 				PointF endPoint = new PointF(nameBounds.X + 3f + nameBounds.Width, nameBounds.Location.Y + nameBounds.Height);
-				graphics.DrawLine(pen2, startPoint, endPoint);
+				graphics.DrawLine(separatorPen, startPoint, endPoint);
 				GraphicsPath capsule = GH_CapsuleRenderEngine.CreateRoundedRectangle(dummy, 4f);
 				// Grip ellipse joins the capsule path, so both are filled in one pass.
 				path.AddPath(capsule, connect: true);
@@ -103,13 +103,13 @@ namespace NorraDex.Attribute
 				graphics.DrawString(displayName, labelFont, Brushes.Black, new PointF(nameBounds.Location.X + 5f, nameBounds.Location.Y + 3f));
 				if (base.Owner.Locked)
 				{
-					Brush brush2 = new SolidBrush(Color.FromArgb(80, 90, 90, 90));
-					graphics.FillPath(brush2, capsule);
-					brush2.Dispose();
+					Brush lockedBrush = new SolidBrush(Color.FromArgb(80, 90, 90, 90));
+					graphics.FillPath(lockedBrush, capsule);
+					lockedBrush.Dispose();
 				}
 				brush.Dispose();
 				pen.Dispose();
-				pen2.Dispose();
+				separatorPen.Dispose();
 				capsule.Dispose();
 				path.Dispose();
 				// Slider control is drawn only while GH_Canvas.ZoomFadeLow is above zero.
@@ -126,7 +126,7 @@ namespace NorraDex.Attribute
 			int radius = 4;
 			Pen pen = new Pen(colour, 1.5f);
 			// An 8 by 8 square centred on the grip point, for radius 4.
-			RectangleF rectangle = new RectangleF(center.X - radius, center.Y - radius, (float)(2 * radius), (float)(2 * radius));
+			RectangleF rectangle = new RectangleF(center.X - radius, center.Y - radius, 2 * radius, 2 * radius);
 			graphics.DrawEllipse(pen, rectangle);
 			pen.Dispose();
 			return rectangle;

@@ -189,7 +189,7 @@ namespace NorraDex
         public override void AppendAdditionalMenuItems(ToolStripDropDown menu)
         {
             Menu_AppendSeparator(menu);
-            Menu_AppendItem(menu, _display ? "Display useless point data" : "Display useful point data", Display, _display ? IconResources.GetBitmap7584() : IconResources.GetBitmap7682());
+            Menu_AppendItem(menu, _display ? "Display useless point data" : "Display useful point data", Display, _display ? IconResources.GetToggleOnBitmap() : IconResources.GetToggleOffBitmap());
             base.AppendAdditionalMenuItems(menu);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -239,12 +239,12 @@ namespace NorraDex
         #region Icon
         protected override Bitmap Icon
         {
-            [MethodImpl(MethodImplOptions.NoInlining)] get { return IconResources.GetBitmap7998(); }
+            [MethodImpl(MethodImplOptions.NoInlining)] get { return IconResources.GetDomain2DBitmap(); }
         }
 
         public override Bitmap Icon_64x64
         {
-            [MethodImpl(MethodImplOptions.NoInlining)] get { return IconResources.GetBitmap8036(); }
+            [MethodImpl(MethodImplOptions.NoInlining)] get { return IconResources.GetDomain2DBitmap64(); }
         }
         #endregion
     }
