@@ -27,7 +27,7 @@ namespace Rhino
         public static bool Wait()
         {
             bool ran = false;
-            for (; uiCalls.TryDequeue(out var call); ran = true) call.Item1.DynamicInvoke(call.Item2);
+            while (uiCalls.TryDequeue(out var call)) { call.Item1.DynamicInvoke(call.Item2); ran = true; }
             return ran;
         }
     }
